@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty base class for item collection components.
+/// </summary>
+public class ListItemCollectionBaseClass : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty common base so list items can carry any kind of row data.
+/// </summary>
+public class ListItemDataBaseClass
+{
+}
