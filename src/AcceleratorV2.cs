@@ -29,8 +29,8 @@ public class AcceleratorV2 : EasyMonoBehaviour
  
         // The start comes from localPosition after setting world position, so the per-axis values
         // are in local space while inTarget is used as given.
-        _acceleratorX.Setup(inTarget.x, transform.localPosition.x, 0.0f, inAcceleration, AcceleratorClass.EFFECT.NONE);
-        _acceleratorY.Setup(inTarget.y, transform.localPosition.y, 0.0f, inAcceleration, AcceleratorClass.EFFECT.NONE);
+        _acceleratorX.Setup(inTarget.x, transform.localPosition.x, 0.0f, inAcceleration);
+        _acceleratorY.Setup(inTarget.y, transform.localPosition.y, 0.0f, inAcceleration);
 
         _onReachedDestination = inOnReachedDestination;
     }
@@ -49,8 +49,8 @@ public class AcceleratorV2 : EasyMonoBehaviour
         // UI variant sets localPosition directly, so start and target share the same local space.
         transform.localPosition = inStart;
 
-        _acceleratorX.Setup(inTarget.x, inStart.x, 0.0f, inAcceleration, AcceleratorClass.EFFECT.NONE);
-        _acceleratorY.Setup(inTarget.y, inStart.y, 0.0f, inAcceleration, AcceleratorClass.EFFECT.NONE);
+        _acceleratorX.Setup(inTarget.x, inStart.x, 0.0f, inAcceleration);
+        _acceleratorY.Setup(inTarget.y, inStart.y, 0.0f, inAcceleration);
 
         _onReachedDestination = inOnReachedDestination;
     }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using lib.utils;
-using InHouseIntegration.v1;
 using lib;
 
 public class DragonAnimatedImageRandomPose : MonoBehaviour {

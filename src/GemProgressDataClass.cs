@@ -285,12 +285,12 @@ public class GemProgressDataClass
 						colour = GemDataClass.GemColourFromID(row.second.id);
 					}
 					
-					if (colour == 0x00 && row.first.type == GemItemType.none)
+					if (colour == 0x00 && row.first.type == GemItemType.prey)
 					{
 						colour = GemDataClass.GemColourFromPreyID(row.first.id);
 					}
 					// FALLBACK TO SECOND PREY
-					if (colour == 0x00 && row.second != null && row.second.type == GemItemType.none)
+					if (colour == 0x00 && row.second != null && row.second.type == GemItemType.prey)
 					{
 						colour = GemDataClass.GemColourFromPreyID(row.second.id);
 					}
@@ -527,10 +527,10 @@ public class GemProgressDataClass
 			GemLevelRowDataClass row = _progressData.rows[i];
 
 			if (row.first != null)
-				result += SEPARATOR_2 + row.first.progressIdIndex + SEPARATOR_1 + row.first.count;
+				result += SEPARATOR_2.ToString() + row.first.progressIdIndex + SEPARATOR_1 + row.first.count;
 			
 			if (row.second != null)
-				result += SEPARATOR_2 + row.second.progressIdIndex + SEPARATOR_1 + row.second.count;
+				result += SEPARATOR_2.ToString() + row.second.progressIdIndex + SEPARATOR_1 + row.second.count;
 		}
 		
 		return result;

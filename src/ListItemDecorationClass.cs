@@ -120,7 +120,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 			{
 				GameController.Obj.screenNavigator.Remove(screen);
 			}
-			screen.SetContext(null, num, null);
+			screen.SetContext(null, num, null, null);
 			GameController.Obj.screenNavigator.PushScreen(screen);
 			ScreenShopClass screen2 = GameController.Obj.screenNavigator.GetScreen<ScreenShopClass>();
 			// Opened from outside the shop, the stack is rebuilt so Back leads to the main menu
@@ -348,7 +348,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 			_buttonGlow.gameObject.SetActive(inSetGlow);
 			if (inSetGlow)
 			{
-				ButtonGlowPulser.PulseButtonGlow(_buttonGlow);
+				ButtonGlowPulser.PulseButtonGlow(_buttonGlow, 1f);
 			}
 		}
 	}

@@ -4,9 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using lib.locale;
 using SimpleJSON;
-using lib.modules.zenpond;
-using lib.utils.PopupMessage;
-using lib.saveload;
 
 /// <summary>
 /// Pond screen for the player's own pond or a friend's; editing, buying and copying decorations

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using lib.utils.Common;
+using static lib.utils.Common;
 using System.Collections;
 
 /// <summary>

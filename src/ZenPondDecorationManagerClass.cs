@@ -216,7 +216,7 @@ public class ZenPondDecorationManagerClass : MonoBehaviour {
 			if(product != null) {
 				price = product.LocalizedPrice;
 			} else {
-				GameClass.HandleError("Couldn't find decoration cash product " + prodId, logOnly: true);
+				GameClass.HandleError("Couldn't find decoration cash product " + prodId, inSilent: true);
 			}
 		}
 		return price;

@@ -114,7 +114,7 @@ namespace AssetBundles
 
         private static void OnServerAssetBundleLoaded(string inFilename, byte[] inBytes, WWWCacheLoader.FileLoadOutcome inOutcome, string inMsg)
         {
-            bool isOkay = inOutcome == WWWCacheLoader.FileLoadOutcome.OK;
+            bool isOkay = inOutcome == WWWCacheLoader.FileLoadOutcome.SUCCESSFUL_DOWNLOAD;
             AssetBundle loadedBundle = null;
             if (isOkay)
             {

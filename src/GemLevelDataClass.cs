@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The crafting progress of one portal level: one row per recipe row of GemsData, in its order.
+/// </summary>
+public class GemLevelDataClass
+{
+	public int portalLevel;
+	public List<GemLevelRowDataClass> rows = new List<GemLevelRowDataClass>();
+
+	public GemLevelDataClass(int inPortalLevel)
+	{
+		portalLevel = inPortalLevel;
+	}
+}

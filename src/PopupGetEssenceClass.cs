@@ -1,0 +1,6 @@
+/// <summary>
+/// Essence shop opened as a popup.
+/// </summary>
+public class PopupGetEssenceClass : PopupBaseClass
+{
+}

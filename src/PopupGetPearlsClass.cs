@@ -1,0 +1,6 @@
+/// <summary>
+/// Pearls shop opened as a popup, for example from a gift or a contest.
+/// </summary>
+public class PopupGetPearlsClass : PopupBaseClass
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Egg list screen.
+/// </summary>
+public class ScreenEggsClass : ScreenPanelBaseClass
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Listener for GoogleMobileAdsManager.OnVideoFailedToLoad.
+/// </summary>
+public delegate void VideoFailedToLoadHandler(AdRequestError inError);

@@ -1,0 +1,26 @@
+// Stands in for Unity IAP (the UnityEngine.Purchasing billing service), which answers unpaid: what the game registers for a product; equal when the ids are.
+namespace UnityEngine.Purchasing
+{
+	public class ProductDefinition
+	{
+		public ProductDefinition(string inId, ProductType inType)
+		{
+			id = inId;
+			type = inType;
+		}
+
+		public string id { get; private set; }
+		public ProductType type { get; private set; }
+
+		public override bool Equals(object inOther)
+		{
+			ProductDefinition other = inOther as ProductDefinition;
+			return other != null && id == other.id;
+		}
+
+		public override int GetHashCode()
+		{
+			return id == null ? 0 : id.GetHashCode();
+		}
+	}
+}

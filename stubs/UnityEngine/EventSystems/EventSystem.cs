@@ -1,0 +1,76 @@
+// Stands in for the Unity engine's UI: the event system; its raycasts answer the hits a test injects.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+	public class EventSystem : UIBehaviour
+	{
+		private static readonly List<EventSystem> _eventSystems = new List<EventSystem>();
+		private static RaycastResult[] _raycastResults = new RaycastResult[0];
+
+		[SerializeField]
+		private int m_DragThreshold = 10;
+
+		/// <summary>
+		/// The first enabled event system. A scene carries one, so the stand-in makes one when there is none.
+		/// </summary>
+		public static EventSystem current
+		{
+			get
+			{
+				if (_eventSystems.Count == 0)
+				{
+					GameObject eventSystemObject = new GameObject("EventSystem");
+					DontDestroyOnLoad(eventSystemObject);
+					EventSystem eventSystem = eventSystemObject.AddComponent<EventSystem>();
+					if (!_eventSystems.Contains(eventSystem))
+					{
+						_eventSystems.Add(eventSystem);
+					}
+				}
+				return _eventSystems[0];
+			}
+		}
+
+		public int pixelDragThreshold
+		{
+			get { return m_DragThreshold; }
+			set { m_DragThreshold = value; }
+		}
+
+		/// <summary>
+		/// Stand-in only: the hits every later RaycastAll answers, front-most first; none clears them.
+		/// </summary>
+		public static void SetRaycastResults(params RaycastResult[] inResults)
+		{
+			_raycastResults = inResults ?? new RaycastResult[0];
+		}
+
+		internal static void ResetStandIn()
+		{
+			_raycastResults = new RaycastResult[0];
+			_eventSystems.Clear();
+		}
+
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			raycastResults.AddRange(_raycastResults);
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (!_eventSystems.Contains(this))
+			{
+				_eventSystems.Add(this);
+			}
+		}
+
+		protected override void OnDisable()
+		{
+			_eventSystems.Remove(this);
+			base.OnDisable();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stands in for the Unity engine's UI: the data of a pointer (touch or mouse) event.
+namespace UnityEngine.EventSystems
+{
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		{
+		}
+
+		public Vector2 position { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for the Unity engine: a screen size.
+namespace UnityEngine
+{
+	public struct Resolution
+	{
+		public int width { get; set; }
+
+		public int height { get; set; }
+	}
+}

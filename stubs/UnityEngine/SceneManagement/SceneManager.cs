@@ -1,0 +1,265 @@
+// Stands in for the Unity engine: named scenes whose content is whatever the code creates in them.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode
+	{
+		Single = 0,
+		Additive = 1
+	}
+
+	public struct Scene
+	{
+		private readonly SceneManager.SceneData _data;
+
+		internal Scene(SceneManager.SceneData inData)
+		{
+			_data = inData;
+		}
+
+		internal SceneManager.SceneData Data
+		{
+			get { return _data; }
+		}
+
+		public string name
+		{
+			get { return _data == null ? null : _data.Name; }
+		}
+
+		public bool IsValid()
+		{
+			return _data != null && !_data.IsUnloaded;
+		}
+
+		public static bool operator ==(Scene lhs, Scene rhs)
+		{
+			return ReferenceEquals(lhs._data, rhs._data);
+		}
+
+		public static bool operator !=(Scene lhs, Scene rhs)
+		{
+			return !ReferenceEquals(lhs._data, rhs._data);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Scene && this == (Scene)other;
+		}
+
+		public override int GetHashCode()
+		{
+			return _data == null ? 0 : _data.GetHashCode();
+		}
+	}
+
+	/// <summary>
+	/// A scene here has nothing to load: LoadScene loads it at once, LoadSceneAsync on the next frame.
+	/// A new root object goes to the active scene; unloading a scene destroys its root objects, but
+	/// not those kept by DontDestroyOnLoad, which sit in a scene of their own.
+	/// </summary>
+	public class SceneManager
+	{
+		internal sealed class SceneData
+		{
+			internal readonly string Name;
+			internal readonly List<Transform> RootTransforms = new List<Transform>();
+			internal bool IsLoaded;
+			internal bool IsUnloaded;
+
+			internal SceneData(string inName)
+			{
+				Name = inName;
+			}
+		}
+
+		private sealed class PendingLoad
+		{
+			internal SceneData Scene;
+			internal LoadSceneMode Mode;
+			internal AsyncOperation Operation;
+		}
+
+		private const string FirstSceneName = "Untitled";
+
+		private static readonly List<SceneData> _scenes = new List<SceneData>();
+		private static readonly List<PendingLoad> _pendingLoads = new List<PendingLoad>();
+		private static SceneData _activeScene;
+		private static SceneData _dontDestroyOnLoadScene;
+
+		static SceneManager()
+		{
+			ResetStandIn();
+		}
+
+		public static void LoadScene(string sceneName, LoadSceneMode mode)
+		{
+			SceneData scene = new SceneData(sceneName);
+			_scenes.Add(scene);
+			FinishLoad(scene, mode);
+		}
+
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			PendingLoad load = new PendingLoad();
+			load.Scene = new SceneData(sceneName);
+			load.Mode = mode;
+			load.Operation = new AsyncOperation();
+			_scenes.Add(load.Scene);
+			_pendingLoads.Add(load);
+			return load.Operation;
+		}
+
+		[Obsolete("Use SceneManager.UnloadSceneAsync. This function is not safe to use during triggers and under other circumstances. See Scripting reference for more details.")]
+		public static bool UnloadScene(string sceneName)
+		{
+			SceneData scene = Find(sceneName);
+			if (scene == null || !scene.IsLoaded)
+			{
+				return false;
+			}
+			return Unload(scene);
+		}
+
+		public static Scene GetSceneByName(string name)
+		{
+			return new Scene(Find(name));
+		}
+
+		public static Scene GetActiveScene()
+		{
+			return new Scene(_activeScene);
+		}
+
+		public static bool SetActiveScene(Scene scene)
+		{
+			if (!scene.IsValid() || !scene.Data.IsLoaded || ReferenceEquals(scene.Data, _dontDestroyOnLoadScene))
+			{
+				throw new ArgumentException("SceneManager.SetActiveScene failed; scene '" + scene.name + "' is not loaded and therefore cannot be set active");
+			}
+			_activeScene = scene.Data;
+			return true;
+		}
+
+		private static SceneData Find(string inName)
+		{
+			foreach (SceneData scene in _scenes)
+			{
+				if (scene.Name == inName)
+				{
+					return scene;
+				}
+			}
+			return null;
+		}
+
+		private static void FinishLoad(SceneData inScene, LoadSceneMode inMode)
+		{
+			if (inScene.IsUnloaded)
+			{
+				return;
+			}
+			if (inMode == LoadSceneMode.Single)
+			{
+				foreach (SceneData other in _scenes.ToArray())
+				{
+					if (!ReferenceEquals(other, inScene) && other.IsLoaded)
+					{
+						DestroyRoots(other, false);
+						other.IsUnloaded = true;
+						_scenes.Remove(other);
+					}
+				}
+				_activeScene = inScene;
+			}
+			inScene.IsLoaded = true;
+		}
+
+		private static bool Unload(SceneData inScene)
+		{
+			int loaded = 0;
+			foreach (SceneData scene in _scenes)
+			{
+				if (scene.IsLoaded)
+				{
+					loaded++;
+				}
+			}
+			if (loaded <= 1)
+			{
+				Debug.LogError("Unloading the last loaded scene " + inScene.Name + " is not supported.");
+				return false;
+			}
+			DestroyRoots(inScene, true);
+			inScene.IsUnloaded = true;
+			_scenes.Remove(inScene);
+			if (ReferenceEquals(_activeScene, inScene))
+			{
+				_activeScene = _scenes.Find(inScene2 => inScene2.IsLoaded);
+			}
+			return true;
+		}
+
+		private static void DestroyRoots(SceneData inScene, bool inImmediate)
+		{
+			foreach (Transform root in inScene.RootTransforms.ToArray())
+			{
+				if (inImmediate)
+				{
+					EngineLoop.DestroyNow(root.gameObject);
+				}
+				else
+				{
+					Object.Destroy(root.gameObject);
+				}
+			}
+		}
+
+		/// <summary>The scene loads that LoadSceneAsync asked for finish at the start of the next frame.</summary>
+		internal static void FinishPendingLoads()
+		{
+			PendingLoad[] loads = _pendingLoads.ToArray();
+			_pendingLoads.Clear();
+			foreach (PendingLoad load in loads)
+			{
+				FinishLoad(load.Scene, load.Mode);
+				load.Operation.SetDone();
+			}
+		}
+
+		internal static void AddRoot(GameObject inGameObject, SceneData inScene)
+		{
+			SceneData scene = inScene ?? _activeScene;
+			inGameObject.RootScene = scene;
+			scene.RootTransforms.Add(inGameObject.transform);
+		}
+
+		internal static void RemoveRoot(GameObject inGameObject)
+		{
+			if (inGameObject.RootScene != null)
+			{
+				inGameObject.RootScene.RootTransforms.Remove(inGameObject.transform);
+				inGameObject.RootScene = null;
+			}
+		}
+
+		internal static void MoveToDontDestroyOnLoad(GameObject inGameObject)
+		{
+			RemoveRoot(inGameObject);
+			AddRoot(inGameObject, _dontDestroyOnLoadScene);
+		}
+
+		internal static void ResetStandIn()
+		{
+			_scenes.Clear();
+			_pendingLoads.Clear();
+			_activeScene = new SceneData(FirstSceneName);
+			_activeScene.IsLoaded = true;
+			_scenes.Add(_activeScene);
+			_dontDestroyOnLoadScene = new SceneData("DontDestroyOnLoad");
+			_dontDestroyOnLoadScene.IsLoaded = true;
+		}
+	}
+}

@@ -1,0 +1,50 @@
+// Stands in for the Unity engine: the clock that EngineLoop.RunFrame advances.
+namespace UnityEngine
+{
+	public class Time
+	{
+		private static float _timeScale = 1f;
+		private static float _maximumDeltaTime = 1f / 3f;
+
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static int frameCount { get; private set; }
+
+		public static float timeScale
+		{
+			get { return _timeScale; }
+			set { _timeScale = value < 0f ? 0f : value; }
+		}
+
+		public static float maximumDeltaTime
+		{
+			get { return _maximumDeltaTime; }
+			set { _maximumDeltaTime = value; }
+		}
+
+		internal static void Advance(float inDeltaTime)
+		{
+			unscaledDeltaTime = inDeltaTime;
+			deltaTime = inDeltaTime * _timeScale;
+			time += deltaTime;
+			unscaledTime += inDeltaTime;
+			realtimeSinceStartup += inDeltaTime;
+			frameCount++;
+		}
+
+		internal static void ResetStandIn()
+		{
+			time = 0f;
+			deltaTime = 0f;
+			unscaledTime = 0f;
+			unscaledDeltaTime = 0f;
+			realtimeSinceStartup = 0f;
+			frameCount = 0;
+			_timeScale = 1f;
+			_maximumDeltaTime = 1f / 3f;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stands in for the Unity engine: the exception the engine throws for misuse.
+using System;
+
+namespace UnityEngine
+{
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message)
+		{
+		}
+	}
+}

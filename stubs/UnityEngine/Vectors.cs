@@ -1,0 +1,118 @@
+// Stands in for the Unity engine: Vector2 and Vector3 with real arithmetic.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Vector2 : IEquatable<Vector2>
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+
+		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+		public static Vector2 one { get { return new Vector2(1f, 1f); } }
+
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+		public float sqrMagnitude { get { return x * x + y * y; } }
+
+		public static float Distance(Vector2 a, Vector2 b)
+		{
+			return (a - b).magnitude;
+		}
+
+		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+
+		public static bool operator ==(Vector2 lhs, Vector2 rhs)
+		{
+			return (lhs - rhs).sqrMagnitude < 9.99999944E-11f;
+		}
+
+		public static bool operator !=(Vector2 lhs, Vector2 rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+
+		public bool Equals(Vector2 other) { return x.Equals(other.x) && y.Equals(other.y); }
+		public override bool Equals(object other) { return other is Vector2 && Equals((Vector2)other); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+		}
+	}
+
+	[Serializable]
+	public struct Vector3 : IEquatable<Vector3>
+	{
+		public float x;
+		public float y;
+		public float z;
+
+		public Vector3(float x, float y, float z)
+		{
+			this.x = x;
+			this.y = y;
+			this.z = z;
+		}
+
+		public Vector3(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+			this.z = 0f;
+		}
+
+		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+
+		public static Vector3 Scale(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+
+		public static bool operator ==(Vector3 lhs, Vector3 rhs)
+		{
+			return (lhs - rhs).sqrMagnitude < 9.99999944E-11f;
+		}
+
+		public static bool operator !=(Vector3 lhs, Vector3 rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		public bool Equals(Vector3 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z); }
+		public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+		}
+	}
+}

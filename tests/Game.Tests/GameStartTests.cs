@@ -1,0 +1,154 @@
+using System;
+using AssetBundles;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The start, the navigator and the alerts, through GameController as the first scene joins it.
+/// </summary>
+public class GameStartTests
+{
+	[Fact]
+	public void StartReachesStartGameAndClearsTheLoadingScreen()
+	{
+		GameHarness.StartGame();
+
+		Assert.True(GameClass.Obj.IsPondCreated);
+		Assert.True(GameController.Obj.screenNavigator.IsInStack(GameController.Obj.GetScreen<ScreenMainMenuClass>()));
+		Assert.True(GameHarness.RunUntil(() => ScreenLoadingClass.Obj == null, 5f), "The loading screen was not cleared.");
+		Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("loadingScreen").IsValid());
+	}
+
+	[Fact]
+	public void ClientOlderThanTheServerMinimumGetsAnUnclosableUpdateAlert()
+	{
+		string version = GameController.Version;
+		GameController.Version = "0.9.0";
+		try
+		{
+			GameHarness.CreateGame();
+			Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("Google Play") != null, 10f), "No update alert.");
+
+			GameHarness.ClickAlertButton("OK");
+			Assert.NotNull(GameHarness.FindAlert("Google Play"));
+
+			GameHarness.RunFor(5f);
+			Assert.Equal(0, GameHarness.StartGameCount);
+		}
+		finally
+		{
+			GameController.Version = version;
+		}
+	}
+
+	[Fact]
+	public void FailedDataDownloadOffersRetryAndRetrySucceeds()
+	{
+		GameHarness.CreateGame();
+		// The downloads start as soon as the texts have loaded: the server goes away just before.
+		lib.locale.Loc.OnLoadSuccess += GameHarness.StopServer;
+
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Retry") != null, 40f), "No retry alert.");
+		Assert.Equal(0, GameHarness.StartGameCount);
+
+		GameHarness.StartServerAgain();
+		GameHarness.ClickAlertButton("Retry");
+		Assert.True(GameHarness.RunUntilStarted(40f), "Retry did not start the game.");
+	}
+
+	[Fact]
+	public void SpritesComeFromALocalAndAServerAssetBundle()
+	{
+		GameHarness.StartGame();
+
+		Assert.NotNull(AssetBundleManager.LoadSprite(GameClass.ASSETS_ASSETBUNDLE_NAME, "pearls-smallHandful"));
+		Assert.NotNull(AssetBundleManager.LoadSprite(ChallengeDisplayPanel.QUEST_ASSETBUNDLE_NAME, "ChallengeIcon_P1"));
+		Assert.Null(AssetBundleManager.LoadSprite(GameClass.ASSETS_ASSETBUNDLE_NAME, "no-such-sprite"));
+	}
+
+	[Fact]
+	public void NavigatorPushesAndPopsAScreen()
+	{
+		GameHarness.CreateGame();
+		ScreenNavigator navigator = GameController.Obj.screenNavigator;
+		ScreenMainMenuClass mainMenu = GameController.Obj.GetScreen<ScreenMainMenuClass>();
+		navigator.RewriteStack(typeof(ScreenMainMenuClass));
+
+		navigator.Push(typeof(ScreenShopClass));
+		Assert.True(GameHarness.RunUntil(() => !navigator.IsInTransition, 2f));
+		ScreenShopClass shop = GameController.Obj.GetScreen<ScreenShopClass>();
+		Assert.Same(shop, navigator.activeScreen);
+		Assert.True(shop.isActiveAndEnabled);
+		Assert.False(mainMenu.isActiveAndEnabled);
+
+		shop.BackButtonTriggeredHandler();
+		Assert.True(GameHarness.RunUntil(() => !navigator.IsInTransition, 2f));
+		Assert.Same(mainMenu, navigator.activeScreen);
+		Assert.True(mainMenu.isActiveAndEnabled);
+		Assert.False(shop.isActiveAndEnabled);
+		Assert.False(navigator.IsInStack(shop));
+	}
+
+	[Fact]
+	public void OkAlertRunsItsActionAndWaitingAlertTimesOutUnlessHidden()
+	{
+		GameHarness.StartGame();
+		bool okRan = false;
+		AlertManager.ShowAlertOk("Test message", null, AlertClass.Type.ALERT_INFO, () => okRan = true);
+		GameHarness.ClickAlertButton("OK");
+		Assert.True(okRan);
+		Assert.Null(GameHarness.FindAlert("Test message"));
+
+		int timeouts = 0;
+		AlertManager.ShowWaitingForServerAlert(null, () => timeouts++, 1f);
+		AlertManager.HideWaitingForServerAlert();
+		AlertManager.ShowWaitingForServerAlert(null, () => timeouts++, 1f);
+		Assert.True(AlertManager.IsWaitingForServer);
+		GameHarness.RunFor(1.5f);
+		Assert.Equal(1, timeouts);
+		Assert.False(AlertManager.IsWaitingForServer);
+	}
+
+	[Fact]
+	public void NonSilentErrorReportsResetsAndRefreshesOnOk()
+	{
+		GameHarness.StartGame();
+		string uid = GameClass.Obj.GameData.PlayerProfile.Uid;
+
+		GameClass.HandleError("Test error");
+		Assert.True(PondClass.Paused);
+		Assert.True(GameHarness.RunUntil(() => GameHarness.Server.World.GetPlayer(uid).ErrorReports.Exists(inReport => inReport.Contains("Test error")), 5f), "The error was not reported.");
+
+		GameHarness.ClickAlertButton("OK");
+		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f), "The game was not refreshed.");
+		Assert.False(AlertManager.IsWaitingForServer);
+	}
+
+	[Fact]
+	public void PausingStopsTheSessionAndResumingStartsANewOne()
+	{
+		GameHarness.StartGame();
+		GeneticsClass fish = GameClass.Obj.GameData.CurrentPondFish;
+		PondSessionClass session = fish.Session;
+
+		GameController.Obj.OnApplicationPause(true);
+		Assert.True(GameClass.Obj.Deactivated);
+		Assert.False(AudioClass.SoundOn);
+
+		GameController.Obj.OnApplicationPause(false);
+		Assert.False(GameClass.Obj.Deactivated);
+		Assert.NotSame(session, fish.Session);
+	}
+
+	[Fact]
+	public void FeedbackPromptAppearsWhenItsTimeHasCome()
+	{
+		GameHarness.StartGame();
+
+		GameClass.Obj.CheckCanAskForPlayerFeedback();
+		Assert.True(GameHarness.RunUntil(() => InfoPanelControllerClass.Obj.GetComponentInChildren<InfoPanelPlayerFeedbackClass>() != null, 20f), "No feedback prompt.");
+
+		InfoPanelControllerClass.Obj.GetComponentInChildren<InfoPanelPlayerFeedbackClass>().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.NotNull(GameHarness.FindAlertButton("Rate Us"));
+	}
+}

@@ -1,0 +1,191 @@
+// Starts the game for the pond and zen pond tests through the shared harness, after putting back
+// the statics of the pond code that a new process would have fresh.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public static class PondTestHelper
+{
+	private const BindingFlags STATIC_FIELDS = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+
+	/// <summary>
+	/// A new game, run until GameClass.StartGame has run, with the pond and its fish in place.
+	/// </summary>
+	public static void StartGame()
+	{
+		ResetStatics();
+		GameHarness.CreateGame();
+		AddMainScenePondObjectsIfMissing();
+		// A new account is first told of in-app purchases; its OK starts the game.
+		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount > 0 || GameHarness.FindAlert("In-App Purchases") != null, 60f), "The game did not reach GameClass.StartGame.");
+		if (GameHarness.StartGameCount == 0)
+		{
+			GameHarness.ClickAlertButton("OK");
+		}
+		Assert.True(GameHarness.StartGameCount > 0, "The game did not reach GameClass.StartGame.");
+		Assert.True(PondClass.Obj != null && PondClass.Obj.Fish != null, "The pond has no fish after the start.");
+		WireZenPondScreens();
+	}
+
+	/// <summary>
+	/// The server's record of the player of this game; use it inside lock (Server.World).
+	/// </summary>
+	public static Player ServerPlayer
+	{
+		get { return GameHarness.Server.World.GetPlayer(GameClass.Obj.GameData.PlayerProfile.Uid); }
+	}
+
+	/// <summary>
+	/// Sends the queued sessions now, as the game does when it goes to the background, and waits for
+	/// the server's reply to be handled.
+	/// </summary>
+	public static void SendSessionsNow()
+	{
+		QueuedServerMessageClass message = GameClass.Obj.CommunicationsTickHandler();
+		Assert.NotNull(message);
+		bool replied = false;
+		message.ServerResponseForQueuedMessage += delegate (object inSender, ServerResponseEventArgs inArgs)
+		{
+			replied = true;
+		};
+		Assert.True(GameHarness.RunUntil(() => replied, 20f), "The server did not answer the tick.");
+		GameHarness.RunFor(0.1f);
+	}
+
+	public static bool SessionsHold(string inAction)
+	{
+		GameDataClass gameData = GameClass.Obj.GameData;
+		foreach (List<PondSessionClass> queue in new List<PondSessionClass>[] { gameData.SessionQueue, gameData.SentSessionQueue })
+		{
+			if (queue == null)
+			{
+				continue;
+			}
+			foreach (PondSessionClass session in queue)
+			{
+				if (session.IsActionAlreadyAdded(inAction))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public static T FindInChildren<T>(Component inRoot, string inName) where T : Component
+	{
+		foreach (T component in inRoot.GetComponentsInChildren<T>(true))
+		{
+			if (component.name == inName)
+			{
+				return component;
+			}
+		}
+		Assert.Fail("No " + typeof(T).Name + " named " + inName + " under " + inRoot.name + ".");
+		return null;
+	}
+
+	/// <summary>
+	/// Taps a rippling button and waits for its ripple to end.
+	/// </summary>
+	public static void Tap(Button inButton)
+	{
+		inButton.onClick.Invoke();
+		GameHarness.RunFor(0.5f);
+	}
+
+	/// <summary>
+	/// What the prefabs of the zen pond screen and the decoration shop give them, until the main
+	/// scene content does: the pond's preview label sits in its own panel; the shop has six category
+	/// tabs with labels in one toggle group, and the decoration row prefab, whose owned count sits
+	/// in its own panel.
+	/// </summary>
+	public static void WireZenPondScreens()
+	{
+		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
+		if (!(pondScreen.transform.Find("PreviewPanel") != null))
+		{
+			WrapInPanel(pondScreen, "_previewText", "PreviewPanel");
+		}
+
+		ScreenShopDecorationClass shop = GameController.Obj.GetScreen<ScreenShopDecorationClass>();
+		ListItemCategoryToggleGroup group = shop.GetComponentInChildren<ListItemCategoryToggleGroup>(true);
+		FieldInfo togglesField = typeof(ListItemCategoryToggleGroup).GetField("_toggles", BindingFlags.Instance | BindingFlags.NonPublic);
+		if (((Toggle[])togglesField.GetValue(group)).Length == 6)
+		{
+			return;
+		}
+		ToggleGroup toggleGroup = group.gameObject.AddComponent<ToggleGroup>();
+		Toggle[] toggles = new Toggle[6];
+		for (int i = 0; i < toggles.Length; i++)
+		{
+			GameObject toggleObject = new GameObject("Toggle" + i);
+			toggleObject.transform.SetParent(group.transform, false);
+			toggles[i] = toggleObject.AddComponent<Toggle>();
+			toggles[i].group = toggleGroup;
+			toggles[i].isOn = i == 0;
+			GameObject label = new GameObject("Label");
+			label.transform.SetParent(toggleObject.transform, false);
+			label.AddComponent<Text>();
+		}
+		togglesField.SetValue(group, toggles);
+		GameObject rowPrefab = (GameObject)typeof(ListItemCategoryToggleGroup).GetField("_listItemPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group);
+		rowPrefab.SetActive(false);
+		rowPrefab.AddComponent<RipplingButtonClass>();
+		WrapInPanel(rowPrefab.AddComponent<ListItemDecorationClass>(), "_ownedCountText", "OwnedCountPanel");
+	}
+
+	private static void WrapInPanel(Component inOwner, string inField, string inPanelName)
+	{
+		Component field = (Component)inOwner.GetType().GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inOwner);
+		GameObject panel = new GameObject(inPanelName);
+		panel.transform.SetParent(field.transform.parent, false);
+		field.transform.SetParent(panel.transform, false);
+	}
+
+	private static void AddMainScenePondObjectsIfMissing()
+	{
+		// Until the main scene content makes them (ZKGameInitialiser), they are made here.
+		if (PondClass.Obj == null)
+		{
+			new GameObject("Pond").AddComponent<PondClass>();
+			new GameObject("TreasureManager").AddComponent<TreasureManagerClass>();
+			new GameObject("DecoratorManager").AddComponent<DecoratorManagerClass>();
+			new GameObject("DragonPond").AddComponent<DragonPondClass>();
+		}
+	}
+
+	/// <summary>
+	/// Static lists and event subscribers that would still hold objects of the last game.
+	/// </summary>
+	private static void ResetStatics()
+	{
+		((IList)typeof(ZenPondDecorationManagerClass).GetField("_placedDecorationList", STATIC_FIELDS).GetValue(null)).Clear();
+		((IDictionary)typeof(ZenPondDecorationManagerClass).GetField("_specialPrefabPools", STATIC_FIELDS).GetValue(null)).Clear();
+		lib.utils.Pool<ZenPondDecorationClass> pool = (lib.utils.Pool<ZenPondDecorationClass>)typeof(ZenPondDecorationManagerClass).GetField("_normalDecoPools", STATIC_FIELDS).GetValue(null);
+		pool.ReleaseAll();
+		while (pool.Get() != null)
+		{
+		}
+		typeof(ZenPondDecorationClass).GetField("_rippleParticleList", STATIC_FIELDS).SetValue(null, null);
+		typeof(ZenPondDecorationClass).GetField("_smokeParticleList", STATIC_FIELDS).SetValue(null, null);
+		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnDecorationSelectedEvent");
+		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnCancelEditEvent");
+		ClearEvent(typeof(ZenPondClass), "DecorationPopulationCompleteHandler");
+		ClearEvent(typeof(PondClass), "OnEggHatched");
+		ClearEvent(typeof(PondSessionClass), "OnPreyEaten");
+		ClearEvent(typeof(TreasureManagerClass), "OnTreasureClaimed");
+		ClearEvent(typeof(PopupLevelUnlockClass), "OnGemCrafted");
+		Prime31.EtceteraAndroid.cancelAllNotifications();
+	}
+
+	private static void ClearEvent(Type inType, string inName)
+	{
+		inType.GetField(inName, STATIC_FIELDS).SetValue(null, null);
+	}
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameServer;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The shop, ads and social jobs through the started game and the server stand-in.
+/// </summary>
+public class ShopSocialTests
+{
+	private static Player ServerPlayer()
+	{
+		return GameHarness.Server.World.PlayerOfDevice(GameClass.Obj.GameData.PlayerProfile.Uid);
+	}
+
+	/// <summary>
+	/// The screen's rows that hold data.
+	/// </summary>
+	private static List<T> Rows<T>(MonoBehaviour inScreen) where T : ListItemBaseClass
+	{
+		List<T> rows = new List<T>();
+		foreach (T row in inScreen.GetComponentsInChildren<T>())
+		{
+			if (row.Data != null)
+			{
+				rows.Add(row);
+			}
+		}
+		return rows;
+	}
+
+	private static T OpenScreen<T>() where T : ScreenPanelBaseClass
+	{
+		GameController.Obj.screenNavigator.Push(typeof(T));
+		GameHarness.RunFor(1f);
+		return GameController.Obj.GetScreen<T>();
+	}
+
+	private static Player NewServerPlayer()
+	{
+		lock (GameHarness.Server.World)
+		{
+			return GameHarness.Server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"), null);
+		}
+	}
+
+	[Fact]
+	public void EssenceShopListsTheItemDataProductsWithTheirPrices()
+	{
+		GameHarness.StartGame();
+		ScreenShopGetEssencesClass shop = OpenScreen<ScreenShopGetEssencesClass>();
+		JSONNode essence = GameClass.Obj.GetItemDataEssences();
+
+		Assert.True(GameHarness.RunUntil(() => Rows<ListItemEssenceClass>(shop).Count == essence.Count, 10f));
+		List<ListItemEssenceClass> rows = Rows<ListItemEssenceClass>(shop);
+		for (int i = 0; i < essence.Count; i++)
+		{
+			ListItemDataPremiumClass data = (ListItemDataPremiumClass)rows[i].Data;
+			Assert.Equal(essence[i][0]["id"].Value, data.Identifier);
+			Assert.Equal("$" + essence[i][0]["UsdEstimate"].Value, data.Price);
+			Assert.Equal(essence[i][0]["quantity"].AsInt, data.PurchaseQty);
+		}
+	}
+
+	[Fact]
+	public void PurchaseTapEndsUnpaidWithTheFailureMessage()
+	{
+		GameHarness.StartGame();
+		ScreenShopGetEssencesClass shop = OpenScreen<ScreenShopGetEssencesClass>();
+		Assert.True(GameHarness.RunUntil(() => Rows<ListItemEssenceClass>(shop).Count > 0, 10f));
+		int essenceBefore = GameClass.Obj.GameData.EssenceCurrency;
+
+		Rows<ListItemEssenceClass>(shop)[0].GetComponent<RipplingButtonClass>().onClick.Invoke();
+
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("The purchase could not be completed") != null, 10f));
+		Assert.Equal(essenceBefore, GameClass.Obj.GameData.EssenceCurrency);
+		Assert.Equal(essenceBefore, ServerPlayer().Essence);
+		Assert.False(GameClass.Obj.FlagPayingPlayer);
+	}
+
+	[Fact]
+	public void RewardedVideoRowGrantsItsRewardThroughTheAds()
+	{
+		GameHarness.StartGame();
+		ScreenShopGetPearlsClass shop = OpenScreen<ScreenShopGetPearlsClass>();
+		Func<ListItemPearlsClass> videoRow = () => Rows<ListItemPearlsClass>(shop).Find(x => ((ListItemDataPremiumClass)x.Data).Type == ListItemDataPremiumClass.INCENTIVISED_ADS);
+		Assert.True(GameHarness.RunUntil(() => videoRow() != null && AdsManager.Obj.RewardVideoAvailable(), 10f));
+		GameDataClass gameData = GameClass.Obj.GameData;
+		int pearlsBefore = gameData.PremiumCurrency;
+		int reward = ((ListItemDataPremiumClass)videoRow().Data).PurchaseQty;
+
+		videoRow().GetComponent<RipplingButtonClass>().onClick.Invoke();
+
+		Assert.True(GameHarness.RunUntil(() => gameData.PremiumCurrency == pearlsBefore + reward, 5f));
+		GameClass.Obj.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => ServerPlayer().Pearls == pearlsBefore + reward, 10f));
+		Assert.Equal(1, ServerPlayer().AdViewsToday);
+	}
+
+	[Fact]
+	public void InHouseInterstitialLoadsFromTheServerThenFromTheCacheAndShows()
+	{
+		GameHarness.StartGame();
+		string cacheName = CallableInterstitial.IN_HOUSE_INTERSTITIAL_PREFIX + "promo_pearls.png";
+		byte[] downloaded = NORRATRACache.ReadFromNORRATRACache(cacheName);
+		Assert.NotNull(downloaded);
+
+		// A wider image in the cache shows that the second load takes the cached file.
+		byte[] wider = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cdn", "interstitials", "promo_pearls.png"));
+		wider[19] = 20;
+		NORRATRACache.WriteIntoNORRATRACache(cacheName, WithCrc(wider));
+		CallableInterstitial interstitial = MakeInterstitial();
+		interstitial.LoadInterstitialData(GameClass.Obj.GameData.PlayerProfile.Uid, 1);
+
+		Assert.True(GameHarness.RunUntil(() => interstitial.IsLoaded, 5f));
+		Assert.Equal(20, interstitial.GetComponent<Image>().sprite.texture.width);
+		Assert.True(CallableInterstitial.TryShowCallableInterstitial(true));
+		Assert.True(GameHarness.RunUntil(() => interstitial.State == CallableInterstitial.InterstitialState.HasFadedInFully, 5f));
+		Assert.True(interstitial.transform.parent.GetComponent<CanvasGroup>().blocksRaycasts);
+	}
+
+	/// <summary>
+	/// The PNG header chunk's checksum again, after its width was changed.
+	/// </summary>
+	private static byte[] WithCrc(byte[] inPng)
+	{
+		uint crc = 0xffffffff;
+		for (int i = 12; i < 29; i++)
+		{
+			crc ^= inPng[i];
+			for (int bit = 0; bit < 8; bit++)
+			{
+				crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xedb88320 : crc >> 1;
+			}
+		}
+		crc ^= 0xffffffff;
+		inPng[29] = (byte)(crc >> 24);
+		inPng[30] = (byte)(crc >> 16);
+		inPng[31] = (byte)(crc >> 8);
+		inPng[32] = (byte)crc;
+		return inPng;
+	}
+
+	/// <summary>
+	/// The interstitial popup as the loading scene holds it.
+	/// </summary>
+	private static CallableInterstitial MakeInterstitial()
+	{
+		GameObject popup = new GameObject("InterstitialPopup", typeof(RectTransform));
+		popup.transform.SetParent(GameController.Obj.PopupCanvas.transform, false);
+		popup.AddComponent<CanvasGroup>();
+		GameObject image = new GameObject("CallableInterstitial");
+		image.transform.SetParent(popup.transform, false);
+		image.AddComponent<Image>();
+		CallableInterstitial interstitial = image.AddComponent<CallableInterstitial>();
+		interstitial.transform.Find("_closeButton").gameObject.AddComponent<Image>();
+		return interstitial;
+	}
+
+	[Fact]
+	public void FriendsScreenListsTheFriendsTheServerReturns()
+	{
+		GameHarness.StartGame();
+		Player friend = NewServerPlayer();
+		friend.Name = "Mika";
+		lock (GameHarness.Server.World)
+		{
+			ServerPlayer().Friends.Add(friend.Uid);
+		}
+
+		GameClass.Obj.GetServerFriendsData(15f);
+		Assert.True(GameHarness.RunUntil(() => GameClass.Obj.ServerFriendsData.Count == 1, 10f));
+		ScreenFriendsClass screen = OpenScreen<ScreenFriendsClass>();
+
+		Assert.Contains(Rows<ListItemRankingClass>(screen), x => ((ListItemDataRankingClass)x.Data).Uid == friend.Uid && ((ListItemDataRankingClass)x.Data).Label == "Mika");
+	}
+
+	[Fact]
+	public void AccountRowRestoresThatAccount()
+	{
+		GameHarness.StartGame();
+		Player account = NewServerPlayer();
+		account.Pearls = 777;
+		GameObject rowObject = new GameObject("AccountRow", typeof(RectTransform));
+		ListItemAccountClass row = rowObject.AddComponent<ListItemAccountClass>();
+		row.Data = new ListItemDataAccountClass(account.Uid + "^0^777^3600");
+
+		row.GetComponentInChildren<RipplingButtonClass>().onClick.Invoke();
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Yes") != null, 2f));
+		GameHarness.ClickAlertButton("Yes");
+
+		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f));
+		Assert.Equal(777, GameClass.Obj.GameData.PremiumCurrency);
+		Assert.Same(account, ServerPlayer());
+	}
+
+	[Fact]
+	public void InboxAcceptAndRejectRowsReachTheServer()
+	{
+		GameHarness.StartGame();
+		Player player = ServerPlayer();
+		int pearlsBefore = player.Pearls;
+		ScreenInboxClass inbox = OpenScreen<ScreenInboxClass>();
+		List<ListItemInboxItemClass> rows = Rows<ListItemInboxItemClass>(inbox);
+		ListItemInboxItemClass fishRow = rows.Find(x => ((ListItemDataInboxItemClass)x.Data).InboxItem.Type == InboxItemClass.ItemType.fish);
+		ListItemInboxItemClass pearlsRow = rows.Find(x => ((ListItemDataInboxItemClass)x.Data).InboxItem.Type == InboxItemClass.ItemType.pearls);
+
+		fishRow.DeleteItemHandler();
+		GameHarness.ClickAlertButton("Yes");
+		pearlsRow.AcceptItemHandler();
+
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("You have been rewarded") != null, 10f));
+		Assert.Empty(player.Inbox);
+		Assert.Equal(pearlsBefore + 10, player.Pearls);
+		Assert.Equal(player.Pearls, GameClass.Obj.GameData.PremiumCurrency);
+	}
+}

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using GameServer;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The zen pond, its decorations and the decoration shop, through the game as the start joins it.
+/// </summary>
+public class ZenPondTests
+{
+	private const int ROCK_TID = 1;
+	private const int LILY_TID = 2;
+
+	[Fact]
+	public void DecorationShopListsRowsByCategoryAndATapPreviewsTheDecorationInTheOwnPond()
+	{
+		PondTestHelper.StartGame();
+		GameController.Obj.screenNavigator.Push(typeof(ScreenShopDecorationClass));
+		GameHarness.RunFor(1f);
+		ScreenShopDecorationClass shop = GameController.Obj.GetScreen<ScreenShopDecorationClass>();
+
+		Assert.Equal(new int[] { ROCK_TID, LILY_TID }, RowTids(shop));
+		Toggle[] tabs = shop.GetComponentsInChildren<Toggle>();
+		tabs[(int)ScreenShopDecorationClass.DecoCategory.PLANT].isOn = true;
+		GameHarness.RunFor(1f);
+		Assert.Equal(new int[] { LILY_TID }, RowTids(shop));
+
+		PondTestHelper.Tap(shop.GetComponentInChildren<ListItemDecorationClass>().GetComponent<RipplingButtonClass>());
+
+		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
+		Assert.Same(pondScreen, GameController.Obj.screenNavigator.activeScreen);
+		Assert.True(ScreenZenPondClass.IsInUserPond);
+		Assert.True(ZenPondTouchHandlerClass.IsEditing);
+		Assert.Equal(LILY_TID, ZenPondClass.Obj.SelectedDecorationData.tid);
+		Assert.DoesNotContain(ZenPondClass.Obj.SelectedDecorationData, GameClass.Obj.GameData.ZenPondDecorationPlacements);
+		Assert.True(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_buyButton").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void BuyingThePreviewWithEssencePlacesItAndTheServerTakesTheEssence()
+	{
+		PondTestHelper.StartGame();
+		GameDataClass gameData = GameClass.Obj.GameData;
+		ScreenZenPondClass pondScreen = OpenOwnPond(LILY_TID);
+		int price = ZenPondDecorationManagerClass.GetEssencePriceAsInt(LILY_TID).Value;
+		int essence = gameData.EssenceCurrency;
+		Assert.True(price > 0 && price <= essence, "The new player cannot afford the decoration.");
+
+		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_buyButton"));
+		GameHarness.ClickAlertButton("Yes");
+
+		Assert.Equal(essence - price, gameData.EssenceCurrency);
+		Assert.Equal(1, gameData.DecorationsOwned[LILY_TID]);
+		Assert.Single(gameData.ZenPondDecorationPlacements);
+		Assert.False(ZenPondTouchHandlerClass.IsEditing);
+		Assert.True(PondTestHelper.SessionsHold("DCO|" + LILY_TID + "|" + price + "|essence"));
+		PondTestHelper.SendSessionsNow();
+		lock (GameHarness.Server.World)
+		{
+			Assert.Equal(essence - price, PondTestHelper.ServerPlayer.Essence);
+			Assert.Equal(1, PondTestHelper.ServerPlayer.DecorationsOwned[LILY_TID]);
+		}
+	}
+
+	[Fact]
+	public void PlacedMovedAndRemovedDecorationsReachTheServerWhenThePondIsLeft()
+	{
+		PondTestHelper.StartGame();
+		GameDataClass gameData = GameClass.Obj.GameData;
+		gameData.IncrementDecorationOwned(ROCK_TID);
+		gameData.IncrementDecorationOwned(LILY_TID);
+		ScreenZenPondClass pondScreen = OpenOwnPond(ROCK_TID);
+		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_confirmButton"));
+		ZenPondDecorationDataClass rock = gameData.ZenPondDecorationPlacements[0];
+
+		// A finger on the rock picks it up and drags it 100 pond units to the right.
+		Drag(new Vector2(0f, 0f), new Vector2(100f, 0f));
+		Assert.True(ZenPondTouchHandlerClass.IsEditing);
+		Assert.Same(rock, ZenPondClass.Obj.SelectedDecorationData);
+		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_confirmButton"));
+		Assert.Equal(100f, rock.x, 1);
+
+		GameController.Obj.screenNavigator.Pop();
+		List<ZenPondDecorationDataClass> saved = ServerLayout();
+		Assert.Single(saved);
+		Assert.Equal(ROCK_TID, saved[0].tid);
+		Assert.Equal(100f, saved[0].x, 1);
+
+		OpenOwnPond(null);
+		Drag(new Vector2(100f, 0f), new Vector2(100f, 0f));
+		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_removeDecorationButton"));
+		Assert.Empty(gameData.ZenPondDecorationPlacements);
+		GameController.Obj.screenNavigator.Pop();
+		Assert.Empty(ServerLayout());
+	}
+
+	[Fact]
+	public void AFriendsPondShowsTheFriendsDecorations()
+	{
+		PondTestHelper.StartGame();
+		ZenPondDecorationDataClass lily = new ZenPondDecorationDataClass(LILY_TID);
+		lily.x = -50f;
+		lily.y = 20f;
+		lily.scale = 1f;
+		lock (GameHarness.Server.World)
+		{
+			Player friend = GameHarness.Server.World.NewPlayer("friendWithAPond", "fb-friendWithAPond");
+			friend.ZenPondVersion = 1;
+			friend.ZenPondData = ZenPondDecorationDataClass.MakeServerDataFromZenPondDecorations(new List<ZenPondDecorationDataClass> { lily });
+		}
+		GameClass.Obj.GameData.SaveFriendData("friendWithAPond", "fb-friendWithAPond");
+
+		// What the friends list does to visit a friend's pond.
+		URLVariables reply = null;
+		GameClass.Obj.ServerPhp.GetZenPondData("friendWithAPond").ServerResponseForQueuedMessage += delegate (object inSender, ServerResponseEventArgs inArgs)
+		{
+			reply = inArgs.data;
+		};
+		Assert.True(GameHarness.RunUntil(() => reply != null, 20f), "The server did not send the friend's pond.");
+		List<ZenPondDecorationDataClass> decorations = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(reply.getSingleIntValue("zenPondVersion").Value, reply.getSingleValue("zenPondData"));
+		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
+		pondScreen.SetContext("friendWithAPond", null, decorations, null);
+		GameController.Obj.screenNavigator.PushScreen(pondScreen);
+		GameHarness.RunFor(1f);
+
+		Assert.False(ScreenZenPondClass.IsInUserPond);
+		ZenPondDecorationClass[] shown = ZenPondClass.Obj.GetComponentsInChildren<ZenPondDecorationClass>();
+		Assert.Single(shown);
+		Assert.Equal(LILY_TID, shown[0].Data.tid);
+		Assert.Equal(-50f, shown[0].Data.x, 1);
+		Assert.Empty(GameClass.Obj.GameData.ZenPondDecorationPlacements);
+	}
+
+	/// <summary>
+	/// The player's own pond, as a shop row opens it: with a decoration to place, or none.
+	/// </summary>
+	private static ScreenZenPondClass OpenOwnPond(int? inTid)
+	{
+		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
+		pondScreen.SetContext(null, inTid, null, null);
+		GameController.Obj.screenNavigator.PushScreen(pondScreen);
+		GameHarness.RunFor(1f);
+		return pondScreen;
+	}
+
+	private static void Drag(Vector2 inFrom, Vector2 inTo)
+	{
+		Vector2 from = InputEventHandlersClass.PondToScreen(inFrom);
+		Vector2 to = InputEventHandlersClass.PondToScreen(inTo);
+		Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+		GameHarness.RunFor(0.1f);
+		Input.SetTouches(new Touch { position = to, phase = TouchPhase.Moved });
+		GameHarness.RunFor(0.1f);
+		Input.SetTouches(new Touch { position = to, phase = TouchPhase.Ended });
+		GameHarness.RunFor(0.1f);
+		Input.SetTouches();
+		GameHarness.RunFor(0.1f);
+	}
+
+	private static List<ZenPondDecorationDataClass> ServerLayout()
+	{
+		GameHarness.RunFor(2f);
+		lock (GameHarness.Server.World)
+		{
+			Player player = PondTestHelper.ServerPlayer;
+			return ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(player.ZenPondVersion, player.ZenPondData);
+		}
+	}
+
+	private static int[] RowTids(ScreenShopDecorationClass inShop)
+	{
+		List<int> tids = new List<int>();
+		foreach (ListItemDecorationClass row in inShop.GetComponentsInChildren<ListItemDecorationClass>())
+		{
+			tids.Add(((ListItemDataDecorationClass)row.Data).JsonData["index"].AsInt);
+		}
+		tids.Sort();
+		return tids.ToArray();
+	}
+}
