@@ -16,7 +16,7 @@ public class GameController : MonoBehaviour
 {
 	public static string Version = "2.0.0";
 
-	public const string LOADING_SCREEN_SCENE_NAME = "loadingScreen";
+	private const string LOADING_SCREEN_SCENE_NAME = "loadingScreen";
 
 	public static GameController Obj = null;
 

@@ -8,8 +8,8 @@ using SimpleJSON;
 
 public static class GameShopClass
 {
-	public const string ACTION_BUY_SLOT = "BUY_SLOT";
-	public const string ACTION_HATCH_NOW = "HATCH_NOW";
+	private const string ACTION_BUY_SLOT = "BUY_SLOT";
+	private const string ACTION_HATCH_NOW = "HATCH_NOW";
 
 	private const int STARTING_SLOT_COUNT = 2;
 

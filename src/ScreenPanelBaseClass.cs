@@ -51,11 +51,12 @@ public class ScreenPanelBaseClass : MonoBehaviour
 
 	public virtual void SetActive(bool inActive, Mode inMode)
 	{
+		// Active first: Initialise finds its parts with GetComponentInChildren, which skips inactive objects.
+		gameObject.SetActive(inActive);
 		if (inActive && !_hasInit)
 		{
 			Initialise();
 		}
-		gameObject.SetActive(inActive);
 	}
 
 	/// <summary>

@@ -25,26 +25,25 @@ public class ServerInterfaceClass
 	public event QueuedServerMessageClass.ServerResponseEventHandler ServerResponseGetServerFriendsData;
 	public event QueuedServerMessageClass.ServerResponseEventHandler ServerResponseUpdateServerFriendsData;
 
-	public const string GAME_SERVER_URL_SETTING = "GAME_SERVER_URL";
+	private const string GAME_SERVER_URL_SETTING = "GAME_SERVER_URL";
 	private const string DEFAULT_GAME_SERVER_URL = "http://127.0.0.1:5080/";
 
 	// Endpoints of the game server
-	public const string PHP_CONNECT = "Connect.php";
-	public const string PHP_GET_GAME_START_DATA = "GetGameStartData.php";
-	public const string PHP_RESTORE_GAME = "RestoreGame.php";
-	public const string PHP_CHECK_EARLIER_GAME = "CheckEarlierGameData.php";
-	public const string PHP_GET_GAMES_MATCHING_SOCIAL_IDS = "GetGamesMatchingSocialIDs.php";
-	public const string PHP_GET_SERVER_FRIENDS_DATA = "GetServerFriendsData.php";
-	public const string PHP_UPDATE_SERVER_FRIENDS_DATA = "UpdateServerFriendsData.php";
-	public const string PHP_ADD_FRIEND = "AddFriend.php";
-	public const string PHP_REMOVE_FRIEND = "RemoveFriend.php";
-	public const string PHP_COMMUNICATIONS_TICK = "CommunicationsTick.php";
-	public const string PHP_REPORT_ERROR = "ReportError.php";
-	public const string PHP_REGISTER_FEEDS = "RegisterFeeds.php";
-	public const string PHP_UPDATE_PERMISSIONS = "UpdatePermissions.php";
-	public const string PHP_SAVE_ZEN_POND = "SaveZenPond.php";
-	public const string PHP_GET_ZEN_POND = "GetZenPond.php";
-	public const string PHP_VALIDATE_RECEIPT = "ValidateReceipt.php";
+	private const string PHP_CONNECT = "Connect.php";
+	private const string PHP_GET_GAME_START_DATA = "GetGameStartData.php";
+	private const string PHP_RESTORE_GAME = "RestoreGame.php";
+	private const string PHP_CHECK_EARLIER_GAME = "CheckEarlierGameData.php";
+	private const string PHP_GET_GAMES_MATCHING_SOCIAL_IDS = "GetGamesMatchingSocialIDs.php";
+	private const string PHP_GET_SERVER_FRIENDS_DATA = "GetServerFriendsData.php";
+	private const string PHP_ADD_FRIEND = "AddFriend.php";
+	private const string PHP_REMOVE_FRIEND = "RemoveFriend.php";
+	private const string PHP_COMMUNICATIONS_TICK = "CommunicationsTick.php";
+	private const string PHP_REPORT_ERROR = "ReportError.php";
+	private const string PHP_REGISTER_FEEDS = "RegisterFeeds.php";
+	private const string PHP_UPDATE_PERMISSIONS = "UpdatePermissions.php";
+	private const string PHP_SAVE_ZEN_POND = "SaveZenPond.php";
+	private const string PHP_GET_ZEN_POND = "GetZenPond.php";
+	private const string PHP_VALIDATE_RECEIPT = "ValidateReceipt.php";
 
 	private const int CONNECT_ATTEMPTS = 3;
 	private const float CONNECT_SECONDS_PER_ATTEMPT = 10f;
@@ -222,25 +221,6 @@ public class ServerInterfaceClass
 			if (ServerResponseGetServerFriendsData != null)
 			{
 				ServerResponseGetServerFriendsData(inSender, inArgs);
-			}
-		};
-		return msg;
-	}
-
-	/// <summary>
-	/// Asks which game account belongs to a social friend; answered through
-	/// ServerResponseUpdateServerFriendsData.
-	/// </summary>
-	public QueuedServerMessageClass UpdateServerFriendsData(string inFriendFbid)
-	{
-		URLVariables vars = new URLVariables();
-		vars.setSingleValue("friendFbid", inFriendFbid);
-		QueuedServerMessageClass msg = QueueRequest(PHP_UPDATE_SERVER_FRIENDS_DATA, "UpdateServerFriendsData", vars, DeliveryType.Normal);
-		msg.ServerResponseForQueuedMessage += delegate(object inSender, ServerResponseEventArgs inArgs)
-		{
-			if (ServerResponseUpdateServerFriendsData != null)
-			{
-				ServerResponseUpdateServerFriendsData(inSender, inArgs);
 			}
 		};
 		return msg;

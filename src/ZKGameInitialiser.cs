@@ -14,7 +14,7 @@ using AssetBundles;
 /// </summary>
 public static class ZKGameInitialiser
 {
-	public const string MAIN_SCENE_NAME = "main";
+	private const string MAIN_SCENE_NAME = "main";
 	private const int SERVER_ASSETBUNDLE_MAX_ATTEMPTS = 3;
 
 	private static readonly string[] CLIENT_ASSETBUNDLE_NAMES = new string[] {

@@ -68,6 +68,8 @@ public class ZenPondClass : MonoBehaviour
 		Transform prefab = _decorationManager.transform.Find("_decorationPrefab");
 		if (prefab != null)
 		{
+			// A prefab holds no placement; a blank one keeps its OnDisable from failing as it is put away.
+			typeof(ZenPondDecorationClass).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<ZenPondDecorationClass>(), new ZenPondDecorationDataClass());
 			AddParticleSystem(prefab.Find("_rippleParticlePrefab"));
 			AddParticleSystem(prefab.Find("_smokeParticlePrefab"));
 			GameObject prefabs = new GameObject("Prefabs");

@@ -99,8 +99,6 @@ namespace GameServer
 					return GetGamesMatchingSocialIDs(player, Field(inFields, "fbid"), Field(inFields, "gpgid"));
 				case "GetServerFriendsData.php":
 					return Vars("result", "ok", "friends", FriendsJson(player).ToJsonString());
-				case "UpdateServerFriendsData.php":
-					return UpdateServerFriendsData(Field(inFields, "friendFbid"));
 				case "AddFriend.php":
 					return AddFriend(player, Field(inFields, "friendUid"));
 				case "RemoveFriend.php":
@@ -368,18 +366,6 @@ namespace GameServer
 				}
 			}
 			return friends;
-		}
-
-		private Reply UpdateServerFriendsData(string inFriendFbid)
-		{
-			foreach (Player other in _players.Values)
-			{
-				if (inFriendFbid != null && other.FacebookUid == inFriendFbid)
-				{
-					return Vars("result", "ok", "friends_uid", other.Uid, "friends_fbid", inFriendFbid);
-				}
-			}
-			return Vars("result", "ok", "friends_uid", "no_match_found", "friends_fbid", inFriendFbid ?? string.Empty);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: blank assets (textures, sprites, materials, shaders, sounds); no pixels are kept.
+// Stands in for the Unity engine: blank assets (textures, sprites, materials, shaders); no pixels are kept.
 using System;
 using System.Collections.Generic;
 
@@ -288,13 +288,6 @@ namespace UnityEngine
 				return _properties.TryGetValue(Shader.PropertyToID("_MainTex"), out value) ? value as Texture : null;
 			}
 			set { _properties[Shader.PropertyToID("_MainTex")] = value; }
-		}
-	}
-
-	public sealed class AudioClip : Object
-	{
-		private AudioClip()
-		{
 		}
 	}
 

@@ -71,11 +71,6 @@ namespace UnityEngine
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return _gameObject.GetComponentInChildren<T>(false);

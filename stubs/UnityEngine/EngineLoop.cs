@@ -35,8 +35,9 @@ namespace UnityEngine
 		public static void RunFrame(float inDeltaTime)
 		{
 			Time.Advance(inDeltaTime);
+			// Actions posted while these run wait for the next frame.
 			Action action;
-			while (_posted.TryDequeue(out action))
+			for (int count = _posted.Count; count > 0 && _posted.TryDequeue(out action); count--)
 			{
 				try
 				{

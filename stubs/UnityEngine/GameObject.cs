@@ -17,10 +17,6 @@ namespace UnityEngine
 		/// <summary>A prefab or bundle asset: in no scene and never active in the hierarchy.</summary>
 		internal bool IsAsset;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, false)
 		{
 		}

@@ -106,16 +106,6 @@ namespace UnityEngine
 				(xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
 		}
 
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z + lhs.w * rhs.w > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		private static float ToDegrees360(float inRadians)
 		{
 			float degrees = inRadians * Mathf.Rad2Deg % 360f;

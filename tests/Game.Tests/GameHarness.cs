@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -47,6 +48,11 @@ public static class GameHarness
 				// Read once by the game's statics, so it is set before anything touches them.
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 				_server = GameServerHost.Start(url);
+				// A first answer, so the server's start-up cost does not fall into a game timeout.
+				using (HttpClient client = new HttpClient())
+				{
+					client.GetAsync(url + "cdn/PondData.json").Wait();
+				}
 			}
 			return _server;
 		}

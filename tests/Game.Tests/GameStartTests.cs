@@ -117,11 +117,13 @@ public class GameStartTests
 
 		GameClass.HandleError("Test error");
 		Assert.True(PondClass.Paused);
+		Assert.Null(GameClass.Obj.GameData.CurrentPondFish);
 		Assert.True(GameHarness.RunUntil(() => GameHarness.Server.World.GetPlayer(uid).ErrorReports.Exists(inReport => inReport.Contains("Test error")), 5f), "The error was not reported.");
 
 		GameHarness.ClickAlertButton("OK");
 		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f), "The game was not refreshed.");
 		Assert.False(AlertManager.IsWaitingForServer);
+		Assert.NotNull(GameClass.Obj.GameData.CurrentPondFish);
 	}
 
 	[Fact]

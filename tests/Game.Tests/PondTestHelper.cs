@@ -7,6 +7,7 @@ using System.Reflection;
 using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public static class PondTestHelper
@@ -20,7 +21,6 @@ public static class PondTestHelper
 	{
 		ResetStatics();
 		GameHarness.CreateGame();
-		AddMainScenePondObjectsIfMissing();
 		// A new account is first told of in-app purchases; its OK starts the game.
 		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount > 0 || GameHarness.FindAlert("In-App Purchases") != null, 60f), "The game did not reach GameClass.StartGame.");
 		if (GameHarness.StartGameCount == 0)
@@ -116,9 +116,14 @@ public static class PondTestHelper
 		ScreenShopDecorationClass shop = GameController.Obj.GetScreen<ScreenShopDecorationClass>();
 		ListItemCategoryToggleGroup group = shop.GetComponentInChildren<ListItemCategoryToggleGroup>(true);
 		FieldInfo togglesField = typeof(ListItemCategoryToggleGroup).GetField("_toggles", BindingFlags.Instance | BindingFlags.NonPublic);
-		if (((Toggle[])togglesField.GetValue(group)).Length == 6)
+		Toggle[] placeholderToggles = (Toggle[])togglesField.GetValue(group);
+		if (placeholderToggles.Length == 6)
 		{
 			return;
+		}
+		foreach (Toggle toggle in placeholderToggles)
+		{
+			Object.Destroy(toggle.gameObject);
 		}
 		ToggleGroup toggleGroup = group.gameObject.AddComponent<ToggleGroup>();
 		Toggle[] toggles = new Toggle[6];
@@ -146,18 +151,6 @@ public static class PondTestHelper
 		GameObject panel = new GameObject(inPanelName);
 		panel.transform.SetParent(field.transform.parent, false);
 		field.transform.SetParent(panel.transform, false);
-	}
-
-	private static void AddMainScenePondObjectsIfMissing()
-	{
-		// Until the main scene content makes them (ZKGameInitialiser), they are made here.
-		if (PondClass.Obj == null)
-		{
-			new GameObject("Pond").AddComponent<PondClass>();
-			new GameObject("TreasureManager").AddComponent<TreasureManagerClass>();
-			new GameObject("DecoratorManager").AddComponent<DecoratorManagerClass>();
-			new GameObject("DragonPond").AddComponent<DragonPondClass>();
-		}
 	}
 
 	/// <summary>

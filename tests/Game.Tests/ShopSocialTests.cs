@@ -199,6 +199,31 @@ public class ShopSocialTests
 	}
 
 	[Fact]
+	public void DailyQuestFromTheStartDataIsShownProgressedAndClaimed()
+	{
+		GameHarness.StartGame();
+		Player player = ServerPlayer();
+		Quest quest = player.Quests[0];
+		ChallengeDisplayPanel panel = GameController.Obj.GetPopup<PopupLevelUnlockClass>().GetComponentsInChildren<ChallengeDisplayPanel>(true)[0];
+		Func<string, bool> shows = inText => Array.Exists(panel.GetComponentsInChildren<Text>(true), x => x.text == inText);
+		Assert.True(shows("0/" + quest.Required));
+
+		for (int i = 0; i < quest.Required; i++)
+		{
+			GameClass.Obj.GameData.CurrentSession.AddPreyEaten(quest.Subtype);
+		}
+		Assert.True(shows(quest.Required + "/" + quest.Required));
+		GameClass.Obj.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => quest.Completed && GameClass.Obj.GameData.SentSessionQueue.Count == 0, 10f));
+
+		panel.GetComponentInChildren<PulsingButtonClass>(true).onClick.Invoke();
+		GameClass.Obj.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => quest.Claimed, 10f));
+		Assert.Equal(player.Pearls, GameClass.Obj.GameData.PremiumCurrency);
+		Assert.NotNull(GameHarness.FindAlert("You have been rewarded"));
+	}
+
+	[Fact]
 	public void InboxAcceptAndRejectRowsReachTheServer()
 	{
 		GameHarness.StartGame();

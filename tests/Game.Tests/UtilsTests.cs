@@ -16,7 +16,11 @@ public class UtilsTests
 {
 	private static void FreshEngine()
 	{
-		string dataDir = Path.Combine(Path.GetTempPath(), "koi-utils-tests-" + Guid.NewGuid().ToString("N"));
+		string dataDir = Path.Combine(Path.GetTempPath(), "koi-utils-tests");
+		if (Directory.Exists(dataDir))
+		{
+			Directory.Delete(dataDir, true);
+		}
 		Directory.CreateDirectory(dataDir);
 		Environment.SetEnvironmentVariable("UNITY_DATA_DIR", dataDir);
 		EngineLoop.Reset();

@@ -33,26 +33,6 @@ namespace UnityEngine.SceneManagement
 		{
 			return _data != null && !_data.IsUnloaded;
 		}
-
-		public static bool operator ==(Scene lhs, Scene rhs)
-		{
-			return ReferenceEquals(lhs._data, rhs._data);
-		}
-
-		public static bool operator !=(Scene lhs, Scene rhs)
-		{
-			return !ReferenceEquals(lhs._data, rhs._data);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Scene && this == (Scene)other;
-		}
-
-		public override int GetHashCode()
-		{
-			return _data == null ? 0 : _data.GetHashCode();
-		}
 	}
 
 	/// <summary>
