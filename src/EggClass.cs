@@ -5,7 +5,7 @@ using UnityEngine;
 /// the mating circle and then offered in the new-egg popup; an egg being hatched (HATCH_TO_FISH)
 /// is launched into the middle of the pond and waits there for the server's hatch, then cracks
 /// open; the intro egg (GAME_INTRO_SEQUENCE) only flies up and goes. Its FrameUpdate runs the
-/// animation and follows the incubation.
+/// animation.
 /// </summary>
 public class EggClass : EasyMonoBehaviour
 {
@@ -37,7 +37,6 @@ public class EggClass : EasyMonoBehaviour
 	private float _launchStartScale;
 	private PondClass _pond;
 	private GeneticsClass _hatchedGenetics;
-	private float _incubation;
 
 	/// <summary>
 	/// The collection news of the hatched fish (GameClass.AddNewFishToSlots), shown once it is out.
@@ -51,15 +50,6 @@ public class EggClass : EasyMonoBehaviour
 		_phase = Phase.IDLE;
 		_hatchedGenetics = null;
 		EggCollectionEventType = 0;
-		if (inEggData != null && GameClass.Obj != null)
-		{
-			_incubation = inEggData.PercentageOfIncubationComplete;
-		}
-	}
-
-	public EggDataClass Data
-	{
-		get { return _data; }
 	}
 
 	public EggMode Mode
@@ -73,19 +63,6 @@ public class EggClass : EasyMonoBehaviour
 	public int Id
 	{
 		get { return _data != null ? _data.Egid : -1; }
-	}
-
-	/// <summary>
-	/// How far the incubation is, from 0 to 1, as of the last FrameUpdate.
-	/// </summary>
-	public float Incubation
-	{
-		get { return _incubation; }
-	}
-
-	public bool IsWaitingToHatch
-	{
-		get { return _phase == Phase.WAITING_TO_HATCH; }
 	}
 
 	/// <summary>
@@ -130,11 +107,6 @@ public class EggClass : EasyMonoBehaviour
 
 	public void FrameUpdate()
 	{
-		if (_data != null && GameClass.Obj != null)
-		{
-			_incubation = _data.PercentageOfIncubationComplete;
-		}
-
 		_phaseSeconds += Time.deltaTime;
 		switch (_phase)
 		{

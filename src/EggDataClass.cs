@@ -15,8 +15,6 @@ public class EggDataClass
 	private readonly string _triggerFishData;
 	private readonly string _partnerData;
 	private readonly int _created;
-	private GeneticsClass _triggerFish;
-	private GeneticsClass _partnerFish;
 
 	public EggDataClass(int inEgid, string inTriggerFishData, string inPartnerData, int inCreated)
 	{
@@ -33,18 +31,11 @@ public class EggDataClass
 	public EggDataClass(int inEgid, GeneticsClass inTriggerFish, GeneticsClass inPartnerFish, int inCreated)
 		: this(inEgid, inTriggerFish != null ? inTriggerFish.ToString() : null, inPartnerFish != null ? inPartnerFish.ToString() : null, inCreated)
 	{
-		_triggerFish = inTriggerFish;
-		_partnerFish = inPartnerFish;
 	}
 
 	public int Egid
 	{
 		get { return _egid; }
-	}
-
-	public int Created
-	{
-		get { return _created; }
 	}
 
 	public string SVR_triggerFishData
@@ -55,30 +46,6 @@ public class EggDataClass
 	public string SVR_partnerData
 	{
 		get { return _partnerData; }
-	}
-
-	public GeneticsClass TriggerFish
-	{
-		get
-		{
-			if (_triggerFish == null)
-			{
-				_triggerFish = GeneticsClass.MakeFromString(_triggerFishData);
-			}
-			return _triggerFish;
-		}
-	}
-
-	public GeneticsClass PartnerFish
-	{
-		get
-		{
-			if (_partnerFish == null)
-			{
-				_partnerFish = GeneticsClass.MakeFromString(_partnerData);
-			}
-			return _partnerFish;
-		}
 	}
 
 	public static int IncubationSeconds

@@ -64,11 +64,6 @@ public class FishControlClass : EasyMonoBehaviour
 		get { return _hasTarget; }
 	}
 
-	public Vec2 Target
-	{
-		get { return _target; }
-	}
-
 	public void SetTarget(float inX, float inY)
 	{
 		_target.Set(inX, inY);

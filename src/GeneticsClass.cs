@@ -20,10 +20,6 @@ public class GeneticsClass
 	private static Color[] _baseColours = new Color[] {
 		new Color(1f, 1f, 1f), new Color(0.1f, 0.1f, 0.1f), new Color(0.95f, 0.85f, 0.6f), new Color(0.55f, 0.65f, 0.8f),
 	};
-	private static Color[] _spotColours = new Color[] {
-		new Color(0.85f, 0.15f, 0.1f), new Color(0.95f, 0.55f, 0.1f), new Color(0.1f, 0.1f, 0.1f), new Color(0.95f, 0.85f, 0.2f),
-		new Color(0.2f, 0.4f, 0.9f), new Color(0.6f, 0.25f, 0.8f), new Color(0.85f, 0.85f, 0.9f), new Color(0.95f, 0.75f, 0.2f),
-	};
 
 	private int _fid = -1;
 	private int _xp;
@@ -102,13 +98,12 @@ public class GeneticsClass
 	}
 
 	/// <summary>
-	/// The pond colours of the base and spot indexes; PondData may give them as "baseColours" and
-	/// "spotColours", lists of html colours.
+	/// The pond colours of the base colour indexes; PondData may give them as "baseColours", a list
+	/// of html colours.
 	/// </summary>
 	public static void LoadGeneticColorData(JSONNode inPondData)
 	{
 		_baseColours = ReadColours(inPondData["baseColours"].AsArray, _baseColours);
-		_spotColours = ReadColours(inPondData["spotColours"].AsArray, _spotColours);
 	}
 
 	private static Color[] ReadColours(JSONArray inColours, Color[] inDefault)
@@ -126,16 +121,6 @@ public class GeneticsClass
 			}
 		}
 		return colours;
-	}
-
-	public static Color BaseColourFromIndex(int inIndex)
-	{
-		return _baseColours[Mathf.Clamp(inIndex, 0, _baseColours.Length - 1)];
-	}
-
-	public static Color SpotColourFromIndex(int inIndex)
-	{
-		return _spotColours[Mathf.Clamp(inIndex, 0, _spotColours.Length - 1)];
 	}
 
 	public int Fid
@@ -164,19 +149,9 @@ public class GeneticsClass
 		get { return _colourSpotIndex; }
 	}
 
-	public bool IsRare
-	{
-		get { return _colourSpotIndex >= NUMBER_SPOT_COLOR / 2; }
-	}
-
 	public Color BaseColour
 	{
-		get { return BaseColourFromIndex(_colourBaseIndex); }
-	}
-
-	public Color SpotColour
-	{
-		get { return SpotColourFromIndex(_colourSpotIndex); }
+		get { return _baseColours[Mathf.Clamp(_colourBaseIndex, 0, _baseColours.Length - 1)]; }
 	}
 
 	/// <summary>
@@ -201,7 +176,6 @@ public class GeneticsClass
 	public uint LastClientUpdate
 	{
 		get { return _lastClientUpdate; }
-		set { _lastClientUpdate = value; }
 	}
 
 	public string DisplayDefaultName

@@ -40,15 +40,6 @@ public static class InputEventHandlersClass
 	}
 
 	/// <summary>
-	/// The screen point of a pond point; the inverse of ScreenToPond.
-	/// </summary>
-	public static Vector2 PondToScreen(Vector2 inPondPosition)
-	{
-		float pixelsPerUnit = DeviceDetailsClass.Obj.InternalHeight > 0 ? (float)Screen.height / DeviceDetailsClass.Obj.InternalHeight : 1f;
-		return new Vector2(inPondPosition.x * pixelsPerUnit + Screen.width * 0.5f, inPondPosition.y * pixelsPerUnit + Screen.height * 0.5f);
-	}
-
-	/// <summary>
 	/// Whether a user interface object lies under the screen point.
 	/// </summary>
 	public static bool IsPointerOverUI(Vector2 inScreenPosition)

@@ -127,11 +127,6 @@ public class PondClass : MonoBehaviour
 		get { return ScreenPondClass.Obj.header; }
 	}
 
-	public bool IsMating
-	{
-		get { return _matingWheel != null; }
-	}
-
 	/// <summary>
 	/// The portal level after which a koi ascends: the number of levels GemsData has.
 	/// </summary>

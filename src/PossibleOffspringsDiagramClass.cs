@@ -14,11 +14,6 @@ public class PossibleOffspringsDiagramClass : MonoBehaviour
 
 	private readonly List<GeneticsClass> _possibleOffspring = new List<GeneticsClass>();
 
-	public List<GeneticsClass> PossibleOffspring
-	{
-		get { return _possibleOffspring; }
-	}
-
 	public void SetActive(bool inActive)
 	{
 		gameObject.SetActive(inActive);

@@ -48,11 +48,6 @@ public static class PreyManagerClass
 		_pond = inPond;
 	}
 
-	public static int PreyCount
-	{
-		get { return _prey.Count; }
-	}
-
 	/// <summary>
 	/// Moves the prey a little, lets the fish eat those it touches and keeps MAX_PREY about.
 	/// </summary>

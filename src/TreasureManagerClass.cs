@@ -48,16 +48,6 @@ public class TreasureManagerClass : MonoBehaviour
 		}
 	}
 
-	public bool IsShowing
-	{
-		get { return _flower != null; }
-	}
-
-	public EasyMonoBehaviour TreasureFlower
-	{
-		get { return _flower; }
-	}
-
 	/// <summary>
 	/// A fish whose portal is crafted needs no more gems, so the treasure is dropped.
 	/// </summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using AssetBundles;
 
 /// <summary>
@@ -136,6 +137,7 @@ public static class ZKGameInitialiser
 		new GameObject("InfoPanels").AddComponent<InfoPanelControllerClass>();
 
 		MakeDailyQuests();
+		MakeZenPondScreens();
 	}
 
 	/// <summary>
@@ -155,5 +157,49 @@ public static class ZKGameInitialiser
 		typeof(ChallengesDisplayGroup).GetField("_challengeDisplays", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(group, panels);
 
 		group.Init();
+	}
+
+	/// <summary>
+	/// What the prefabs of the zen pond screen and the decoration shop hold: the pond's preview label
+	/// sits in its own panel; the shop has six category tabs with labels in one toggle group, and the
+	/// decoration row prefab, whose owned count sits in its own panel.
+	/// </summary>
+	private static void MakeZenPondScreens()
+	{
+		WrapInPanel(GameController.Obj.GetScreen<ScreenZenPondClass>(), "_previewText", "PreviewPanel");
+
+		ListItemCategoryToggleGroup group = GameController.Obj.GetScreen<ScreenShopDecorationClass>().GetComponentInChildren<ListItemCategoryToggleGroup>(true);
+		FieldInfo togglesField = typeof(ListItemCategoryToggleGroup).GetField("_toggles", BindingFlags.Instance | BindingFlags.NonPublic);
+		foreach (Toggle placeholder in (Toggle[])togglesField.GetValue(group))
+		{
+			UnityEngine.Object.Destroy(placeholder.gameObject);
+		}
+		ToggleGroup toggleGroup = group.gameObject.AddComponent<ToggleGroup>();
+		Toggle[] toggles = new Toggle[6];
+		for (int i = 0; i < toggles.Length; i++)
+		{
+			GameObject toggleObject = new GameObject("Toggle" + i);
+			toggleObject.transform.SetParent(group.transform, false);
+			toggles[i] = toggleObject.AddComponent<Toggle>();
+			toggles[i].group = toggleGroup;
+			toggles[i].isOn = i == 0;
+			GameObject label = new GameObject("Label");
+			label.transform.SetParent(toggleObject.transform, false);
+			label.AddComponent<Text>();
+		}
+		togglesField.SetValue(group, toggles);
+
+		GameObject rowPrefab = (GameObject)typeof(ListItemCategoryToggleGroup).GetField("_listItemPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group);
+		rowPrefab.SetActive(false);
+		rowPrefab.AddComponent<RipplingButtonClass>();
+		WrapInPanel(rowPrefab.AddComponent<ListItemDecorationClass>(), "_ownedCountText", "OwnedCountPanel");
+	}
+
+	private static void WrapInPanel(Component inOwner, string inFieldName, string inPanelName)
+	{
+		Component field = (Component)inOwner.GetType().GetField(inFieldName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inOwner);
+		GameObject panel = new GameObject(inPanelName);
+		panel.transform.SetParent(field.transform.parent, false);
+		field.transform.SetParent(panel.transform, false);
 	}
 }

@@ -87,16 +87,6 @@ public class ZenPondClass : MonoBehaviour
 		}
 	}
 
-	public ZenPondDecorationManagerClass DecorationManager
-	{
-		get { return _decorationManager; }
-	}
-
-	public List<FishControlClass> PondFishes
-	{
-		get { return _pondFishes; }
-	}
-
 	/// <summary>
 	/// The data of the decoration being edited; null when none is.
 	/// </summary>

@@ -29,7 +29,6 @@ public static class PondTestHelper
 		}
 		Assert.True(GameHarness.StartGameCount > 0, "The game did not reach GameClass.StartGame.");
 		Assert.True(PondClass.Obj != null && PondClass.Obj.Fish != null, "The pond has no fish after the start.");
-		WireZenPondScreens();
 	}
 
 	/// <summary>
@@ -97,60 +96,6 @@ public static class PondTestHelper
 	{
 		inButton.onClick.Invoke();
 		GameHarness.RunFor(0.5f);
-	}
-
-	/// <summary>
-	/// What the prefabs of the zen pond screen and the decoration shop give them, until the main
-	/// scene content does: the pond's preview label sits in its own panel; the shop has six category
-	/// tabs with labels in one toggle group, and the decoration row prefab, whose owned count sits
-	/// in its own panel.
-	/// </summary>
-	public static void WireZenPondScreens()
-	{
-		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
-		if (!(pondScreen.transform.Find("PreviewPanel") != null))
-		{
-			WrapInPanel(pondScreen, "_previewText", "PreviewPanel");
-		}
-
-		ScreenShopDecorationClass shop = GameController.Obj.GetScreen<ScreenShopDecorationClass>();
-		ListItemCategoryToggleGroup group = shop.GetComponentInChildren<ListItemCategoryToggleGroup>(true);
-		FieldInfo togglesField = typeof(ListItemCategoryToggleGroup).GetField("_toggles", BindingFlags.Instance | BindingFlags.NonPublic);
-		Toggle[] placeholderToggles = (Toggle[])togglesField.GetValue(group);
-		if (placeholderToggles.Length == 6)
-		{
-			return;
-		}
-		foreach (Toggle toggle in placeholderToggles)
-		{
-			Object.Destroy(toggle.gameObject);
-		}
-		ToggleGroup toggleGroup = group.gameObject.AddComponent<ToggleGroup>();
-		Toggle[] toggles = new Toggle[6];
-		for (int i = 0; i < toggles.Length; i++)
-		{
-			GameObject toggleObject = new GameObject("Toggle" + i);
-			toggleObject.transform.SetParent(group.transform, false);
-			toggles[i] = toggleObject.AddComponent<Toggle>();
-			toggles[i].group = toggleGroup;
-			toggles[i].isOn = i == 0;
-			GameObject label = new GameObject("Label");
-			label.transform.SetParent(toggleObject.transform, false);
-			label.AddComponent<Text>();
-		}
-		togglesField.SetValue(group, toggles);
-		GameObject rowPrefab = (GameObject)typeof(ListItemCategoryToggleGroup).GetField("_listItemPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group);
-		rowPrefab.SetActive(false);
-		rowPrefab.AddComponent<RipplingButtonClass>();
-		WrapInPanel(rowPrefab.AddComponent<ListItemDecorationClass>(), "_ownedCountText", "OwnedCountPanel");
-	}
-
-	private static void WrapInPanel(Component inOwner, string inField, string inPanelName)
-	{
-		Component field = (Component)inOwner.GetType().GetField(inField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inOwner);
-		GameObject panel = new GameObject(inPanelName);
-		panel.transform.SetParent(field.transform.parent, false);
-		field.transform.SetParent(panel.transform, false);
 	}
 
 	/// <summary>

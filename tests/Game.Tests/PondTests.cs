@@ -25,7 +25,7 @@ public class PondTests
 		GameDataClass gameData = GameClass.Obj.GameData;
 		EggDataClass egg = gameData.NewEgg;
 		Assert.NotNull(egg);
-		Assert.Same(pond.Egg.Data, egg);
+		Assert.Equal(egg.Egid, pond.Egg.Id);
 		lock (GameHarness.Server.World)
 		{
 			Assert.Equal(egg.Egid, (int)PondTestHelper.ServerPlayer.Eggs[0]["egid"]);

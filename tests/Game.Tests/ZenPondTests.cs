@@ -147,8 +147,8 @@ public class ZenPondTests
 
 	private static void Drag(Vector2 inFrom, Vector2 inTo)
 	{
-		Vector2 from = InputEventHandlersClass.PondToScreen(inFrom);
-		Vector2 to = InputEventHandlersClass.PondToScreen(inTo);
+		Vector2 from = PondToScreen(inFrom);
+		Vector2 to = PondToScreen(inTo);
 		Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
 		GameHarness.RunFor(0.1f);
 		Input.SetTouches(new Touch { position = to, phase = TouchPhase.Moved });
@@ -157,6 +157,15 @@ public class ZenPondTests
 		GameHarness.RunFor(0.1f);
 		Input.SetTouches();
 		GameHarness.RunFor(0.1f);
+	}
+
+	/// <summary>
+	/// The screen point of a pond point (InputEventHandlersClass.ScreenToPond the other way).
+	/// </summary>
+	private static Vector2 PondToScreen(Vector2 inPondPosition)
+	{
+		float pixelsPerUnit = (float)Screen.height / DeviceDetailsClass.Obj.InternalHeight;
+		return new Vector2(inPondPosition.x * pixelsPerUnit + Screen.width * 0.5f, inPondPosition.y * pixelsPerUnit + Screen.height * 0.5f);
 	}
 
 	private static List<ZenPondDecorationDataClass> ServerLayout()
