@@ -2,6 +2,7 @@
 // player/ does (the first scene's root object with GameController), as a new player each time, then
 // runs the engine loop until GameClass.StartGame has run.
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -17,6 +18,8 @@ using Xunit;
 
 public static class GameHarness
 {
+	private const BindingFlags STATIC_FIELDS = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+
 	public const float FRAME_SECONDS = 1f / 60f;
 
 	/// <summary>
@@ -234,6 +237,36 @@ public static class GameHarness
 			}
 		}
 		PlatformInterfaceClass.Initialise();
+		ResetPondStatics();
 		_startGameCount = 0;
+	}
+
+	/// <summary>
+	/// Static lists and event subscribers that would still hold objects of the last game.
+	/// </summary>
+	private static void ResetPondStatics()
+	{
+		((IList)typeof(ZenPondDecorationManagerClass).GetField("_placedDecorationList", STATIC_FIELDS).GetValue(null)).Clear();
+		((IDictionary)typeof(ZenPondDecorationManagerClass).GetField("_specialPrefabPools", STATIC_FIELDS).GetValue(null)).Clear();
+		lib.utils.Pool<ZenPondDecorationClass> pool = (lib.utils.Pool<ZenPondDecorationClass>)typeof(ZenPondDecorationManagerClass).GetField("_normalDecoPools", STATIC_FIELDS).GetValue(null);
+		pool.ReleaseAll();
+		while (pool.Get() != null)
+		{
+		}
+		typeof(ZenPondDecorationClass).GetField("_rippleParticleList", STATIC_FIELDS).SetValue(null, null);
+		typeof(ZenPondDecorationClass).GetField("_smokeParticleList", STATIC_FIELDS).SetValue(null, null);
+		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnDecorationSelectedEvent");
+		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnCancelEditEvent");
+		ClearEvent(typeof(ZenPondClass), "DecorationPopulationCompleteHandler");
+		ClearEvent(typeof(PondClass), "OnEggHatched");
+		ClearEvent(typeof(PondSessionClass), "OnPreyEaten");
+		ClearEvent(typeof(TreasureManagerClass), "OnTreasureClaimed");
+		ClearEvent(typeof(PopupLevelUnlockClass), "OnGemCrafted");
+		Prime31.EtceteraAndroid.cancelAllNotifications();
+	}
+
+	private static void ClearEvent(Type inType, string inName)
+	{
+		inType.GetField(inName, STATIC_FIELDS).SetValue(null, null);
 	}
 }

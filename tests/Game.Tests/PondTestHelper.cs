@@ -1,5 +1,4 @@
-// Starts the game for the pond and zen pond tests through the shared harness, after putting back
-// the statics of the pond code that a new process would have fresh.
+// Starts the game for the pond and zen pond tests through the shared harness, with what they share.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,22 +11,12 @@ using Xunit;
 
 public static class PondTestHelper
 {
-	private const BindingFlags STATIC_FIELDS = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-
 	/// <summary>
 	/// A new game, run until GameClass.StartGame has run, with the pond and its fish in place.
 	/// </summary>
 	public static void StartGame()
 	{
-		ResetStatics();
-		GameHarness.CreateGame();
-		// A new account is first told of in-app purchases; its OK starts the game.
-		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount > 0 || GameHarness.FindAlert("In-App Purchases") != null, 60f), "The game did not reach GameClass.StartGame.");
-		if (GameHarness.StartGameCount == 0)
-		{
-			GameHarness.ClickAlertButton("OK");
-		}
-		Assert.True(GameHarness.StartGameCount > 0, "The game did not reach GameClass.StartGame.");
+		GameHarness.StartGame();
 		Assert.True(PondClass.Obj != null && PondClass.Obj.Fish != null, "The pond has no fish after the start.");
 	}
 
@@ -96,34 +85,5 @@ public static class PondTestHelper
 	{
 		inButton.onClick.Invoke();
 		GameHarness.RunFor(0.5f);
-	}
-
-	/// <summary>
-	/// Static lists and event subscribers that would still hold objects of the last game.
-	/// </summary>
-	private static void ResetStatics()
-	{
-		((IList)typeof(ZenPondDecorationManagerClass).GetField("_placedDecorationList", STATIC_FIELDS).GetValue(null)).Clear();
-		((IDictionary)typeof(ZenPondDecorationManagerClass).GetField("_specialPrefabPools", STATIC_FIELDS).GetValue(null)).Clear();
-		lib.utils.Pool<ZenPondDecorationClass> pool = (lib.utils.Pool<ZenPondDecorationClass>)typeof(ZenPondDecorationManagerClass).GetField("_normalDecoPools", STATIC_FIELDS).GetValue(null);
-		pool.ReleaseAll();
-		while (pool.Get() != null)
-		{
-		}
-		typeof(ZenPondDecorationClass).GetField("_rippleParticleList", STATIC_FIELDS).SetValue(null, null);
-		typeof(ZenPondDecorationClass).GetField("_smokeParticleList", STATIC_FIELDS).SetValue(null, null);
-		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnDecorationSelectedEvent");
-		ClearEvent(typeof(ZenPondTouchHandlerClass), "OnCancelEditEvent");
-		ClearEvent(typeof(ZenPondClass), "DecorationPopulationCompleteHandler");
-		ClearEvent(typeof(PondClass), "OnEggHatched");
-		ClearEvent(typeof(PondSessionClass), "OnPreyEaten");
-		ClearEvent(typeof(TreasureManagerClass), "OnTreasureClaimed");
-		ClearEvent(typeof(PopupLevelUnlockClass), "OnGemCrafted");
-		Prime31.EtceteraAndroid.cancelAllNotifications();
-	}
-
-	private static void ClearEvent(Type inType, string inName)
-	{
-		inType.GetField(inName, STATIC_FIELDS).SetValue(null, null);
 	}
 }
