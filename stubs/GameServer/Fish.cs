@@ -94,17 +94,6 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A fish of any pattern the item data's random koi may give.
-		/// </summary>
-		public static JsonObject RandomKoi(ServerData inData, int inFid, int inPattern, int inNow)
-		{
-			lock (_random)
-			{
-				return Make(inData, inFid, inPattern, _random.Next(BASE_COLOURS), _random.Next(SPOT_COLOURS), 8 + _random.Next(5), inNow);
-			}
-		}
-
-		/// <summary>
 		/// Marks the fish's colours in the collection; when that completes the pattern's common or
 		/// rare set, the reward name the client gives for it ("patternCommon05"), else null.
 		/// </summary>

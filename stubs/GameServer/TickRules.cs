@@ -195,9 +195,6 @@ namespace GameServer
 						inPlayer.FishSlots++;
 					}
 					break;
-				case "BUY_KOI":
-					BuyKoi(inPlayer, Arg(inAction, 1), inNow);
-					break;
 				case "VIDEO_REWARD":
 					VideoReward(inPlayer, Arg(inAction, 1), inNow);
 					break;
@@ -385,18 +382,6 @@ namespace GameServer
 			int owned;
 			inPlayer.DecorationsOwned.TryGetValue(inTid, out owned);
 			inPlayer.DecorationsOwned[inTid] = owned + 1;
-		}
-
-		private void BuyKoi(Player inPlayer, int inPrice, int inNow)
-		{
-			if (inPrice < 0 || inPlayer.Pearls < inPrice || inPlayer.FishList.Count >= inPlayer.FishSlots)
-			{
-				return;
-			}
-			inPlayer.Pearls -= inPrice;
-			JsonObject fish = Fish.RandomKoi(_data, 0, _random.Next(Fish.BASE_COLOURS), inNow);
-			AddFish(inPlayer, fish);
-			inPlayer.Send("BOUGHT_FISH", "SLOTS|" + Fish.Genetics(fish));
 		}
 
 		/// <summary>
