@@ -108,7 +108,6 @@ public class ScreenNavigator : MonoBehaviour
 		}
 		FinishTransitions();
 
-		bool wasActive = inScreen == activeScreen;
 		_stack.Remove(inScreen);
 		if (_shown.Contains(inScreen))
 		{
@@ -116,10 +115,8 @@ public class ScreenNavigator : MonoBehaviour
 			Hide(inScreen, ScreenPanelBaseClass.Mode.Remove);
 		}
 
-		if (wasActive)
-		{
-			ShowScreensFromTop();
-		}
+		// A screen taken from under a popup uncovers the one below it too.
+		ShowScreensFromTop();
 	}
 
 	/// <summary>

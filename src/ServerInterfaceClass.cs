@@ -3,8 +3,7 @@
  * URLLoader; every other request is a QueuedServerMessageClass in a ServerMessageQueueClass, sent
  * one at a time by FrameUpdate, built from URLVariables (with the player's ids and checkSeq) and
  * answered with URLVariables parsed from the reply body. A message with Guaranteed delivery is
- * sent again until the server answers; a Normal one is dropped after its loader gives up. The
- * server answers a repeated checkSeq with its stored reply, so a resend is never applied twice.
+ * sent again until the server answers; a Normal one is dropped after its loader gives up.
  */
 using System;
 using System.Collections.Generic;
@@ -42,7 +41,6 @@ public class ServerInterfaceClass
 	private const string PHP_REGISTER_FEEDS = "RegisterFeeds.php";
 	private const string PHP_UPDATE_PERMISSIONS = "UpdatePermissions.php";
 	private const string PHP_SAVE_ZEN_POND = "SaveZenPond.php";
-	private const string PHP_GET_ZEN_POND = "GetZenPond.php";
 	private const string PHP_VALIDATE_RECEIPT = "ValidateReceipt.php";
 
 	private const int CONNECT_ATTEMPTS = 3;
@@ -248,8 +246,7 @@ public class ServerInterfaceClass
 	{
 		URLVariables vars = new URLVariables();
 		vars.setSingleValue("sessions", inSessionsJson);
-		int serverTimeNow = GameClass.Obj != null ? GameClass.Obj.ServerTimeNow : Common.ConvertToUnixTimestampInt(DateTime.UtcNow);
-		QueuedServerMessageClass msg = new QueuedServerMessageClass(vars, PHP_COMMUNICATIONS_TICK, "CommunicationsTick", null, null, false, serverTimeNow);
+		QueuedServerMessageClass msg = new QueuedServerMessageClass(vars, PHP_COMMUNICATIONS_TICK, "CommunicationsTick", null, null, false, GameClass.Obj.ServerTimeNow);
 		AddPlayerVars(vars);
 
 		if (inUnqueueable)
@@ -309,16 +306,6 @@ public class ServerInterfaceClass
 		vars.setSingleValue("zenPondVersion", inVersion.ToString());
 		vars.setSingleValue("zenPondData", inZenPondData);
 		return QueueRequest(PHP_SAVE_ZEN_POND, "SaveZenPond", vars, DeliveryType.Guaranteed);
-	}
-
-	/// <summary>
-	/// A friend's zen pond layout; the reply has zenPondVersion and zenPondData.
-	/// </summary>
-	public QueuedServerMessageClass GetZenPondData(string inFriendUid)
-	{
-		URLVariables vars = new URLVariables();
-		vars.setSingleValue("friendUid", inFriendUid);
-		return QueueRequest(PHP_GET_ZEN_POND, "GetZenPond", vars, DeliveryType.Normal);
 	}
 
 	/// <summary>

@@ -74,13 +74,14 @@ public static class ZKGameInitialiser
 		{
 			return;
 		}
-		_serverAssetBundlesRequested = true;
 
 		for (int i = 0; i < SERVER_ASSETBUNDLE_NAMES.Length; i++)
 		{
 			_serverAssetBundlesPending++;
 			AssetBundleManager.LoadServerAssetBundle(SERVER_ASSETBUNDLE_NAMES[i], SERVER_ASSETBUNDLE_MAX_ATTEMPTS, ServerAssetBundleLoadedHandler);
 		}
+		// Set once every bundle is asked for: a cached bundle answers at once, before the rest.
+		_serverAssetBundlesRequested = true;
 		TryRaiseLoaded();
 	}
 

@@ -105,9 +105,13 @@ public class ZenPondTouchHandlerClass
 		}
 	}
 
+	/// <summary>
+	/// The game keeps multi-touch off; the pond's two-finger gestures need it while it takes touches.
+	/// </summary>
 	public void SetActive(bool inActive)
 	{
 		_active = inActive;
+		Input.multiTouchEnabled = inActive;
 		ResetGestures();
 	}
 

@@ -134,8 +134,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The form fields of a POST and the query's key=value items; "key[]" repeats are joined with
-		/// ','.
+		/// The form fields of a POST and the query's key=value items.
 		/// </summary>
 		private static Dictionary<string, string> ReadFields(HttpListenerRequest inRequest)
 		{
@@ -161,17 +160,7 @@ namespace GameServer
 					continue;
 				}
 				string key = HttpUtility.UrlDecode(pair.Substring(0, equals));
-				string value = HttpUtility.UrlDecode(pair.Substring(equals + 1));
-				if (key.EndsWith("[]"))
-				{
-					key = key.Substring(0, key.Length - 2);
-					string earlier;
-					if (inFields.TryGetValue(key, out earlier))
-					{
-						value = earlier + "," + value;
-					}
-				}
-				inFields[key] = value;
+				inFields[key] = HttpUtility.UrlDecode(pair.Substring(equals + 1));
 			}
 		}
 

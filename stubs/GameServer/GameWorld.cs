@@ -118,8 +118,6 @@ namespace GameServer
 					player.ZenPondVersion = ServerData.Int(JsonValue.Create(Field(inFields, "zenPondVersion")));
 					player.ZenPondData = Field(inFields, "zenPondData") ?? string.Empty;
 					return Vars("result", "ok");
-				case "GetZenPond.php":
-					return GetZenPond(Field(inFields, "friendUid"));
 				case "ValidateReceipt.php":
 					return ValidateReceipt(player, Field(inFields, "productId"), Field(inFields, "productType"));
 			}
@@ -381,16 +379,6 @@ namespace GameServer
 			inPlayer.Friends.Add(friend.Uid);
 			friend.Friends.Add(inPlayer.Uid);
 			return Vars("result", "ok", "friend", FriendJson(friend).ToJsonString());
-		}
-
-		private Reply GetZenPond(string inFriendUid)
-		{
-			Player friend = GetPlayer(inFriendUid);
-			if (friend == null)
-			{
-				return Vars("result", "error_unknownPlayer");
-			}
-			return Vars("result", "ok", "zenPondVersion", friend.ZenPondVersion.ToString(), "zenPondData", friend.ZenPondData);
 		}
 
 		/// <summary>

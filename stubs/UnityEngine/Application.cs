@@ -7,7 +7,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		private static string _dataFolder;
-		private static NetworkReachability _internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		/// <summary>
 		/// The stand-in's own folder: UNITY_DATA_DIR when set, else koi-pond-unity-data under the system temp folder.
@@ -31,12 +30,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// For EngineLoop.Reset: re-reads UNITY_DATA_DIR and drops the reachability a test set.
+		/// For EngineLoop.Reset: re-reads UNITY_DATA_DIR.
 		/// </summary>
 		internal static void ResetStandIn()
 		{
 			_dataFolder = null;
-			_internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 
 		public static RuntimePlatform platform
@@ -74,13 +72,9 @@ namespace UnityEngine
 			get { return SystemLanguage.English; }
 		}
 
-		/// <summary>
-		/// Stand-in: the setter lets a test take the device off line (NotReachable); Reset brings it back.
-		/// </summary>
 		public static NetworkReachability internetReachability
 		{
-			get { return _internetReachability; }
-			set { _internetReachability = value; }
+			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
 		}
 
 		public static string persistentDataPath

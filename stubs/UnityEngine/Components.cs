@@ -131,7 +131,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Nothing is emitted or simulated: the particles are those set with SetParticles, the modules
-	/// plain settings. The system plays from the start and is alive until stopped.
+	/// plain settings. With nothing emitted, a system is alive while it holds particles.
 	/// </summary>
 	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public sealed class ParticleSystem : Component
@@ -140,7 +140,6 @@ namespace UnityEngine
 		private int _maxParticles = 1000;
 		private MinMaxCurve _startSize = new MinMaxCurve(1f);
 		private float _shapeRadius = 1f;
-		private bool _isStopped;
 
 		public struct Particle
 		{
@@ -212,13 +211,7 @@ namespace UnityEngine
 
 		public bool IsAlive()
 		{
-			return !_isStopped;
-		}
-
-		public void Stop()
-		{
-			_isStopped = true;
-			_particles.Clear();
+			return _particles.Count > 0;
 		}
 
 		/// <summary>Copies the live particles into the array and answers how many there are.</summary>

@@ -123,12 +123,9 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent required in inType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type requiredType in new Type[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+				if (GetComponent(required.m_Type0) == null)
 				{
-					if (requiredType != null && GetComponent(requiredType) == null)
-					{
-						AddComponentInternal(requiredType, inChain, inWire);
-					}
+					AddComponentInternal(required.m_Type0, inChain, inWire);
 				}
 			}
 			Component component = Component.Create(inType, this);

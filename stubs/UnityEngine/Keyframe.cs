@@ -19,7 +19,6 @@ namespace UnityEngine
 		public float time
 		{
 			get { return _time; }
-			set { _time = value; }
 		}
 
 		public float value
@@ -31,13 +30,11 @@ namespace UnityEngine
 		public float inTangent
 		{
 			get { return _inTangent; }
-			set { _inTangent = value; }
 		}
 
 		public float outTangent
 		{
 			get { return _outTangent; }
-			set { _outTangent = value; }
 		}
 	}
 }

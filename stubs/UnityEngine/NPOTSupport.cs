@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public enum NPOTSupport
 	{
-		None = 0,
-		Restricted = 1,
 		Full = 2,
 	}
 }

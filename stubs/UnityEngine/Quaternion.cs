@@ -45,10 +45,6 @@ namespace UnityEngine
 				}
 				return new Vector3(ToDegrees360(angleX), ToDegrees360(angleY), ToDegrees360(angleZ));
 			}
-			set
-			{
-				this = Euler(value);
-			}
 		}
 
 		public static Quaternion Euler(float x, float y, float z)

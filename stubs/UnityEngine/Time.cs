@@ -3,8 +3,7 @@ namespace UnityEngine
 {
 	public class Time
 	{
-		private static float _timeScale = 1f;
-		private static float _maximumDeltaTime = 1f / 3f;
+		private const float MAXIMUM_DELTA_TIME = 1f / 3f;
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
@@ -13,22 +12,15 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 
-		public static float timeScale
-		{
-			get { return _timeScale; }
-			set { _timeScale = value < 0f ? 0f : value; }
-		}
-
 		public static float maximumDeltaTime
 		{
-			get { return _maximumDeltaTime; }
-			set { _maximumDeltaTime = value; }
+			get { return MAXIMUM_DELTA_TIME; }
 		}
 
 		internal static void Advance(float inDeltaTime)
 		{
 			unscaledDeltaTime = inDeltaTime;
-			deltaTime = inDeltaTime * _timeScale;
+			deltaTime = inDeltaTime;
 			time += deltaTime;
 			unscaledTime += inDeltaTime;
 			realtimeSinceStartup += inDeltaTime;
@@ -43,8 +35,6 @@ namespace UnityEngine
 			unscaledDeltaTime = 0f;
 			realtimeSinceStartup = 0f;
 			frameCount = 0;
-			_timeScale = 1f;
-			_maximumDeltaTime = 1f / 3f;
 		}
 	}
 }

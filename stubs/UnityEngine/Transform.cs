@@ -1,11 +1,10 @@
 // Stands in for the Unity engine: Transform, the place of an object in the tree and in space.
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		private readonly List<Transform> _children = new List<Transform>();
 		private Transform _parent;
@@ -25,7 +24,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return _parent; }
-			set { SetParent(value, true); }
 		}
 
 		public Transform root
@@ -225,15 +223,6 @@ namespace UnityEngine
 		private static float Divide(float inValue, float inBy)
 		{
 			return inBy == 0f ? 0f : inValue / inBy;
-		}
-
-		/// <summary>Walks the children by index, as Unity does, so a child moved away during the loop is skipped.</summary>
-		public IEnumerator GetEnumerator()
-		{
-			for (int i = 0; i < _children.Count; i++)
-			{
-				yield return _children[i];
-			}
 		}
 
 		internal void DetachForDestroy()

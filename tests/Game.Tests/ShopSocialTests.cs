@@ -218,7 +218,7 @@ public class ShopSocialTests
 
 		panel.GetComponentInChildren<PulsingButtonClass>(true).onClick.Invoke();
 		GameClass.Obj.CommunicationsTickHandler();
-		Assert.True(GameHarness.RunUntil(() => quest.Claimed, 10f));
+		Assert.True(GameHarness.RunUntil(() => quest.Claimed && GameClass.Obj.GameData.SentSessionQueue.Count == 0, 10f));
 		Assert.Equal(player.Pearls, GameClass.Obj.GameData.PremiumCurrency);
 		Assert.NotNull(GameHarness.FindAlert("You have been rewarded"));
 	}
@@ -242,5 +242,49 @@ public class ShopSocialTests
 		Assert.Empty(player.Inbox);
 		Assert.Equal(pearlsBefore + 10, player.Pearls);
 		Assert.Equal(player.Pearls, GameClass.Obj.GameData.PremiumCurrency);
+	}
+
+	[Fact]
+	public void ShopRefusesASpendLargerThanTheBalance()
+	{
+		GameHarness.StartGame();
+		GameDataClass gameData = GameClass.Obj.GameData;
+		PondSessionClass session = gameData.CurrentSession;
+		int essence = gameData.EssenceCurrency;
+		EggDataClass egg = new EggDataClass(1, (string)null, null, GameClass.Obj.ServerTimeNow);
+		gameData.PremiumCurrency = egg.HatchNowCost - 1;
+
+		Assert.False(GameShopClass.BuyEssenceItem("DCO", "|2|" + (essence + 1) + "|essence", essence + 1, 2, -1, ServerInterfaceClass.DeliveryType.Guaranteed));
+		Assert.NotNull(GameHarness.FindAlert("enough essence"));
+		Assert.False(GameShopClass.BuyHatchNow(egg));
+		Assert.NotNull(GameHarness.FindAlert("enough pearls"));
+
+		Assert.Equal(essence, gameData.EssenceCurrency);
+		Assert.Equal(egg.HatchNowCost - 1, gameData.PremiumCurrency);
+		Assert.False(session.IsActionAlreadyAdded("DCO|2|" + (essence + 1) + "|essence"));
+		Assert.False(session.IsActionAlreadyAdded("HATCH_NOW|1|" + egg.HatchNowCost));
+		Assert.Equal(ServerInterfaceClass.DeliveryType.Normal, session.deliveryType);
+	}
+
+	[Fact]
+	public void InboxClaimOfAGiftTheServerNoLongerHoldsFails()
+	{
+		GameHarness.StartGame();
+		Player player = ServerPlayer();
+		int pearlsBefore = player.Pearls;
+		lock (GameHarness.Server.World)
+		{
+			player.Inbox.RemoveAll(x => x.Type == "pearls");
+		}
+		ScreenInboxClass inbox = OpenScreen<ScreenInboxClass>();
+		ListItemInboxItemClass pearlsRow = Rows<ListItemInboxItemClass>(inbox).Find(x => ((ListItemDataInboxItemClass)x.Data).InboxItem.Type == InboxItemClass.ItemType.pearls);
+
+		pearlsRow.AcceptItemHandler();
+
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("problem processing the gift") != null, 10f));
+		GameHarness.RunFor(1f);
+		Assert.Null(GameHarness.FindAlert("You have been rewarded"));
+		Assert.Equal(pearlsBefore, GameClass.Obj.GameData.PremiumCurrency);
+		Assert.Equal(pearlsBefore, player.Pearls);
 	}
 }

@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class UtilsTests
 {
-	private static void FreshEngine()
+	internal static void FreshEngine()
 	{
 		string dataDir = Path.Combine(Path.GetTempPath(), "koi-utils-tests");
 		if (Directory.Exists(dataDir))
@@ -116,14 +116,18 @@ public class UtilsTests
 	public void PlatformInterfaceGivesTheSameUidTwice()
 	{
 		FreshEngine();
+		PlatformInterfaceClass.Initialise();
 		string uid = PlatformInterfaceClass.Uid;
 
+		// A new session on the same device works the id out again.
+		EngineLoop.Reset();
+		PlatformInterfaceClass.Initialise();
 		Assert.StartsWith("n", uid);
 		Assert.True(uid.Length > 1);
 		Assert.Equal(uid, PlatformInterfaceClass.Uid);
 	}
 
-	private static int FreePort()
+	internal static int FreePort()
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();

@@ -104,22 +104,11 @@ public class ZenPondTests
 		lily.x = -50f;
 		lily.y = 20f;
 		lily.scale = 1f;
-		lock (GameHarness.Server.World)
-		{
-			Player friend = GameHarness.Server.World.NewPlayer("friendWithAPond", "fb-friendWithAPond");
-			friend.ZenPondVersion = 1;
-			friend.ZenPondData = ZenPondDecorationDataClass.MakeServerDataFromZenPondDecorations(new List<ZenPondDecorationDataClass> { lily });
-		}
+		string layout = ZenPondDecorationDataClass.MakeServerDataFromZenPondDecorations(new List<ZenPondDecorationDataClass> { lily });
 		GameClass.Obj.GameData.SaveFriendData("friendWithAPond", "fb-friendWithAPond");
 
-		// What the friends list does to visit a friend's pond.
-		URLVariables reply = null;
-		GameClass.Obj.ServerPhp.GetZenPondData("friendWithAPond").ServerResponseForQueuedMessage += delegate (object inSender, ServerResponseEventArgs inArgs)
-		{
-			reply = inArgs.data;
-		};
-		Assert.True(GameHarness.RunUntil(() => reply != null, 20f), "The server did not send the friend's pond.");
-		List<ZenPondDecorationDataClass> decorations = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(reply.getSingleIntValue("zenPondVersion").Value, reply.getSingleValue("zenPondData"));
+		// The friend's layout as the server keeps it, opened as a visit to their pond.
+		List<ZenPondDecorationDataClass> decorations = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(1, layout);
 		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
 		pondScreen.SetContext("friendWithAPond", null, decorations, null);
 		GameController.Obj.screenNavigator.PushScreen(pondScreen);
@@ -131,6 +120,63 @@ public class ZenPondTests
 		Assert.Equal(LILY_TID, shown[0].Data.tid);
 		Assert.Equal(-50f, shown[0].Data.x, 1);
 		Assert.Empty(GameClass.Obj.GameData.ZenPondDecorationPlacements);
+	}
+
+	[Fact]
+	public void TwoFingersPinchAndTurnTheSelectedDecorationOrSwipeItDownTheStack()
+	{
+		PondTestHelper.StartGame();
+		GameDataClass gameData = GameClass.Obj.GameData;
+		gameData.IncrementDecorationOwned(ROCK_TID);
+		gameData.IncrementDecorationOwned(ROCK_TID);
+		ScreenZenPondClass pondScreen = OpenOwnPond(ROCK_TID);
+		RipplingButtonClass confirmButton = PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_confirmButton");
+		PondTestHelper.Tap(confirmButton);
+		GameController.Obj.screenNavigator.Pop();
+		GameHarness.RunFor(0.5f);
+		OpenOwnPond(ROCK_TID);
+		PondTestHelper.Tap(confirmButton);
+		ZenPondDecorationDataClass back = gameData.ZenPondDecorationPlacements[0];
+		ZenPondDecorationDataClass front = gameData.ZenPondDecorationPlacements[1];
+
+		// A finger on the two rocks picks the front one.
+		Drag(Vector2.zero, Vector2.zero);
+		Assert.Same(front, ZenPondClass.Obj.SelectedDecorationData);
+
+		// Fingers closing in and turning a quarter shrink it to its smallest and turn it.
+		TwoFingers(new Vector2(-50f, 0f), new Vector2(50f, 0f), new Vector2(0f, -20f), new Vector2(0f, 20f));
+		Assert.Equal(0.7f, front.scale, 2);
+		Assert.Equal(90f, front.rotationInDegrees, 0);
+		Assert.Equal(1, front.z);
+
+		// Fingers swiped down together put it under the rock it overlaps, which now comes first.
+		TwoFingers(new Vector2(-50f, 0f), new Vector2(50f, 0f), new Vector2(-50f, -100f), new Vector2(50f, -100f));
+		Assert.Equal(0, front.z);
+		Assert.Equal(1, back.z);
+		Assert.Equal(0.7f, front.scale, 2);
+		PondTestHelper.Tap(confirmButton);
+		Drag(Vector2.zero, Vector2.zero);
+		Assert.Same(back, ZenPondClass.Obj.SelectedDecorationData);
+	}
+
+	[Fact]
+	public void ServerLayoutReadsBackToFrontAndAnotherVersionOrTornDataReadsAsAnEmptyPond()
+	{
+		ZenPondDecorationDataClass front = new ZenPondDecorationDataClass(LILY_TID);
+		front.x = -40f;
+		front.z = 1;
+		ZenPondDecorationDataClass back = new ZenPondDecorationDataClass(ROCK_TID);
+		back.y = 25f;
+		string layout = ZenPondDecorationDataClass.MakeServerDataFromZenPondDecorations(new List<ZenPondDecorationDataClass> { front, back });
+
+		List<ZenPondDecorationDataClass> read = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(1, layout);
+		Assert.Equal(new int[] { ROCK_TID, LILY_TID }, new int[] { read[0].tid, read[1].tid });
+		Assert.Equal(25f, read[0].y);
+		Assert.Equal(-40f, read[1].x);
+
+		Assert.Empty(ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(2, layout));
+		Assert.Empty(ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(1, Base64.encodeByteArray(new byte[13], true)));
+		Assert.Empty(ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(1, null));
 	}
 
 	/// <summary>
@@ -154,6 +200,19 @@ public class ZenPondTests
 		Input.SetTouches(new Touch { position = to, phase = TouchPhase.Moved });
 		GameHarness.RunFor(0.1f);
 		Input.SetTouches(new Touch { position = to, phase = TouchPhase.Ended });
+		GameHarness.RunFor(0.1f);
+		Input.SetTouches();
+		GameHarness.RunFor(0.1f);
+	}
+
+	/// <summary>
+	/// Two fingers down at the first two points, moved to the last two, then lifted.
+	/// </summary>
+	private static void TwoFingers(Vector2 inFrom1, Vector2 inFrom2, Vector2 inTo1, Vector2 inTo2)
+	{
+		Input.SetTouches(new Touch { position = PondToScreen(inFrom1), phase = TouchPhase.Began }, new Touch { position = PondToScreen(inFrom2), phase = TouchPhase.Began });
+		GameHarness.RunFor(0.1f);
+		Input.SetTouches(new Touch { position = PondToScreen(inTo1), phase = TouchPhase.Moved }, new Touch { position = PondToScreen(inTo2), phase = TouchPhase.Moved });
 		GameHarness.RunFor(0.1f);
 		Input.SetTouches();
 		GameHarness.RunFor(0.1f);

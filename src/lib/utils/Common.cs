@@ -234,7 +234,7 @@ namespace lib.utils
 		}
 
 		/// <summary>
-		/// Every non-zero unit of a delay, e.g. 7302 seconds gives "2 hours 2 seconds".
+		/// Every non-zero unit of a delay, e.g. 7202 seconds gives "2 hours 2 seconds".
 		/// </summary>
 		public static string DelayToFullString(int inSeconds)
 		{

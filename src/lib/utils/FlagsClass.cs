@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using System.Text;
 
 namespace lib.utils
 {
 	/// <summary>
-	/// Numbered on/off flags kept as a hex string, read as a number: flag 0 is the lowest bit of
+	/// Numbered on/off flags read from a hex string taken as a number: flag 0 is the lowest bit of
 	/// the last hex digit, so "5" has flags 0 and 2 set. Length counts four flags per digit.
 	/// </summary>
 	public class FlagsClass
@@ -66,24 +65,6 @@ namespace lib.utils
 		public void Reset()
 		{
 			_bits.Clear();
-		}
-
-		public override string ToString()
-		{
-			StringBuilder hex = new StringBuilder();
-			for (int digit = (_bits.Count + 3) / 4 - 1; digit >= 0; digit--)
-			{
-				int nibble = 0;
-				for (int bit = 0; bit < 4; bit++)
-				{
-					if (IsSet(digit * 4 + bit))
-					{
-						nibble |= 1 << bit;
-					}
-				}
-				hex.Append("0123456789abcdef"[nibble]);
-			}
-			return hex.ToString();
 		}
 	}
 }

@@ -67,7 +67,7 @@ namespace GoogleMobileAds.Api
 				}
 				if (OnAdRewarded != null)
 				{
-					OnAdRewarded(this, new Reward { Type = "", Amount = 1 });
+					OnAdRewarded(this, new Reward());
 				}
 				if (OnAdClosed != null)
 				{

@@ -22,7 +22,7 @@ namespace UnityEngine.Purchasing
 		/// </summary>
 		public ConfigurationBuilder AddProduct(string inId, ProductType inType)
 		{
-			products.Add(new ProductDefinition(inId, inType));
+			products.Add(new ProductDefinition(inId));
 			return this;
 		}
 	}

@@ -3,8 +3,6 @@ namespace UnityEngine.Purchasing
 {
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown
+		NoProductsAvailable
 	}
 }

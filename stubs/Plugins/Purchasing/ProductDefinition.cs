@@ -3,14 +3,12 @@ namespace UnityEngine.Purchasing
 {
 	public class ProductDefinition
 	{
-		public ProductDefinition(string inId, ProductType inType)
+		public ProductDefinition(string inId)
 		{
 			id = inId;
-			type = inType;
 		}
 
 		public string id { get; private set; }
-		public ProductType type { get; private set; }
 
 		public override bool Equals(object inOther)
 		{

@@ -3,11 +3,8 @@ namespace UnityEngine.EventSystems
 {
 	public class BaseEventData
 	{
-		private readonly EventSystem _eventSystem;
-
 		public BaseEventData(EventSystem eventSystem)
 		{
-			_eventSystem = eventSystem;
 		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Single = 0,
 		Additive = 1
 	}
 
@@ -36,7 +35,8 @@ namespace UnityEngine.SceneManagement
 	}
 
 	/// <summary>
-	/// A scene here has nothing to load: LoadScene loads it at once, LoadSceneAsync on the next frame.
+	/// A scene here has nothing to load: LoadScene loads it at once, LoadSceneAsync on the next frame;
+	/// the game loads every scene additively.
 	/// A new root object goes to the active scene; unloading a scene destroys its root objects, but
 	/// not those kept by DontDestroyOnLoad, which sit in a scene of their own.
 	/// </summary>
@@ -58,7 +58,6 @@ namespace UnityEngine.SceneManagement
 		private sealed class PendingLoad
 		{
 			internal SceneData Scene;
-			internal LoadSceneMode Mode;
 			internal AsyncOperation Operation;
 		}
 
@@ -78,14 +77,13 @@ namespace UnityEngine.SceneManagement
 		{
 			SceneData scene = new SceneData(sceneName);
 			_scenes.Add(scene);
-			FinishLoad(scene, mode);
+			scene.IsLoaded = true;
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			PendingLoad load = new PendingLoad();
 			load.Scene = new SceneData(sceneName);
-			load.Mode = mode;
 			load.Operation = new AsyncOperation();
 			_scenes.Add(load.Scene);
 			_pendingLoads.Add(load);
@@ -135,28 +133,6 @@ namespace UnityEngine.SceneManagement
 			return null;
 		}
 
-		private static void FinishLoad(SceneData inScene, LoadSceneMode inMode)
-		{
-			if (inScene.IsUnloaded)
-			{
-				return;
-			}
-			if (inMode == LoadSceneMode.Single)
-			{
-				foreach (SceneData other in _scenes.ToArray())
-				{
-					if (!ReferenceEquals(other, inScene) && other.IsLoaded)
-					{
-						DestroyRoots(other, false);
-						other.IsUnloaded = true;
-						_scenes.Remove(other);
-					}
-				}
-				_activeScene = inScene;
-			}
-			inScene.IsLoaded = true;
-		}
-
 		private static bool Unload(SceneData inScene)
 		{
 			int loaded = 0;
@@ -172,7 +148,10 @@ namespace UnityEngine.SceneManagement
 				Debug.LogError("Unloading the last loaded scene " + inScene.Name + " is not supported.");
 				return false;
 			}
-			DestroyRoots(inScene, true);
+			foreach (Transform root in inScene.RootTransforms.ToArray())
+			{
+				EngineLoop.DestroyNow(root.gameObject);
+			}
 			inScene.IsUnloaded = true;
 			_scenes.Remove(inScene);
 			if (ReferenceEquals(_activeScene, inScene))
@@ -182,21 +161,6 @@ namespace UnityEngine.SceneManagement
 			return true;
 		}
 
-		private static void DestroyRoots(SceneData inScene, bool inImmediate)
-		{
-			foreach (Transform root in inScene.RootTransforms.ToArray())
-			{
-				if (inImmediate)
-				{
-					EngineLoop.DestroyNow(root.gameObject);
-				}
-				else
-				{
-					Object.Destroy(root.gameObject);
-				}
-			}
-		}
-
 		/// <summary>The scene loads that LoadSceneAsync asked for finish at the start of the next frame.</summary>
 		internal static void FinishPendingLoads()
 		{
@@ -204,7 +168,7 @@ namespace UnityEngine.SceneManagement
 			_pendingLoads.Clear();
 			foreach (PendingLoad load in loads)
 			{
-				FinishLoad(load.Scene, load.Mode);
+				load.Scene.IsLoaded = true;
 				load.Operation.SetDone();
 			}
 		}

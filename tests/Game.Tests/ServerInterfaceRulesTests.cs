@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using GameServer;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the server jobs rest on: the message queue after a reset and after a failure, the
+/// download cache's outcomes, and GameClass's handling of start and tick replies and of errors.
+/// </summary>
+public class ServerInterfaceRulesTests
+{
+	/// <summary>
+	/// A server interface on a fresh engine, for a player the server stand-in knows.
+	/// </summary>
+	private static ServerInterfaceClass NewServerInterface(List<string> inOutput = null)
+	{
+		GameServerHost server = GameHarness.Server;
+		EngineLoop.Reset();
+		Player player;
+		lock (server.World)
+		{
+			player = server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"), null);
+		}
+		ServerInterfaceClass serverPhp = new ServerInterfaceClass(null, (inText, inCategory) => inOutput?.Add(inText));
+		serverPhp.SetPlayerInfo(player.Uid, "p1", "Android");
+		return serverPhp;
+	}
+
+	/// <summary>
+	/// Runs frames as GameClass.FrameUpdate would, pumping the queue each frame.
+	/// </summary>
+	private static bool Run(ServerInterfaceClass inServerPhp, Func<bool> inCondition, float inSeconds)
+	{
+		return GameHarness.RunUntil(() =>
+		{
+			inServerPhp.FrameUpdate();
+			return inCondition();
+		}, inSeconds);
+	}
+
+	private static string ClosedPortUrl()
+	{
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port + "/";
+	}
+
+	[Fact]
+	public void ReplyToAMessageDroppedByAResetReachesNoOne()
+	{
+		ServerInterfaceClass serverPhp = NewServerInterface();
+		QueuedServerMessageClass dropped = serverPhp.GetServerFriendsData();
+		int droppedReplies = 0;
+		dropped.ServerResponseForQueuedMessage += delegate { droppedReplies++; };
+		serverPhp.FrameUpdate();
+		serverPhp.ResetServerMessageQueue();
+		QueuedServerMessageClass next = serverPhp.GetServerFriendsData();
+		URLVariables reply = null;
+		next.ServerResponseForQueuedMessage += (inSender, inArgs) => reply = inArgs.data;
+
+		Assert.Equal(dropped.ScriptVars.checkSeq, next.ScriptVars.checkSeq);
+		Assert.True(Run(serverPhp, () => reply != null, 10f));
+		Run(serverPhp, () => false, 1f);
+		Assert.Equal(0, droppedReplies);
+		Assert.Equal("ok", reply.getSingleValue("result"));
+	}
+
+	[Fact]
+	public void FailedNormalMessageIsDroppedAndGuaranteedOneSentAgain()
+	{
+		string serverUrl = GameHarness.Server.PrefixUrl;
+		List<string> output = new List<string>();
+		ServerInterfaceClass serverPhp = NewServerInterface(output);
+		bool normalAnswered = false;
+		URLVariables guaranteedReply = null;
+		try
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", ClosedPortUrl());
+			serverPhp.GetServerFriendsData().ServerResponseForQueuedMessage += delegate { normalAnswered = true; };
+			serverPhp.GetGameStartData().ServerResponseForQueuedMessage += (inSender, inArgs) => guaranteedReply = inArgs.data;
+			Assert.True(Run(serverPhp, () => output.Exists(x => x.Contains("GetGameStartData.php failed")), 30f));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+		}
+
+		Assert.True(Run(serverPhp, () => guaranteedReply != null, 20f));
+		Assert.Equal("ok", guaranteedReply.getSingleValue("result"));
+		Assert.False(normalAnswered);
+	}
+
+	[Fact]
+	public void CacheLoaderOutcomes()
+	{
+		GameServerHost server = GameHarness.Server;
+		EngineLoop.Reset();
+		string run = Guid.NewGuid().ToString("N");
+		byte[] pondData = System.IO.File.ReadAllBytes(System.IO.Path.Combine(AppContext.BaseDirectory, "cdn", "PondData.json"));
+		byte[] olderCopy = Encoding.UTF8.GetBytes("{}");
+		NORRATRACache.WriteIntoNORRATRACache("server_file_stale" + run, olderCopy);
+		Dictionary<string, WWWCacheLoader.FileLoadOutcome> outcomes = new Dictionary<string, WWWCacheLoader.FileLoadOutcome>();
+		Dictionary<string, byte[]> bytes = new Dictionary<string, byte[]>();
+		WWWCacheLoader.FileLoadCompleteHandler done = (inName, inBytes, inOutcome, inMsg) =>
+		{
+			outcomes[inName] = inOutcome;
+			bytes[inName] = inBytes;
+		};
+		Action<string, string, string> loadFrom = (inName, inUrl, inHash) =>
+		{
+			JSONClass table = JSON.Parse("{\"" + inName + "\": {\"url\": \"" + inUrl + "\", \"hash\": \"" + inHash + "\"}}").AsObject;
+			WWWCacheLoader.ProcessCacheTableData(table);
+			WWWCacheLoader.LoadFromCacheOrDownload(inName, done, 2, 5f);
+			Assert.True(GameHarness.RunUntil(() => outcomes.ContainsKey(inName), 15f));
+		};
+		string pondHash = Convert.ToHexString(MD5.HashData(pondData)).ToLowerInvariant();
+
+		loadFrom("fresh" + run, "PondData.json", pondHash);
+		Assert.Equal(WWWCacheLoader.FileLoadOutcome.SUCCESSFUL_DOWNLOAD, outcomes["fresh" + run]);
+		Assert.Equal(pondData, NORRATRACache.ReadFromNORRATRACache("server_file_fresh" + run));
+
+		// Once cached with the listed hash, the copy is used without a download.
+		outcomes.Clear();
+		loadFrom("fresh" + run, "missing.json", pondHash);
+		Assert.Equal(WWWCacheLoader.FileLoadOutcome.SUCCESSFUL_DOWNLOAD, outcomes["fresh" + run]);
+		Assert.Equal(pondData, bytes["fresh" + run]);
+
+		loadFrom("stale" + run, "PondData.json", "0123456789abcdef0123456789abcdef");
+		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_HASH_MISMATCH, outcomes["stale" + run]);
+		Assert.Equal(olderCopy, bytes["stale" + run]);
+		Assert.Equal(olderCopy, NORRATRACache.ReadFromNORRATRACache("server_file_stale" + run));
+
+		loadFrom("gone" + run, "missing.json", pondHash);
+		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_DOWNLOAD_FAILED, outcomes["gone" + run]);
+		Assert.Null(bytes["gone" + run]);
+
+		WWWCacheLoader.LoadFromCacheOrDownload("unlisted" + run, done);
+		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_FAILED_TO_RETRIEVE_URL_AND_HASH, outcomes["unlisted" + run]);
+	}
+
+	[Fact]
+	public void UnauthorisedStartDataStopsTheStartWithNoRetry()
+	{
+		GameHarness.CreateGame();
+		ServerInterfaceClass serverPhp = GameClass.Obj.ServerPhp;
+		Assert.True(GameHarness.RunUntil(() => serverPhp.DoesServerMessageQueueContainGetGameStartData(), 20f));
+		ServerMessageQueueClass queue = (ServerMessageQueueClass)typeof(ServerInterfaceClass).GetField("_messageQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(serverPhp);
+
+		queue.FirstQueuedMessage.FireServerResponse(new URLVariables("result=ok_unauthorized"));
+		GameHarness.RunFor(25f);
+
+		Assert.NotNull(GameHarness.FindAlert("not authorised"));
+		Assert.Null(GameHarness.FindAlertButton("Retry"));
+		Assert.Equal(0, GameHarness.StartGameCount);
+	}
+
+	[Fact]
+	public void TickReplyReanchorsAClockThatDrifted()
+	{
+		GameHarness.StartGame();
+		GameClass game = GameClass.Obj;
+		for (int i = 0; i < 50; i++)
+		{
+			EngineLoop.RunFrame(1f);
+		}
+		Assert.True(game.ServerTimeNow - GameWorld.Now > 45);
+
+		game.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => game.GameData.SentSessionQueue.Count == 0, 10f));
+		Assert.InRange(game.ServerTimeNow - GameWorld.Now, -2, 2);
+	}
+
+	[Fact]
+	public void AtMostTenErrorReportsReachTheServerPerStart()
+	{
+		GameHarness.StartGame();
+		Player player = GameHarness.Server.World.PlayerOfDevice(GameClass.Obj.GameData.PlayerProfile.Uid);
+
+		Func<int> reports = () =>
+		{
+			lock (GameHarness.Server.World)
+			{
+				return player.ErrorReports.FindAll(x => x.StartsWith("rules test")).Count;
+			}
+		};
+
+		for (int i = 0; i < 12; i++)
+		{
+			GameClass.HandleError("rules test " + i, true);
+		}
+		Assert.True(GameHarness.RunUntil(() => reports() >= 10, 10f));
+		GameHarness.RunFor(1f);
+		Assert.Equal(10, reports());
+	}
+}
