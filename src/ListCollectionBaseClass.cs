@@ -97,6 +97,18 @@ public class ListCollectionBaseClass : MonoBehaviour
 		AdjustHeight();
 	}
 
+	/// <summary>
+	/// A new row made from the list's (inactive) row prefab, given its data and added at the end.
+	/// </summary>
+	public T AddItemFromPrefab<T>(T inPrefab, ListItemDataBaseClass inData) where T : ListItemBaseClass
+	{
+		T listItem = Instantiate(inPrefab, transform);
+		listItem.gameObject.SetActive(true);
+		listItem.Data = inData;
+		AddItem(listItem, false, true);
+		return listItem;
+	}
+
 	public void ReplaceData(int inIndex, ListItemDataBaseClass inData)
 	{
 		_listItems[inIndex].Data = inData;

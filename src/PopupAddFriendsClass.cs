@@ -41,11 +41,7 @@ public class PopupAddFriendsClass : PopupBaseClass
 
 	private void AddListItem(ListItemDataFriendClass inData)
 	{
-		ListItemAddFriendClass listItem = Instantiate(_listItemPrefab);
-		listItem.transform.SetParent(_friendsList.transform, false);
-		listItem.gameObject.SetActive(true);
-		listItem.Data = inData;
-		_friendsList.AddItem(listItem, false, true);
+		_friendsList.AddItemFromPrefab(_listItemPrefab, inData);
 	}
 
 	/// <summary>

@@ -57,11 +57,7 @@ public class PopupRestoreGameClass : PopupBaseClass
 		_accountsList.RunTimeReset();
 		foreach (ListItemDataAccountClass account in _accounts)
 		{
-			ListItemAccountClass listItem = Instantiate(_listItemPrefab);
-			listItem.transform.SetParent(_accountsList.transform, false);
-			listItem.gameObject.SetActive(true);
-			listItem.Data = account;
-			_accountsList.AddItem(listItem, false, true);
+			_accountsList.AddItemFromPrefab(_listItemPrefab, account);
 		}
 	}
 }

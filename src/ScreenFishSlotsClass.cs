@@ -46,11 +46,7 @@ public class ScreenFishSlotsClass : ScreenPanelBaseClass
 		int slotCount = Mathf.Max(gameData.FishSlotCount, gameData.FishList.Count);
 		for (int i = 0; i < slotCount; i++)
 		{
-			ListItemFishSlotClass listItem = Instantiate(_listItemPrefab);
-			listItem.transform.SetParent(_fishSlotsList.transform, false);
-			listItem.gameObject.SetActive(true);
-			listItem.Data = new ListItemDataFishSlotClass(i < gameData.FishList.Count ? gameData.FishList[i] : null, true);
-			_fishSlotsList.AddItem(listItem, false, true);
+			_fishSlotsList.AddItemFromPrefab(_listItemPrefab, new ListItemDataFishSlotClass(i < gameData.FishList.Count ? gameData.FishList[i] : null, true));
 		}
 	}
 }

@@ -49,11 +49,7 @@ public class ScreenGiftingKoiClass : ScreenPanelBaseClass
 		string actionLabel = Loc.T("Send", "IDS_SEND_GIFT");
 		foreach (UserProfileClass friend in GameClass.Obj.GameData.FriendsProfiles)
 		{
-			ListItemAddFriendClass listItem = Instantiate(_listItemPrefab);
-			listItem.transform.SetParent(_friendsList.transform, false);
-			listItem.gameObject.SetActive(true);
-			listItem.Data = new ListItemDataFriendClass(actionLabel, false, friend.Name, friend.Uid, friend.PictureUrl, friend);
-			_friendsList.AddItem(listItem, false, true);
+			_friendsList.AddItemFromPrefab(_listItemPrefab, new ListItemDataFriendClass(actionLabel, false, friend.Name, friend.Uid, friend.PictureUrl, friend));
 		}
 	}
 

@@ -58,13 +58,9 @@ public class ScreenInboxClass : ScreenPanelBaseClass
 			{
 				continue;
 			}
-			ListItemInboxItemClass listItem = Instantiate(_listItemPrefab);
-			listItem.transform.SetParent(_inboxList.transform, false);
-			listItem.gameObject.SetActive(true);
+			ListItemInboxItemClass listItem = _inboxList.AddItemFromPrefab(_listItemPrefab, new ListItemDataInboxItemClass(inboxItem));
 			listItem.transform.Find("_acceptButton").GetComponent<Button>().onClick.AddListener(listItem.AcceptItemHandler);
 			listItem.transform.Find("_deleteButton").GetComponent<Button>().onClick.AddListener(listItem.DeleteItemHandler);
-			listItem.Data = new ListItemDataInboxItemClass(inboxItem);
-			_inboxList.AddItem(listItem, false, true);
 		}
 		UpdateInboxCount();
 	}

@@ -104,11 +104,7 @@ public class ScreenRankingBaseClass : ScreenPanelBaseClass
 
 	private void AddListItem(ListItemDataRankingClass inData)
 	{
-		ListItemRankingClass listItem = Instantiate(_listItemPrefab);
-		listItem.transform.SetParent(_listCollection.transform, false);
-		listItem.gameObject.SetActive(true);
-		listItem.Data = inData;
-		_listCollection.AddItem(listItem, false, true);
+		_listCollection.AddItemFromPrefab(_listItemPrefab, inData);
 	}
 
 	/// <summary>
