@@ -43,11 +43,7 @@ public static class GameHarness
 		{
 			if (_server == null)
 			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				string url = "http://127.0.0.1:" + port + "/";
+				string url = FreeLoopbackUrl();
 				// Read once by the game's statics, so it is set before anything touches them.
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 				_server = GameServerHost.Start(url);
@@ -59,6 +55,18 @@ public static class GameHarness
 			}
 			return _server;
 		}
+	}
+
+	/// <summary>
+	/// An address on loopback where nothing listens now.
+	/// </summary>
+	public static string FreeLoopbackUrl()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port + "/";
 	}
 
 	/// <summary>

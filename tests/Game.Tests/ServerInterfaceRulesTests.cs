@@ -43,15 +43,6 @@ public class ServerInterfaceRulesTests
 		}, inSeconds);
 	}
 
-	private static string ClosedPortUrl()
-	{
-		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return "http://127.0.0.1:" + port + "/";
-	}
-
 	[Fact]
 	public void ReplyToAMessageDroppedByAResetReachesNoOne()
 	{
@@ -82,7 +73,7 @@ public class ServerInterfaceRulesTests
 		URLVariables guaranteedReply = null;
 		try
 		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", ClosedPortUrl());
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameHarness.FreeLoopbackUrl());
 			serverPhp.GetServerFriendsData().ServerResponseForQueuedMessage += delegate { normalAnswered = true; };
 			serverPhp.GetGameStartData().ServerResponseForQueuedMessage += (inSender, inArgs) => guaranteedReply = inArgs.data;
 			Assert.True(Run(serverPhp, () => output.Exists(x => x.Contains("GetGameStartData.php failed")), 30f));

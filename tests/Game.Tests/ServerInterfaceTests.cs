@@ -104,11 +104,7 @@ public class ServerInterfaceTests
 		EventHandler failed = delegate { failureRaised = true; };
 		try
 		{
-			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			int closedPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + closedPort + "/");
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameHarness.FreeLoopbackUrl());
 			GameClass.ServerInitialiseFailedEvent += failed;
 			GameHarness.CreateGame();
 

@@ -39,7 +39,7 @@ public class UtilsRulesTests
 	public void URLLoaderPausesAfterAnErrorThenTriesAgain()
 	{
 		UtilsTests.FreshEngine();
-		string url = "http://127.0.0.1:" + UtilsTests.FreePort() + "/";
+		string url = GameHarness.FreeLoopbackUrl();
 		URLLoader loader = URLLoader.Make(url + "tick", 3, 5f, null, false);
 		string replyText = null;
 		float answeredAt = -1f;
@@ -101,7 +101,7 @@ public class UtilsRulesTests
 		// so after the fifth error (at 8 s) the next pause would pass the limit and the loader stops,
 		// keeping the request's own error.
 		float closedFailedAt = -1f;
-		URLLoader closed = URLLoader.Make("http://127.0.0.1:" + UtilsTests.FreePort() + "/", 10, 1f, null, false);
+		URLLoader closed = URLLoader.Make(GameHarness.FreeLoopbackUrl(), 10, 1f, null, false);
 		closed.LoadFailedEvent += (sender, args) => closedFailedAt = Time.time;
 		float start = Time.time;
 		closed.Load();

@@ -127,15 +127,6 @@ public class UtilsTests
 		Assert.Equal(uid, PlatformInterfaceClass.Uid);
 	}
 
-	internal static int FreePort()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
-	}
-
 	// Runs frames at about real speed until the loader reports, as the request completes on another thread.
 	private static void RunUntil(Func<bool> inDone)
 	{
@@ -151,7 +142,7 @@ public class UtilsTests
 	public void URLLoaderFetchesAReplyFromTheServer()
 	{
 		FreshEngine();
-		string url = "http://127.0.0.1:" + FreePort() + "/";
+		string url = GameHarness.FreeLoopbackUrl();
 		using (HttpListener listener = new HttpListener())
 		{
 			listener.Prefixes.Add(url);
@@ -178,7 +169,7 @@ public class UtilsTests
 	public void URLLoaderReportsAFailureForAClosedPort()
 	{
 		FreshEngine();
-		URLLoader loader = URLLoader.Make("http://127.0.0.1:" + FreePort() + "/", 1, 5f, null, false);
+		URLLoader loader = URLLoader.Make(GameHarness.FreeLoopbackUrl(), 1, 5f, null, false);
 		bool failed = false;
 		loader.LoadFailedEvent += (sender, args) => failed = true;
 		loader.Load();
