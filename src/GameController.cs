@@ -135,11 +135,12 @@ public class GameController : MonoBehaviour
 	{
 		if (GameClass.Obj != null)
 		{
-			GameClass.Obj.Deactivated = inPaused;
+			// The session is sent before deactivating, which stops ticking until the game resumes.
 			if (inPaused && GameClass.Obj.IsPondCreated)
 			{
 				GameClass.Obj.CommunicationsTickCheck();
 			}
+			GameClass.Obj.Deactivated = inPaused;
 		}
 	}
 

@@ -165,10 +165,9 @@ namespace GameServer
 					Hatch(inPlayer, Arg(inAction, 1), false, inNow);
 					break;
 				case "HATCH_NOW":
-					if (inPlayer.Pearls >= Arg(inAction, 2))
+					if (inPlayer.Pearls >= Arg(inAction, 2) && Hatch(inPlayer, Arg(inAction, 1), true, inNow))
 					{
 						inPlayer.Pearls -= Arg(inAction, 2);
-						Hatch(inPlayer, Arg(inAction, 1), true, inNow);
 					}
 					break;
 				case "NUKE_EGG":
@@ -347,9 +346,10 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A hatch that cannot happen is answered with empty genetics, which the client reports.
+		/// A hatch that cannot happen is answered with empty genetics, which the client reports, and
+		/// false.
 		/// </summary>
-		private void Hatch(Player inPlayer, int inEgid, bool inNow, int inTime)
+		private bool Hatch(Player inPlayer, int inEgid, bool inNow, int inTime)
 		{
 			JsonObject egg = inPlayer.Eggs.Find(x => (int)x["egid"] == inEgid);
 			bool ready = egg != null && (inNow || (int)egg["created"] + ServerData.Int(_data.PondData["eggIncubationSeconds"]) <= inTime);
@@ -369,6 +369,7 @@ namespace GameServer
 				}
 			}
 			inPlayer.Send("EGG", inEgid + "|" + (child != null ? Fish.Genetics(child) : string.Empty));
+			return child != null;
 		}
 
 		private void BuyDecorationWithEssence(Player inPlayer, int inTid, int inPrice)

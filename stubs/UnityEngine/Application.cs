@@ -67,9 +67,16 @@ namespace UnityEngine
 			get { return string.Empty; }
 		}
 
+		/// <summary>
+		/// The phone's language: UNITY_SYSTEM_LANGUAGE (a SystemLanguage name such as French) when set, else English.
+		/// </summary>
 		public static SystemLanguage systemLanguage
 		{
-			get { return SystemLanguage.English; }
+			get
+			{
+				SystemLanguage language;
+				return Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE"), out language) ? language : SystemLanguage.English;
+			}
 		}
 
 		public static NetworkReachability internetReachability

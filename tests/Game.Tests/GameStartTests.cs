@@ -127,19 +127,30 @@ public class GameStartTests
 	}
 
 	[Fact]
-	public void PausingStopsTheSessionAndResumingStartsANewOne()
+	public void PausingSendsTheSessionThenStaysQuietUntilResumed()
 	{
 		GameHarness.StartGame();
 		GeneticsClass fish = GameClass.Obj.GameData.CurrentPondFish;
 		PondSessionClass session = fish.Session;
+		GameServer.Player player = GameHarness.Server.World.PlayerOfDevice(GameClass.Obj.GameData.PlayerProfile.Uid);
+		Func<int> sessionsReceived = () => { lock (GameHarness.Server.World) { return player.SessionsProcessed.Count; } };
+		// A pause sends at most once per 10 s of game time.
+		GameHarness.RunUntil(() => Time.time >= 10f, 15f);
+		int receivedBefore = sessionsReceived();
 
 		GameController.Obj.OnApplicationPause(true);
 		Assert.True(GameClass.Obj.Deactivated);
 		Assert.False(AudioClass.SoundOn);
+		Assert.True(GameHarness.RunUntil(() => sessionsReceived() > receivedBefore, 5f), "The paused game did not send its session.");
+		Assert.True(session.IsCompleted);
+		int receivedOnPause = sessionsReceived();
+		GameHarness.RunFor(2f);
+		Assert.True(fish.Session.IsCompleted, "A session was opened while paused.");
+		Assert.Equal(receivedOnPause, sessionsReceived());
 
 		GameController.Obj.OnApplicationPause(false);
 		Assert.False(GameClass.Obj.Deactivated);
-		Assert.NotSame(session, fish.Session);
+		Assert.False(fish.Session.IsCompleted);
 	}
 
 	[Fact]

@@ -11,8 +11,8 @@ public class PondRulesTests
 		PondTestHelper.StartGame();
 		int white = GemDataClass.GemColourFromPreyID(12);
 
-		// Level 1 opened; its five items, the first one taken as prey 12, and one item too many.
-		GemProgressDataClass opened = new GemProgressDataClass("1-2^1-2^0-1^0-1^0-0^0-0^0-9");
+		// Level 1 opened; its three items, the first one taken as prey 12, and one item too many.
+		GemProgressDataClass opened = new GemProgressDataClass("1-2^1-2^0-1^0-1^0-9");
 		Assert.True(opened.Ready);
 		Assert.Equal(1, opened.PortalLevel);
 		Assert.True(opened.PortalOpened);
@@ -22,7 +22,7 @@ public class PondRulesTests
 		// The uncoloured gems take the colour of the prey that crafts them.
 		Assert.Equal(white | 1, opened.ResultDataForRow(0).id);
 		Assert.Equal(white | 1, opened.ItemIDForRow(1, true));
-		Assert.Equal("1-2^1-2^0-1^0-1^0-0^0-0", opened.ToString());
+		Assert.Equal("1-2^1-2^0-1^0-1", opened.ToString());
 
 		// Crafted but not opened, with only the first item saved.
 		GemProgressDataClass partial = new GemProgressDataClass("1-1^0-3");

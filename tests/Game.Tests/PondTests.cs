@@ -74,6 +74,30 @@ public class PondTests
 	}
 
 	[Fact]
+	public void HatchNowWithEveryKoiSlotFullIsRefusedAndCostsNoPearls()
+	{
+		PondTestHelper.StartGame();
+		PopupNewEggClass popup = OfferNewEgg(false);
+		Player player = PondTestHelper.ServerPlayer;
+		int pearls;
+		lock (GameHarness.Server.World)
+		{
+			player.FishSlots = player.FishList.Count;
+			pearls = player.Pearls;
+		}
+
+		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(popup, "_hatchNowButton"));
+		GameHarness.ClickAlertButton("Yes");
+
+		Assert.True(GameHarness.RunUntil(() => { lock (GameHarness.Server.World) { return player.ErrorReports.Exists(x => x.Contains("no fish data")); } }, 20f), "The client did not read the refusal.");
+		lock (GameHarness.Server.World)
+		{
+			Assert.Equal(pearls, player.Pearls);
+			Assert.Single(player.Eggs);
+		}
+	}
+
+	[Fact]
 	public void ReleasingTheNewEggTellsTheServerToDropIt()
 	{
 		PondTestHelper.StartGame();
@@ -124,7 +148,7 @@ public class PondTests
 	}
 
 	[Fact]
-	public void CraftingPopupCraftsAFullRowAndRefusesARowLackingItems()
+	public void CraftedGemFillsThePortalRowOfTheOpenPopupAndARowLackingItemsIsRefused()
 	{
 		PondTestHelper.StartGame();
 		PondClass.Paused = true;
@@ -135,7 +159,15 @@ public class PondTests
 		popup.Show();
 		GameHarness.RunFor(1f);
 		CraftPanelClass row0 = CraftRow(popup, 0);
+		CraftPanelClass portalRow = CraftRow(popup, 1);
 		Assert.Equal("3/3", row0.Count01.text);
+
+		// The portal row still lacks its gem.
+		portalRow.CraftButton.onClick.Invoke();
+		GameHarness.RunFor(0.5f);
+		Assert.NotNull(GameHarness.FindAlert("You need to craft more gems"));
+		GameHarness.ClickAlertButton("OK");
+		Assert.False(PondTestHelper.SessionsHold("CRAFT|1"));
 
 		row0.CraftButton.onClick.Invoke();
 		GameHarness.RunFor(2f);
@@ -143,15 +175,8 @@ public class PondTests
 		Assert.True(PondTestHelper.SessionsHold("CRAFT|0"));
 		Assert.Equal("0/3", row0.Count01.text);
 		Assert.Equal("0/3", row0.Count02.text);
-		CraftPanelClass row1 = CraftRow(popup, 1);
-		Assert.Equal("1/1", row1.Count01.text);
-
-		// The second row still lacks its prey.
-		row1.CraftButton.onClick.Invoke();
-		GameHarness.RunFor(0.5f);
-		Assert.NotNull(GameHarness.FindAlert("You need to catch more prey"));
-		Assert.False(PondTestHelper.SessionsHold("CRAFT|1"));
-		Assert.Equal("1/1", row1.Count01.text);
+		Assert.Equal("1/1", portalRow.Count02.text);
+		Assert.True(GameHarness.RunUntil(() => portalRow.CraftButton.transform.localScale.x > 1f, 1f), "Activate does not pulse.");
 	}
 
 	[Fact]
@@ -162,13 +187,12 @@ public class PondTests
 		GeneticsClass genetics = PondClass.Obj.Fish.Genetics;
 		EatPreyForRow(genetics.Gems, 0);
 		genetics.Gems.row3_CraftGem(0);
-		PondClass.Obj.PreyEaten(genetics.Gems.row3_ItemIDForRow(1, false));
 
 		GeneticsClass loaded = GeneticsClass.MakeFromString(genetics.ToString());
 
 		Assert.Equal(genetics.Gems.ToString(), loaded.Gems.ToString());
+		Assert.Equal(0, loaded.Gems.row3_ItemCollectedForRow(0, true));
 		Assert.Equal(1, loaded.Gems.row3_ItemCollectedForRow(1, true));
-		Assert.Equal(1, loaded.Gems.row3_ItemCollectedForRow(1, false));
 	}
 
 	/// <summary>

@@ -68,31 +68,22 @@ public class ServerInterfaceTests
 	}
 
 	[Fact]
-	public void LanguageFileIsDownloadedThroughTheCacheAndReadByLoc()
+	public void GameStartedInFrenchReadsTheFrenchLanguageFileThroughTheCache()
 	{
-		GameServerHost server = GameHarness.Server;
-		EngineLoop.Reset();
-		JSONNode json = null;
-		new ServerInterfaceClass(null, null).Initialise(inLoader => json = JSON.Parse(inLoader.www.downloadHandler.text));
-		Assert.True(GameHarness.RunUntil(() => json != null, 10f));
-		WWWCacheLoader.ProcessCacheTableData(json["clientVersions"].AsObject);
-
-		FieldInfo language = typeof(Loc).GetField("_language", BindingFlags.NonPublic | BindingFlags.Static);
-		FieldInfo loaded = typeof(Loc).GetField("_loadedForGetterSetterOnly", BindingFlags.NonPublic | BindingFlags.Static);
+		Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
 		try
 		{
-			language.SetValue(null, "fr");
-			loaded.SetValue(null, false);
-			Loc.Load(GameClass.ProcessServerFileLoadResult);
+			GameHarness.CreateGame();
+			Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("Achats intégrés") != null, 60f), "No French in-app purchase notice.");
+			GameHarness.ClickAlertButton("OK");
+			Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount > 0, 20f));
 
-			Assert.True(GameHarness.RunUntil(() => Loc.Loaded, 10f));
 			Assert.Equal("Réessayer", Loc.T("Retry", "IDS_RETRY"));
 			Assert.NotNull(NORRATRACache.ReadFromNORRATRACache("server_file_Carpe_fr.xml"));
 		}
 		finally
 		{
-			language.SetValue(null, "en");
-			loaded.SetValue(null, false);
+			Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
 		}
 	}
 
