@@ -1,7 +1,8 @@
 /*
- * The game's Facebook wrapper. Facebook sign-in is a service this build cannot reach, so the
- * player is never connected: Connect reports back at once, not connected, and the friend lists
- * stay empty.
+ * The game's Facebook wrapper, standing in for the Facebook SDK. Connect signs in at once as a
+ * stand-in account: its uid is the FACEBOOK_UID setting (when unset, one made from the device id)
+ * and it has no picture. GetFriendProfiles answers the friends named by the FACEBOOK_FRIEND_UIDS
+ * setting (comma-separated uids). Nothing is fetched from outside this machine.
  */
 using System;
 using System.Collections.Generic;
@@ -10,6 +11,9 @@ using UnityEngine;
 
 public class FacebookClass
 {
+	private const string UID_SETTING = "FACEBOOK_UID";
+	private const string FRIEND_UIDS_SETTING = "FACEBOOK_FRIEND_UIDS";
+
 	/// <summary>
 	/// Raised when a connect attempt has ended; Connected tells how.
 	/// </summary>
@@ -44,11 +48,17 @@ public class FacebookClass
 		Initialised = true;
 	}
 
+	/// <summary>
+	/// Signs in at once as the stand-in account.
+	/// </summary>
 	public void Connect()
 	{
-		Debug.Log("Facebook sign-in is not available");
-		Connected = false;
+		string uid = Environment.GetEnvironmentVariable(UID_SETTING);
+		SocialPlatformUid = string.IsNullOrEmpty(uid) ? "fb" + PlatformInterfaceClass.DeviceId : uid;
+		MyPictureURL = null;
+		Connected = true;
 		Connecting = false;
+		Debug.Log("Facebook: signed in as " + SocialPlatformUid);
 		if (FacebookConnectedHandler != null)
 		{
 			FacebookConnectedHandler(this, EventArgs.Empty);
@@ -63,10 +73,28 @@ public class FacebookClass
 	}
 
 	/// <summary>
-	/// Ends with FriendProfilesReceived; without a connection the lists stay empty.
+	/// Ends with FriendProfilesReceived; the lists hold one profile for each uid of the friends
+	/// setting, and none without a connection.
 	/// </summary>
 	public void GetFriendProfiles()
 	{
+		FriendsPlatformUids.Clear();
+		FriendsSocialDataList.Clear();
+		string friendUids = Environment.GetEnvironmentVariable(FRIEND_UIDS_SETTING);
+		if (Connected && !string.IsNullOrEmpty(friendUids))
+		{
+			foreach (string entry in friendUids.Split(','))
+			{
+				string friendUid = entry.Trim();
+				if (friendUid.Length > 0)
+				{
+					UserProfileClass profile = new UserProfileClass();
+					profile.PlatformId = friendUid;
+					FriendsPlatformUids.Add(friendUid);
+					FriendsSocialDataList.Add(profile);
+				}
+			}
+		}
 		if (FriendProfilesReceived != null)
 		{
 			FriendProfilesReceived(this, EventArgs.Empty);

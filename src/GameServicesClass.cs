@@ -1,6 +1,7 @@
 /*
- * The game's Google Play Games wrapper. The sign-in service is not reachable in this build, so the
- * player is never authenticated and nothing is sent to it.
+ * The game's Google Play Games wrapper, standing in for that SDK. Initialise signs in at once as a
+ * stand-in player whose id is made from the device id and raises ServiceConnectedEvent;
+ * achievement and leaderboard updates are logged as sent. Nothing leaves this machine.
  */
 using System;
 using lib.utils;
@@ -20,21 +21,27 @@ public static class GameServicesClass
 	public static void Initialise(HandleErrorDelegate inHandleError)
 	{
 		Initialised = true;
-		Debug.Log("Game services sign-in is not available");
+		Id = "g" + PlatformInterfaceClass.DeviceId;
+		Authenticated = true;
+		Debug.Log("Game services: signed in as " + Id);
+		if (ServiceConnectedEvent != null)
+		{
+			ServiceConnectedEvent(null, EventArgs.Empty);
+		}
 	}
 
 	public static void UnlockAchievement(string inAchievementId)
 	{
-		Debug.Log("Game services not signed in; achievement " + inAchievementId + " not sent");
+		Debug.Log("Game services: achievement " + inAchievementId + " unlocked, sent");
 	}
 
 	public static void UpdateAchievementProgress(string inAchievementId, float inProgress)
 	{
-		Debug.Log("Game services not signed in; achievement " + inAchievementId + " progress not sent");
+		Debug.Log("Game services: achievement " + inAchievementId + " progress " + inProgress + ", sent");
 	}
 
 	public static void UpdateLeaderboardScore(string inLeaderboardId, float inScore)
 	{
-		Debug.Log("Game services not signed in; leaderboard " + inLeaderboardId + " not sent");
+		Debug.Log("Game services: leaderboard " + inLeaderboardId + " score " + inScore + ", sent");
 	}
 }

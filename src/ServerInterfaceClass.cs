@@ -211,9 +211,17 @@ public class ServerInterfaceClass
 		return QueueRequest(PHP_GET_GAMES_MATCHING_SOCIAL_IDS, "GetGamesMatchingSocialIDs", vars, DeliveryType.Normal);
 	}
 
+	/// <summary>
+	/// Sends the signed-in player's Facebook friends, so the server can find those who play.
+	/// </summary>
 	public QueuedServerMessageClass GetServerFriendsData()
 	{
-		QueuedServerMessageClass msg = QueueRequest(PHP_GET_SERVER_FRIENDS_DATA, "GetServerFriendsData", new URLVariables(), DeliveryType.Normal);
+		URLVariables vars = new URLVariables();
+		if (FacebookClass.Obj.Connected)
+		{
+			vars.setSingleValue("fbids", string.Join(",", FacebookClass.Obj.FriendsPlatformUids));
+		}
+		QueuedServerMessageClass msg = QueueRequest(PHP_GET_SERVER_FRIENDS_DATA, "GetServerFriendsData", vars, DeliveryType.Normal);
 		msg.ServerResponseForQueuedMessage += delegate(object inSender, ServerResponseEventArgs inArgs)
 		{
 			if (ServerResponseGetServerFriendsData != null)

@@ -98,6 +98,7 @@ namespace GameServer
 				case "GetGamesMatchingSocialIDs.php":
 					return GetGamesMatchingSocialIDs(player, Field(inFields, "fbid"), Field(inFields, "gpgid"));
 				case "GetServerFriendsData.php":
+					AddFacebookFriends(player, Field(inFields, "fbids"));
 					return Vars("result", "ok", "friends", FriendsJson(player).ToJsonString());
 				case "AddFriend.php":
 					return AddFriend(player, Field(inFields, "friendUid"));
@@ -364,6 +365,25 @@ namespace GameServer
 				}
 			}
 			return friends;
+		}
+
+		/// <summary>
+		/// The players whose Facebook uid is among inFacebookUids (comma-separated) become friends.
+		/// </summary>
+		private void AddFacebookFriends(Player inPlayer, string inFacebookUids)
+		{
+			if (string.IsNullOrEmpty(inFacebookUids))
+			{
+				return;
+			}
+			List<string> facebookUids = new List<string>(inFacebookUids.Split(','));
+			foreach (Player other in _players.Values)
+			{
+				if (other != inPlayer && other.FacebookUid != null && facebookUids.Contains(other.FacebookUid))
+				{
+					AddFriend(inPlayer, other.Uid);
+				}
+			}
 		}
 
 		/// <summary>

@@ -237,6 +237,9 @@ public static class GameHarness
 			info.SetValue(null, info.FieldType == typeof(bool) ? (object)false : null);
 		}
 		AdsManager.Obj = null;
+		typeof(FacebookClass).GetField("_obj", STATIC_FIELDS).SetValue(null, null);
+		typeof(GameServicesClass).GetProperty("Initialised").SetValue(null, false);
+		ClearEvent(typeof(GameServicesClass), "ServiceConnectedEvent");
 		foreach (string bundleName in ASSETBUNDLE_NAMES)
 		{
 			if (AssetBundleManager.IsAssetBundleLoaded(bundleName))

@@ -161,22 +161,45 @@ public class ShopSocialTests
 		return interstitial;
 	}
 
-	[Fact]
-	public void FriendsScreenListsTheFriendsTheServerReturns()
+	/// <summary>
+	/// Starts a new player and signs in to Facebook with the friends screen's connect button, as
+	/// inUid with the friends inFriendUids; the caller resets both settings.
+	/// </summary>
+	private static ScreenFriendsClass StartSignedIn(string inUid, string inFriendUids)
 	{
+		Environment.SetEnvironmentVariable("FACEBOOK_UID", inUid);
+		Environment.SetEnvironmentVariable("FACEBOOK_FRIEND_UIDS", inFriendUids);
 		GameHarness.StartGame();
-		Player friend = NewServerPlayer();
-		friend.Name = "Mika";
-		lock (GameHarness.Server.World)
-		{
-			ServerPlayer().Friends.Add(friend.Uid);
-		}
-
-		GameClass.Obj.GetServerFriendsData(15f);
-		Assert.True(GameHarness.RunUntil(() => GameClass.Obj.ServerFriendsData.Count == 1, 10f));
 		ScreenFriendsClass screen = OpenScreen<ScreenFriendsClass>();
+		screen.transform.Find("_connectFbButton").GetComponent<RipplingButtonClass>().onClick.Invoke();
+		Assert.True(GameHarness.RunUntil(() => ServerPlayer().FacebookUid == inUid, 10f));
+		return screen;
+	}
 
-		Assert.Contains(Rows<ListItemRankingClass>(screen), x => ((ListItemDataRankingClass)x.Data).Uid == friend.Uid && ((ListItemDataRankingClass)x.Data).Label == "Mika");
+	private static void ResetFacebookSettings()
+	{
+		Environment.SetEnvironmentVariable("FACEBOOK_UID", null);
+		Environment.SetEnvironmentVariable("FACEBOOK_FRIEND_UIDS", null);
+	}
+
+	[Fact]
+	public void FriendsScreenListsTheFacebookFriendWhoPlays()
+	{
+		string uidA = "fb" + Guid.NewGuid().ToString("N");
+		string uidB = "fb" + Guid.NewGuid().ToString("N");
+		try
+		{
+			StartSignedIn(uidA, uidB);
+			Player playerA = ServerPlayer();
+			ScreenFriendsClass screen = StartSignedIn(uidB, uidA);
+
+			Assert.True(GameHarness.RunUntil(() => Rows<ListItemRankingClass>(screen).Exists(x => ((ListItemDataRankingClass)x.Data).Uid == playerA.Uid), 10f));
+			Assert.Contains(ServerPlayer().Uid, playerA.Friends);
+		}
+		finally
+		{
+			ResetFacebookSettings();
+		}
 	}
 
 	[Fact]
