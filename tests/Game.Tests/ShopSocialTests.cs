@@ -40,14 +40,6 @@ public class ShopSocialTests
 		return GameController.Obj.GetScreen<T>();
 	}
 
-	private static Player NewServerPlayer()
-	{
-		lock (GameHarness.Server.World)
-		{
-			return GameHarness.Server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"), null);
-		}
-	}
-
 	[Fact]
 	public void EssenceShopListsTheItemDataProductsWithTheirPrices()
 	{
@@ -162,6 +154,14 @@ public class ShopSocialTests
 	}
 
 	/// <summary>
+	/// Taps the button that the screen's field inButton holds.
+	/// </summary>
+	private static void Tap(MonoBehaviour inScreen, string inButton)
+	{
+		inScreen.transform.Find(inButton).GetComponent<RipplingButtonClass>().onClick.Invoke();
+	}
+
+	/// <summary>
 	/// Starts a new player and signs in to Facebook with the friends screen's connect button, as
 	/// inUid with the friends inFriendUids; the caller resets both settings.
 	/// </summary>
@@ -171,7 +171,7 @@ public class ShopSocialTests
 		Environment.SetEnvironmentVariable("FACEBOOK_FRIEND_UIDS", inFriendUids);
 		GameHarness.StartGame();
 		ScreenFriendsClass screen = OpenScreen<ScreenFriendsClass>();
-		screen.transform.Find("_connectFbButton").GetComponent<RipplingButtonClass>().onClick.Invoke();
+		Tap(screen, "_connectFbButton");
 		Assert.True(GameHarness.RunUntil(() => ServerPlayer().FacebookUid == inUid, 10f));
 		return screen;
 	}
@@ -203,22 +203,39 @@ public class ShopSocialTests
 	}
 
 	[Fact]
-	public void AccountRowRestoresThatAccount()
+	public void RestoreButtonListsTheOtherGameOfTheSameAccountAndRestoresIt()
 	{
-		GameHarness.StartGame();
-		Player account = NewServerPlayer();
-		account.Pearls = 777;
-		GameObject rowObject = new GameObject("AccountRow", typeof(RectTransform));
-		ListItemAccountClass row = rowObject.AddComponent<ListItemAccountClass>();
-		row.Data = new ListItemDataAccountClass(account.Uid + "^0^777^3600");
+		string uid = "fb" + Guid.NewGuid().ToString("N");
+		try
+		{
+			StartSignedIn(uid, null);
+			Player account = ServerPlayer();
+			StartSignedIn(uid, null);
+			// Signing in offers the other game at once; the player closes the offer, then asks for it.
+			PopupRestoreGameClass popup = GameController.Obj.GetPopup<PopupRestoreGameClass>();
+			Assert.True(GameHarness.RunUntil(() => popup.isActiveAndEnabled, 10f));
+			Tap(popup, "_closeButton");
+			Assert.True(GameHarness.RunUntil(() => !popup.isActiveAndEnabled, 2f));
+			PopupAccountLoginClass login = GameController.Obj.GetPopup<PopupAccountLoginClass>();
+			login.Show();
+			GameHarness.RunFor(1f);
+			Tap(login, "_restoreButton");
 
-		row.GetComponentInChildren<RipplingButtonClass>().onClick.Invoke();
-		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Yes") != null, 2f));
-		GameHarness.ClickAlertButton("Yes");
+			Assert.True(GameHarness.RunUntil(() => popup.isActiveAndEnabled, 10f));
+			Assert.True(GameHarness.RunUntil(() => Rows<ListItemAccountClass>(popup).Count == 1, 10f));
+			ListItemAccountClass row = Rows<ListItemAccountClass>(popup)[0];
+			Assert.Equal(account.Uid, ((ListItemDataAccountClass)row.Data).Uid);
+			row.GetComponentInChildren<RipplingButtonClass>().onClick.Invoke();
+			Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Yes") != null, 2f));
+			GameHarness.ClickAlertButton("Yes");
 
-		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f));
-		Assert.Equal(777, GameClass.Obj.GameData.PremiumCurrency);
-		Assert.Same(account, ServerPlayer());
+			Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f));
+			Assert.Same(account, ServerPlayer());
+		}
+		finally
+		{
+			ResetFacebookSettings();
+		}
 	}
 
 	[Fact]
