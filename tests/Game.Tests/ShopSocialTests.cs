@@ -239,6 +239,32 @@ public class ShopSocialTests
 	}
 
 	[Fact]
+	public void AchievementsScreenShowsEachAchievementWithItsProgress()
+	{
+		GameHarness.StartGame();
+		GameDataClass gameData = GameClass.Obj.GameData;
+		for (int i = 0; i < 50; i++)
+		{
+			gameData.CurrentSession.AddPreyEaten(1);
+		}
+		GameClass.Obj.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => gameData.GetAchievementProgress(1) == 1, 10f));
+
+		ScreenAchievementsClass screen = OpenScreen<ScreenAchievementsClass>();
+
+		JSONArray achievements = GameClass.Obj.GameServicesData["achievements"].AsArray;
+		List<ListItemAchievementsClass> rows = Rows<ListItemAchievementsClass>(screen);
+		Assert.Equal(achievements.Count, rows.Count);
+		for (int i = 0; i < rows.Count; i++)
+		{
+			ListItemDataAchievementClass data = (ListItemDataAchievementClass)rows[i].Data;
+			Assert.Equal(achievements[i]["displayName"].Value, data.Name);
+			Assert.Equal(i == 1 ? 1 : 0, data.Progress);
+			Assert.Equal(i == 1, rows[i].transform.Find("_redDotImage").gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void DailyQuestFromTheStartDataIsShownProgressedAndClaimed()
 	{
 		GameHarness.StartGame();
