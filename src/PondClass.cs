@@ -177,6 +177,9 @@ public class PondClass : MonoBehaviour
 		_fish.AllowToStickOn = true;
 		if (genetics.Session == null || genetics.Session.IsCompleted)
 		{
+			// Actions queued before the pond started (a sign-in's id) keep their own session, closed
+			// here so that the koi's session follows it.
+			gameData.CloseLatestSession();
 			genetics.StartNewSession();
 		}
 		_pondCamera.Zoom = 1f;
