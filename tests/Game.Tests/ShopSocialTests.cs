@@ -40,14 +40,6 @@ public class ShopSocialTests
 		return GameController.Obj.GetScreen<T>();
 	}
 
-	private static Player NewServerPlayer()
-	{
-		lock (GameHarness.Server.World)
-		{
-			return GameHarness.Server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"), null);
-		}
-	}
-
 	[Fact]
 	public void EssenceShopListsTheItemDataProductsWithTheirPrices()
 	{
@@ -161,41 +153,115 @@ public class ShopSocialTests
 		return interstitial;
 	}
 
-	[Fact]
-	public void FriendsScreenListsTheFriendsTheServerReturns()
+	/// <summary>
+	/// Taps the button that the screen's field inButton holds.
+	/// </summary>
+	private static void Tap(MonoBehaviour inScreen, string inButton)
 	{
+		inScreen.transform.Find(inButton).GetComponent<RipplingButtonClass>().onClick.Invoke();
+	}
+
+	/// <summary>
+	/// Starts a new player and signs in to Facebook with the friends screen's connect button, as
+	/// inUid with the friends inFriendUids; the caller resets both settings.
+	/// </summary>
+	private static ScreenFriendsClass StartSignedIn(string inUid, string inFriendUids)
+	{
+		Environment.SetEnvironmentVariable("FACEBOOK_UID", inUid);
+		Environment.SetEnvironmentVariable("FACEBOOK_FRIEND_UIDS", inFriendUids);
 		GameHarness.StartGame();
-		Player friend = NewServerPlayer();
-		friend.Name = "Mika";
-		lock (GameHarness.Server.World)
-		{
-			ServerPlayer().Friends.Add(friend.Uid);
-		}
-
-		GameClass.Obj.GetServerFriendsData(15f);
-		Assert.True(GameHarness.RunUntil(() => GameClass.Obj.ServerFriendsData.Count == 1, 10f));
 		ScreenFriendsClass screen = OpenScreen<ScreenFriendsClass>();
+		Tap(screen, "_connectFbButton");
+		Assert.True(GameHarness.RunUntil(() => ServerPlayer().FacebookUid == inUid, 10f));
+		return screen;
+	}
 
-		Assert.Contains(Rows<ListItemRankingClass>(screen), x => ((ListItemDataRankingClass)x.Data).Uid == friend.Uid && ((ListItemDataRankingClass)x.Data).Label == "Mika");
+	private static void ResetFacebookSettings()
+	{
+		Environment.SetEnvironmentVariable("FACEBOOK_UID", null);
+		Environment.SetEnvironmentVariable("FACEBOOK_FRIEND_UIDS", null);
 	}
 
 	[Fact]
-	public void AccountRowRestoresThatAccount()
+	public void FriendsScreenListsTheFacebookFriendWhoPlays()
+	{
+		string uidA = "fb" + Guid.NewGuid().ToString("N");
+		string uidB = "fb" + Guid.NewGuid().ToString("N");
+		try
+		{
+			StartSignedIn(uidA, uidB);
+			Player playerA = ServerPlayer();
+			ScreenFriendsClass screen = StartSignedIn(uidB, uidA);
+
+			Assert.True(GameHarness.RunUntil(() => Rows<ListItemRankingClass>(screen).Exists(x => ((ListItemDataRankingClass)x.Data).Uid == playerA.Uid), 10f));
+			Assert.Contains(ServerPlayer().Uid, playerA.Friends);
+		}
+		finally
+		{
+			ResetFacebookSettings();
+		}
+	}
+
+	[Fact]
+	public void RestoreButtonListsTheOtherGameOfTheSameAccountAndRestoresIt()
+	{
+		string uid = "fb" + Guid.NewGuid().ToString("N");
+		try
+		{
+			StartSignedIn(uid, null);
+			Player account = ServerPlayer();
+			StartSignedIn(uid, null);
+			// Signing in offers the other game at once; the player closes the offer, then asks for it.
+			PopupRestoreGameClass popup = GameController.Obj.GetPopup<PopupRestoreGameClass>();
+			Assert.True(GameHarness.RunUntil(() => popup.isActiveAndEnabled, 10f));
+			Tap(popup, "_closeButton");
+			Assert.True(GameHarness.RunUntil(() => !popup.isActiveAndEnabled, 2f));
+			PopupAccountLoginClass login = GameController.Obj.GetPopup<PopupAccountLoginClass>();
+			login.Show();
+			GameHarness.RunFor(1f);
+			Tap(login, "_restoreButton");
+
+			Assert.True(GameHarness.RunUntil(() => popup.isActiveAndEnabled, 10f));
+			Assert.True(GameHarness.RunUntil(() => Rows<ListItemAccountClass>(popup).Count == 1, 10f));
+			ListItemAccountClass row = Rows<ListItemAccountClass>(popup)[0];
+			Assert.Equal(account.Uid, ((ListItemDataAccountClass)row.Data).Uid);
+			row.GetComponentInChildren<RipplingButtonClass>().onClick.Invoke();
+			Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Yes") != null, 2f));
+			GameHarness.ClickAlertButton("Yes");
+
+			Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f));
+			Assert.Same(account, ServerPlayer());
+		}
+		finally
+		{
+			ResetFacebookSettings();
+		}
+	}
+
+	[Fact]
+	public void AchievementsScreenShowsEachAchievementWithItsProgress()
 	{
 		GameHarness.StartGame();
-		Player account = NewServerPlayer();
-		account.Pearls = 777;
-		GameObject rowObject = new GameObject("AccountRow", typeof(RectTransform));
-		ListItemAccountClass row = rowObject.AddComponent<ListItemAccountClass>();
-		row.Data = new ListItemDataAccountClass(account.Uid + "^0^777^3600");
+		GameDataClass gameData = GameClass.Obj.GameData;
+		for (int i = 0; i < 50; i++)
+		{
+			gameData.CurrentSession.AddPreyEaten(1);
+		}
+		GameClass.Obj.CommunicationsTickHandler();
+		Assert.True(GameHarness.RunUntil(() => gameData.GetAchievementProgress(1) == 1, 10f));
 
-		row.GetComponentInChildren<RipplingButtonClass>().onClick.Invoke();
-		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlertButton("Yes") != null, 2f));
-		GameHarness.ClickAlertButton("Yes");
+		ScreenAchievementsClass screen = OpenScreen<ScreenAchievementsClass>();
 
-		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f));
-		Assert.Equal(777, GameClass.Obj.GameData.PremiumCurrency);
-		Assert.Same(account, ServerPlayer());
+		JSONArray achievements = GameClass.Obj.GameServicesData["achievements"].AsArray;
+		List<ListItemAchievementsClass> rows = Rows<ListItemAchievementsClass>(screen);
+		Assert.Equal(achievements.Count, rows.Count);
+		for (int i = 0; i < rows.Count; i++)
+		{
+			ListItemDataAchievementClass data = (ListItemDataAchievementClass)rows[i].Data;
+			Assert.Equal(achievements[i]["displayName"].Value, data.Name);
+			Assert.Equal(i == 1 ? 1 : 0, data.Progress);
+			Assert.Equal(i == 1, rows[i].transform.Find("_redDotImage").gameObject.activeSelf);
+		}
 	}
 
 	[Fact]
