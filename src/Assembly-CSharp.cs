@@ -24,6 +24,7 @@ using UnityEngine.Networking;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Rendering;
 using Debug = UnityEngine.Debug;
 using EventHandler = System.EventHandler;
 using EventArgs = System.EventArgs;

@@ -2362,8 +2362,9 @@ public class GameClass
             // A drift of more than 45 seconds rebases the realtime anchor so that ServerTimeNow
             // equals the server's 't'. Example: a start time of 1000000, realtime 500 and an
             // anchor of 12 give 1000488. With 't' at 1000600, the 112 second gap sets the anchor
-            // to 500 minus 600, that is -100, so ServerTimeNow becomes 1000600. The whole seconds
-            // are subtracted first, as a float holding a unix time is only exact to 128 seconds.
+            // to 1000500 minus 1000600, that is -100, so ServerTimeNow becomes 1000600.
+            // The whole seconds are subtracted first, as a float holding a unix time is only exact
+            // to 128 seconds.
             if (t.HasValue && Mathf.Abs(ServerTimeNow - t.Value) > 45)
             {
                 _unityRealTimeAtStartup = Time.realtimeSinceStartup - (t.Value - _serverTimeAtGameStart);

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 /// </summary>
 public class GemLevelDataClass
 {
-	public int portalLevel;
 	public List<GemLevelRowDataClass> rows = new List<GemLevelRowDataClass>();
 
 	public GemLevelDataClass(int inPortalLevel)
 	{
-		portalLevel = inPortalLevel;
 	}
 }

@@ -374,13 +374,7 @@ public class ListItemInboxItemClass : ListItemFishBaseClass
         ListItemDataInboxItemClass data = (ListItemDataInboxItemClass)Data;
         InboxItemClass inboxItem = data.InboxItem;
 
-        // A failed claim has had its error alert from GameClass, so no success message follows.
-        string claimResult = ((ServerResponseEventArgs)e).data.getSingleValue("CLAIM_INBOX_ITEM", true);
-        if (claimResult != null && claimResult.StartsWith("failed"))
-        {
-            inboxItem.PendingResponse = false;
-        }
-        else if (inboxItem.Type == InboxItemClass.ItemType.fish)
+        if (inboxItem.Type == InboxItemClass.ItemType.fish)
         {
             // If the rewards popup is on top, the stack beneath it is rewritten to main menu then
             // koi slots, so closing the popup lands on the koi list. Otherwise the player is asked

@@ -125,7 +125,7 @@ public static class PreyManagerClass
 	{
 		if (inPreyId % 5 == 0)
 		{
-			return new PreyRawAttributesClass(EffectsClass.UNIQUE_SPEED_BOOST, 0.5f, 0f, inCurrentUpdateTick + SPEED_BOOST_MILLISECONDS);
+			return new PreyRawAttributesClass(EffectsClass.UNIQUE_SPEED_BOOST, 0.5f, inCurrentUpdateTick + SPEED_BOOST_MILLISECONDS);
 		}
 		return null;
 	}

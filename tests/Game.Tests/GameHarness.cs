@@ -238,6 +238,7 @@ public static class GameHarness
 		}
 		AdsManager.Obj = null;
 		typeof(FacebookClass).GetField("_obj", STATIC_FIELDS).SetValue(null, null);
+		typeof(IAP).GetField("_obj", STATIC_FIELDS).SetValue(null, null);
 		typeof(GameServicesClass).GetProperty("Initialised").SetValue(null, false);
 		ClearEvent(typeof(GameServicesClass), "ServiceConnectedEvent");
 		foreach (string bundleName in ASSETBUNDLE_NAMES)

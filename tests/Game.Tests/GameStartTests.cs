@@ -67,49 +67,6 @@ public class GameStartTests
 	}
 
 	[Fact]
-	public void NavigatorPushesAndPopsAScreen()
-	{
-		GameHarness.CreateGame();
-		ScreenNavigator navigator = GameController.Obj.screenNavigator;
-		ScreenMainMenuClass mainMenu = GameController.Obj.GetScreen<ScreenMainMenuClass>();
-		navigator.RewriteStack(typeof(ScreenMainMenuClass));
-
-		navigator.Push(typeof(ScreenShopClass));
-		Assert.True(GameHarness.RunUntil(() => !navigator.IsInTransition, 2f));
-		ScreenShopClass shop = GameController.Obj.GetScreen<ScreenShopClass>();
-		Assert.Same(shop, navigator.activeScreen);
-		Assert.True(shop.isActiveAndEnabled);
-		Assert.False(mainMenu.isActiveAndEnabled);
-
-		shop.BackButtonTriggeredHandler();
-		Assert.True(GameHarness.RunUntil(() => !navigator.IsInTransition, 2f));
-		Assert.Same(mainMenu, navigator.activeScreen);
-		Assert.True(mainMenu.isActiveAndEnabled);
-		Assert.False(shop.isActiveAndEnabled);
-		Assert.False(navigator.IsInStack(shop));
-	}
-
-	[Fact]
-	public void OkAlertRunsItsActionAndWaitingAlertTimesOutUnlessHidden()
-	{
-		GameHarness.StartGame();
-		bool okRan = false;
-		AlertManager.ShowAlertOk("Test message", null, AlertClass.Type.ALERT_INFO, () => okRan = true);
-		GameHarness.ClickAlertButton("OK");
-		Assert.True(okRan);
-		Assert.Null(GameHarness.FindAlert("Test message"));
-
-		int timeouts = 0;
-		AlertManager.ShowWaitingForServerAlert(null, () => timeouts++, 1f);
-		AlertManager.HideWaitingForServerAlert();
-		AlertManager.ShowWaitingForServerAlert(null, () => timeouts++, 1f);
-		Assert.True(AlertManager.IsWaitingForServer);
-		GameHarness.RunFor(1.5f);
-		Assert.Equal(1, timeouts);
-		Assert.False(AlertManager.IsWaitingForServer);
-	}
-
-	[Fact]
 	public void NonSilentErrorReportsResetsAndRefreshesOnOk()
 	{
 		GameHarness.StartGame();

@@ -73,6 +73,12 @@ public class ScreensAndPopupsRulesTests
 		Assert.Equal(1, secondTimeouts);
 		Assert.False(AlertManager.IsWaitingForServer);
 		Assert.Null(GameHarness.FindAlert("Second wait"));
+
+		// A hidden waiting alert's timeout never runs.
+		AlertManager.ShowWaitingForServerAlert("Third wait", () => secondTimeouts++, 1f);
+		AlertManager.HideWaitingForServerAlert();
+		GameHarness.RunFor(1.5f);
+		Assert.Equal(1, secondTimeouts);
 	}
 
 	private static void Settle(ScreenNavigator inNavigator)

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using GameServer;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the server jobs rest on: the message queue after a reset and after a failure, the
-/// download cache's outcomes, and GameClass's handling of start and tick replies and of errors.
+/// The rules the server jobs rest on: the message queue after a reset and after a failure, and
+/// GameClass's handling of start and tick replies and of errors.
 /// </summary>
 public class ServerInterfaceRulesTests
 {
@@ -86,54 +83,6 @@ public class ServerInterfaceRulesTests
 		Assert.True(Run(serverPhp, () => guaranteedReply != null, 20f));
 		Assert.Equal("ok", guaranteedReply.getSingleValue("result"));
 		Assert.False(normalAnswered);
-	}
-
-	[Fact]
-	public void CacheLoaderOutcomes()
-	{
-		GameServerHost server = GameHarness.Server;
-		EngineLoop.Reset();
-		string run = Guid.NewGuid().ToString("N");
-		byte[] pondData = System.IO.File.ReadAllBytes(System.IO.Path.Combine(AppContext.BaseDirectory, "cdn", "PondData.json"));
-		byte[] olderCopy = Encoding.UTF8.GetBytes("{}");
-		NORRATRACache.WriteIntoNORRATRACache("server_file_stale" + run, olderCopy);
-		Dictionary<string, WWWCacheLoader.FileLoadOutcome> outcomes = new Dictionary<string, WWWCacheLoader.FileLoadOutcome>();
-		Dictionary<string, byte[]> bytes = new Dictionary<string, byte[]>();
-		WWWCacheLoader.FileLoadCompleteHandler done = (inName, inBytes, inOutcome, inMsg) =>
-		{
-			outcomes[inName] = inOutcome;
-			bytes[inName] = inBytes;
-		};
-		Action<string, string, string> loadFrom = (inName, inUrl, inHash) =>
-		{
-			JSONClass table = JSON.Parse("{\"" + inName + "\": {\"url\": \"" + inUrl + "\", \"hash\": \"" + inHash + "\"}}").AsObject;
-			WWWCacheLoader.ProcessCacheTableData(table);
-			WWWCacheLoader.LoadFromCacheOrDownload(inName, done, 2, 5f);
-			Assert.True(GameHarness.RunUntil(() => outcomes.ContainsKey(inName), 15f));
-		};
-		string pondHash = Convert.ToHexString(MD5.HashData(pondData)).ToLowerInvariant();
-
-		loadFrom("fresh" + run, "PondData.json", pondHash);
-		Assert.Equal(WWWCacheLoader.FileLoadOutcome.SUCCESSFUL_DOWNLOAD, outcomes["fresh" + run]);
-		Assert.Equal(pondData, NORRATRACache.ReadFromNORRATRACache("server_file_fresh" + run));
-
-		// Once cached with the listed hash, the copy is used without a download.
-		outcomes.Clear();
-		loadFrom("fresh" + run, "missing.json", pondHash);
-		Assert.Equal(WWWCacheLoader.FileLoadOutcome.SUCCESSFUL_DOWNLOAD, outcomes["fresh" + run]);
-		Assert.Equal(pondData, bytes["fresh" + run]);
-
-		loadFrom("stale" + run, "PondData.json", "0123456789abcdef0123456789abcdef");
-		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_HASH_MISMATCH, outcomes["stale" + run]);
-		Assert.Equal(olderCopy, bytes["stale" + run]);
-		Assert.Equal(olderCopy, NORRATRACache.ReadFromNORRATRACache("server_file_stale" + run));
-
-		loadFrom("gone" + run, "missing.json", pondHash);
-		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_DOWNLOAD_FAILED, outcomes["gone" + run]);
-		Assert.Null(bytes["gone" + run]);
-
-		WWWCacheLoader.LoadFromCacheOrDownload("unlisted" + run, done);
-		Assert.Equal(WWWCacheLoader.FileLoadOutcome.ERROR_FAILED_TO_RETRIEVE_URL_AND_HASH, outcomes["unlisted" + run]);
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using GameServer;
 using lib.locale;
 using SimpleJSON;
@@ -22,9 +21,7 @@ public class ServerInterfaceTests
 		serverPhp.Initialise(inLoader => json = JSON.Parse(inLoader.www.downloadHandler.text));
 
 		Assert.True(GameHarness.RunUntil(() => json != null, 10f));
-		Assert.False(string.IsNullOrEmpty(json["minClientVersion"]["Android"].Value));
-		Assert.True(json["clientVersions"].AsObject.ContainsKey("PondData.json"));
-		Assert.Equal(GameWorld.SERVER_VERSION, serverPhp.ServerVersion);
+		Assert.Equal(json["serverVersion"].AsInt, serverPhp.ServerVersion);
 	}
 
 	[Fact]

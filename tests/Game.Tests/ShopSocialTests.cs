@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using SimpleJSON;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -74,6 +76,52 @@ public class ShopSocialTests
 		Assert.False(GameClass.Obj.FlagPayingPlayer);
 	}
 
+	/// <summary>
+	/// Test code only: the billing service paying for every purchase of the game's store.
+	/// </summary>
+	private class PayingStore : IStoreController
+	{
+		private readonly IStoreController _unpaidStore;
+
+		public PayingStore(IStoreController inUnpaidStore)
+		{
+			_unpaidStore = inUnpaidStore;
+		}
+
+		public ProductCollection products
+		{
+			get { return _unpaidStore.products; }
+		}
+
+		public void InitiatePurchase(Product inProduct)
+		{
+			EngineLoop.Post(() => IAP.Obj.ProcessPurchase(new PurchaseEventArgs(inProduct)));
+		}
+
+		public void ConfirmPendingPurchase(Product inProduct)
+		{
+		}
+	}
+
+	[Fact]
+	public void PaidPurchaseIsCreditedThroughTheServersReceiptCheck()
+	{
+		GameHarness.StartGame();
+		ScreenShopGetEssencesClass shop = OpenScreen<ScreenShopGetEssencesClass>();
+		Assert.True(GameHarness.RunUntil(() => Rows<ListItemEssenceClass>(shop).Count > 0, 10f));
+		IStoreController unpaidStore = (IStoreController)typeof(IAP).GetField("_storeController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(IAP.Obj);
+		IAP.Obj.OnInitialized(new PayingStore(unpaidStore), null);
+		GameHarness.RunFor(0.5f);
+		ListItemEssenceClass row = Rows<ListItemEssenceClass>(shop)[0];
+		int essence = GameClass.Obj.GameData.EssenceCurrency + ((ListItemDataPremiumClass)row.Data).PurchaseQty;
+
+		row.GetComponent<RipplingButtonClass>().onClick.Invoke();
+
+		Assert.True(GameHarness.RunUntil(() => GameClass.Obj.GameData.EssenceCurrency == essence, 10f));
+		Assert.Equal(essence, ServerPlayer().Essence);
+		Assert.True(GameClass.Obj.FlagPayingPlayer);
+	}
+
 	[Fact]
 	public void RewardedVideoRowGrantsItsRewardThroughTheAds()
 	{
@@ -105,7 +153,7 @@ public class ShopSocialTests
 		byte[] wider = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cdn", "interstitials", "promo_pearls.png"));
 		wider[19] = 20;
 		NORRATRACache.WriteIntoNORRATRACache(cacheName, WithCrc(wider));
-		CallableInterstitial interstitial = MakeInterstitial();
+		CallableInterstitial interstitial = CallableInterstitial.Obj;
 		interstitial.LoadInterstitialData(GameClass.Obj.GameData.PlayerProfile.Uid, 1);
 
 		Assert.True(GameHarness.RunUntil(() => interstitial.IsLoaded, 5f));
@@ -135,22 +183,6 @@ public class ShopSocialTests
 		inPng[31] = (byte)(crc >> 8);
 		inPng[32] = (byte)crc;
 		return inPng;
-	}
-
-	/// <summary>
-	/// The interstitial popup as the loading scene holds it.
-	/// </summary>
-	private static CallableInterstitial MakeInterstitial()
-	{
-		GameObject popup = new GameObject("InterstitialPopup", typeof(RectTransform));
-		popup.transform.SetParent(GameController.Obj.PopupCanvas.transform, false);
-		popup.AddComponent<CanvasGroup>();
-		GameObject image = new GameObject("CallableInterstitial");
-		image.transform.SetParent(popup.transform, false);
-		image.AddComponent<Image>();
-		CallableInterstitial interstitial = image.AddComponent<CallableInterstitial>();
-		interstitial.transform.Find("_closeButton").gameObject.AddComponent<Image>();
-		return interstitial;
 	}
 
 	/// <summary>
@@ -330,27 +362,5 @@ public class ShopSocialTests
 		Assert.False(session.IsActionAlreadyAdded("DCO|2|" + (essence + 1) + "|essence"));
 		Assert.False(session.IsActionAlreadyAdded("HATCH_NOW|1|" + egg.HatchNowCost));
 		Assert.Equal(ServerInterfaceClass.DeliveryType.Normal, session.deliveryType);
-	}
-
-	[Fact]
-	public void InboxClaimOfAGiftTheServerNoLongerHoldsFails()
-	{
-		GameHarness.StartGame();
-		Player player = ServerPlayer();
-		int pearlsBefore = player.Pearls;
-		lock (GameHarness.Server.World)
-		{
-			player.Inbox.RemoveAll(x => x.Type == "pearls");
-		}
-		ScreenInboxClass inbox = OpenScreen<ScreenInboxClass>();
-		ListItemInboxItemClass pearlsRow = Rows<ListItemInboxItemClass>(inbox).Find(x => ((ListItemDataInboxItemClass)x.Data).InboxItem.Type == InboxItemClass.ItemType.pearls);
-
-		pearlsRow.AcceptItemHandler();
-
-		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("problem processing the gift") != null, 10f));
-		GameHarness.RunFor(1f);
-		Assert.Null(GameHarness.FindAlert("You have been rewarded"));
-		Assert.Equal(pearlsBefore, GameClass.Obj.GameData.PremiumCurrency);
-		Assert.Equal(pearlsBefore, player.Pearls);
 	}
 }

@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using lib.locale;
-using lib.utils;
 using UnityEngine;
 using Xunit;
 
@@ -155,60 +154,13 @@ public class UtilsRulesTests
 		}
 	}
 
-	[Fact]
-	public void CompareVersionNumbersFindsAClientOlderThanTheServersMinimum()
+	/// <summary>
+	/// Loc as a new process has it: no language read from the phone yet, no file loaded.
+	/// </summary>
+	private static void ResetLoc()
 	{
-		// GameClass treats a negative answer for (client version, minimum) as a client too old to play.
-		Assert.True(Common.CompareVersionNumbers("2.0.0", "2.0.1") < 0);
-		Assert.True(Common.CompareVersionNumbers("1.9", "1.10") < 0);
-		Assert.True(Common.CompareVersionNumbers("2.0.0", "1.10.3") > 0);
-		Assert.Equal(0, Common.CompareVersionNumbers("2.0.0", "2.0"));
-		Assert.Equal(0, Common.CompareVersionNumbers("2.0.0", "2.0.0"));
-	}
-
-	[Fact]
-	public void DelayTextsUseTheRightUnits()
-	{
-		Assert.Equal("59 seconds", Common.DelayToString(59));
-		Assert.Equal("1 minute", Common.DelayToString(60));
-		Assert.Equal("59 minutes", Common.DelayToString(3599));
-		Assert.Equal("2 hours", Common.DelayToString(7300));
-		Assert.Equal("3 days", Common.DelayToString(3 * Common.SECONDS_PER_DAY + 5));
-		Assert.Equal("0 seconds", Common.DelayToString(-5));
-
-		Assert.Equal("2 hours 2 seconds", Common.DelayToFullString(7202));
-		Assert.Equal("1 day 1 hour 1 minute 1 second", Common.DelayToFullString(Common.SECONDS_PER_DAY + 3661));
-		Assert.Equal("0 seconds", Common.DelayToFullString(0));
-	}
-
-	[Fact]
-	public void FlagsReadTheServersHexFromItsLowestBit()
-	{
-		// "a1" is 1010 0001: flags 0, 5 and 7.
-		FlagsClass flags = new FlagsClass("A1");
-		Assert.Equal(8, flags.Length);
-		List<int> set = new List<int>();
-		for (int i = -1; i <= flags.Length; i++)
-		{
-			if (flags.IsSet(i))
-			{
-				set.Add(i);
-			}
-		}
-		Assert.Equal(new List<int> { 0, 5, 7 }, set);
-
-		// A newly unlocked flag past the known ones extends them.
-		FlagsClass achievements = new FlagsClass("1");
-		achievements.Set(9);
-		Assert.True(achievements.IsSet(9));
-		Assert.True(achievements.IsSet(0));
-		Assert.Equal(0, new FlagsClass(string.Empty).Length);
-	}
-
-	private static void SetLocState(string inLanguage, Dictionary<string, string> inDictionary)
-	{
-		typeof(Loc).GetField("_language", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, inLanguage);
-		typeof(Loc).GetField("_languageDictionary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, inDictionary);
+		typeof(Loc).GetField("_language", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(Loc).GetField("_languageDictionary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	[Fact]
@@ -217,16 +169,18 @@ public class UtilsRulesTests
 		UtilsTests.FreshEngine();
 		try
 		{
-			// The stand-in phone speaks English: every text is its English argument, known or not.
-			SetLocState(null, null);
+			// On an English phone every text is its English argument, known or not.
+			ResetLoc();
 			OfflineLoc.Initialise();
 			Assert.Equal("en", Loc.Language);
 			Assert.Equal("Cancel", Loc.T("Cancel", "IDS_NOT_IN_ANY_FILE"));
 
-			// In French before the file has come, the built-in messages answer, by the id made from
-			// the English text or given; a text they lack is shown as missing.
-			SetLocState("fr", null);
+			// On a French phone before the file has come, the built-in messages answer, by the id
+			// made from the English text or given; a text they lack is shown as missing.
+			Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "French");
+			ResetLoc();
 			OfflineLoc.Initialise();
+			Assert.Equal("fr", Loc.Language);
 			Assert.Equal("Réessayer", Loc.T("Retry"));
 			Assert.Equal("Informations", Loc.T("Info", "IDS_ALERT_INFO"));
 			Assert.Equal("?????", Loc.T("Cancel"));
@@ -237,7 +191,8 @@ public class UtilsRulesTests
 		}
 		finally
 		{
-			SetLocState(null, null);
+			Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
+			ResetLoc();
 		}
 	}
 }

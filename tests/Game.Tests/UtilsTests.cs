@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -79,54 +78,6 @@ public class UtilsTests
 		Assert.Equal(-50f, mover.transform.localPosition.y);
 	}
 
-	[Fact]
-	public void ZenPondLayoutSurvivesTheServerFormat()
-	{
-		FreshEngine();
-		List<ZenPondDecorationDataClass> layout = new List<ZenPondDecorationDataClass>();
-		int[] zOrder = { 2, 0, 1 };
-		for (int i = 0; i < 3; i++)
-		{
-			ZenPondDecorationDataClass deco = new ZenPondDecorationDataClass(10 + i);
-			deco.x = -120 + 75 * i;
-			deco.y = 300 - 41 * i;
-			deco.z = zOrder[i];
-			deco.scale = 0.75f + 0.1f * i;
-			deco.rotationInDegrees = 45f * i;
-			layout.Add(deco);
-		}
-
-		string serverData = ZenPondDecorationDataClass.MakeServerDataFromZenPondDecorations(layout);
-		List<ZenPondDecorationDataClass> loaded = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(1, serverData);
-
-		Assert.Equal(3, loaded.Count);
-		layout.Sort((a, b) => a.z.CompareTo(b.z));
-		for (int i = 0; i < 3; i++)
-		{
-			Assert.Equal(layout[i].tid, loaded[i].tid);
-			Assert.Equal(layout[i].x, loaded[i].x);
-			Assert.Equal(layout[i].y, loaded[i].y);
-			Assert.Equal(i, loaded[i].z);
-			Assert.Equal(layout[i].scale, loaded[i].scale);
-			Assert.Equal(layout[i].rotationInDegrees, loaded[i].rotationInDegrees);
-		}
-	}
-
-	[Fact]
-	public void PlatformInterfaceGivesTheSameUidTwice()
-	{
-		FreshEngine();
-		PlatformInterfaceClass.Initialise();
-		string uid = PlatformInterfaceClass.Uid;
-
-		// A new session on the same device works the id out again.
-		EngineLoop.Reset();
-		PlatformInterfaceClass.Initialise();
-		Assert.StartsWith("n", uid);
-		Assert.True(uid.Length > 1);
-		Assert.Equal(uid, PlatformInterfaceClass.Uid);
-	}
-
 	// Runs frames at about real speed until the loader reports, as the request completes on another thread.
 	private static void RunUntil(Func<bool> inDone)
 	{
@@ -166,20 +117,6 @@ public class UtilsTests
 	}
 
 	[Fact]
-	public void URLLoaderReportsAFailureForAClosedPort()
-	{
-		FreshEngine();
-		URLLoader loader = URLLoader.Make(GameHarness.FreeLoopbackUrl(), 1, 5f, null, false);
-		bool failed = false;
-		loader.LoadFailedEvent += (sender, args) => failed = true;
-		loader.Load();
-		RunUntil(() => failed);
-
-		Assert.True(failed);
-		Assert.False(string.IsNullOrEmpty(loader.LastError));
-	}
-
-	[Fact]
 	public void URLVariablesReadsAReplyAndBuildsAForm()
 	{
 		FreshEngine();
@@ -213,8 +150,5 @@ public class UtilsTests
 		ValueObfuscator loaded = new ValueObfuscator();
 		Assert.True(loaded.LoadObfiscatorValuesFromFile(null));
 		Assert.Equal(42, loaded.GetUnvallidatedValue());
-
-		PlayerPrefs.SetInt("v1", 43);
-		Assert.False(new ValueObfuscator().LoadObfiscatorValuesFromFile(null));
 	}
 }

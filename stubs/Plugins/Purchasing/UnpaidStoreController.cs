@@ -21,16 +21,11 @@ namespace UnityEngine.Purchasing
 		public ProductCollection products { get; private set; }
 
 		/// <summary>
-		/// Billing is unavailable: a product of this store fails with PurchasingUnavailable, any other with ProductUnavailable.
+		/// Billing is unavailable: every purchase fails with PurchasingUnavailable.
 		/// </summary>
 		public void InitiatePurchase(Product inProduct)
 		{
-			PurchaseFailureReason reason = PurchaseFailureReason.PurchasingUnavailable;
-			if (inProduct == null || products.WithID(inProduct.definition.id) != inProduct)
-			{
-				reason = PurchaseFailureReason.ProductUnavailable;
-			}
-			EngineLoop.Post(() => _listener.OnPurchaseFailed(inProduct, reason));
+			EngineLoop.Post(() => _listener.OnPurchaseFailed(inProduct, PurchaseFailureReason.PurchasingUnavailable));
 		}
 
 		/// <summary>

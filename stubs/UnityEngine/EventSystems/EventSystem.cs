@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's UI: the event system; its raycasts answer the hits a test injects.
+// Stands in for the Unity engine's UI: the event system; with nothing drawn, its raycasts hit nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -6,7 +6,6 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		private static readonly List<EventSystem> _eventSystems = new List<EventSystem>();
-		private static RaycastResult[] _raycastResults = new RaycastResult[0];
 
 		[SerializeField]
 		private int m_DragThreshold = 10;
@@ -38,24 +37,17 @@ namespace UnityEngine.EventSystems
 			set { m_DragThreshold = value; }
 		}
 
-		/// <summary>
-		/// Stand-in only: the hits every later RaycastAll answers, front-most first; none clears them.
-		/// </summary>
-		public static void SetRaycastResults(params RaycastResult[] inResults)
-		{
-			_raycastResults = inResults ?? new RaycastResult[0];
-		}
-
 		internal static void ResetStandIn()
 		{
-			_raycastResults = new RaycastResult[0];
 			_eventSystems.Clear();
 		}
 
+		/// <summary>
+		/// Nothing is drawn, so no pointer hits anything.
+		/// </summary>
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
-			raycastResults.AddRange(_raycastResults);
 		}
 
 		protected override void OnEnable()
