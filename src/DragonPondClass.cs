@@ -1,15 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// The dragon realm, where an ascended koi collects essence. The essence a visit can give lies
-/// between the bounds PondData sets (SetDragonRealmMinMaxEssenceCounts).
+/// The dragon realm, where an ascended koi collects essence. Nothing in the game starts a visit, so
+/// the essence bounds PondData sets (SetDragonRealmMinMaxEssenceCounts) are not kept.
 /// </summary>
 public class DragonPondClass : MonoBehaviour
 {
 	public static DragonPondClass Obj = null;
-
-	private static int _minEssence = 5;
-	private static int _maxEssence = 20;
 
 	private void Awake()
 	{
@@ -26,8 +23,6 @@ public class DragonPondClass : MonoBehaviour
 
 	public static void SetDragonRealmMinMaxEssenceCounts(int inMin, int inMax)
 	{
-		_minEssence = inMin;
-		_maxEssence = inMax;
 	}
 
 	public void FrameUpdate(float inDeltaSeconds, int inCurrentUpdateTick)

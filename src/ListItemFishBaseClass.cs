@@ -11,15 +11,12 @@ public class ListItemFishBaseClass : ListItemBaseClass
 	[SerializeField]
 	protected Image _uiKoi;
 
-	protected GeneticsClass _uiKoiGenetics;
-
 	/// <summary>
 	/// Builds the koi preview: the skin pattern of the genetics from the skins bundle. The sprite
 	/// is left empty when the bundle holds no skin of that pattern.
 	/// </summary>
 	protected void CreateFishFromGenetics(GeneticsClass inGenetics)
 	{
-		_uiKoiGenetics = inGenetics;
 		if (inGenetics != null)
 		{
 			_uiKoi.sprite = AssetBundleManager.LoadSprite(GameClass.SKINS_ASSETBUNDLE_NAME, "koiSkin" + Common.ZeroPad(inGenetics.SkinPatternIndex, 2), true);

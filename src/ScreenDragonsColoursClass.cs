@@ -9,15 +9,13 @@ public class ScreenDragonsColoursClass : ScreenPanelBaseClass
 	[SerializeField] private Text _patternNameText;
 
 	private int? _patternIndex;
-	private int _selectedColourIndex;
 
 	/// <summary>
-	/// The pattern to show, null to clear it, and the colour selected first.
+	/// The pattern to show, null to clear it; the screen lists no colours to select.
 	/// </summary>
 	public void SetContext(int? inPatternIndex, int inSelectedColourIndex)
 	{
 		_patternIndex = inPatternIndex;
-		_selectedColourIndex = inSelectedColourIndex;
 	}
 
 	public override void SetActive(bool inActive, Mode inMode)

@@ -2,12 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// Joins the skinned meshes of a dragon's parts (its children) into one SkinnedMeshRenderer on its
-/// own object, drawn in the sorting order given, so one material can colour the whole dragon.
+/// own object, so one material can colour the whole dragon. Nothing is drawn, so the sorting order
+/// given is not kept.
 /// </summary>
 public class SkinnedMeshCombiner : MonoBehaviour
 {
 	private bool _isMeshCombined;
-	private int _combinedMeshSortingOrder;
 
 	public bool isMeshCombined
 	{
@@ -16,8 +16,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
 
 	public int CombinedMeshSortingOrder
 	{
-		get { return _combinedMeshSortingOrder; }
-		set { _combinedMeshSortingOrder = value; }
+		set { }
 	}
 
 	/// <summary>

@@ -76,7 +76,7 @@ namespace GameServer
 			}
 			if (inPath == "GetGameStartData.php")
 			{
-				return GetGameStartData(uid, Field(inFields, "puid"));
+				return GetGameStartData(uid);
 			}
 			if (inPath == "RestoreGame.php")
 			{
@@ -137,13 +137,13 @@ namespace GameServer
 			return new Reply { ContentType = "application/json", Body = reply.ToJsonString() };
 		}
 
-		private Reply GetGameStartData(string inDeviceUid, string inPlatformUid)
+		private Reply GetGameStartData(string inDeviceUid)
 		{
 			Player player = PlayerOfDevice(inDeviceUid);
 			bool newUser = player == null;
 			if (newUser)
 			{
-				player = NewPlayer(inDeviceUid, inPlatformUid);
+				player = NewPlayer(inDeviceUid);
 			}
 			return StartData(player, newUser ? "ok_newUser" : "ok");
 		}
@@ -170,12 +170,11 @@ namespace GameServer
 		/// A new player as PondData.newPlayer describes: pearls, essence, koi slots, one fish and the
 		/// game's welcome gifts in the inbox.
 		/// </summary>
-		public Player NewPlayer(string inUid, string inPlatformUid)
+		public Player NewPlayer(string inUid)
 		{
 			JsonObject newPlayer = _data.PondData["newPlayer"].AsObject();
 			Player player = new Player();
 			player.Uid = inUid;
-			player.PlatformUid = inPlatformUid;
 			player.Created = Now;
 			player.LastPlayed = Now;
 			player.Pearls = ServerData.Int(newPlayer["pearls"]);

@@ -7,7 +7,6 @@ namespace GameServer
 	public class Player
 	{
 		public string Uid;
-		public string PlatformUid;
 		public string Name = string.Empty;
 		public int Created;
 		public int LastPlayed;

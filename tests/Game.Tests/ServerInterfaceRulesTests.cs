@@ -21,7 +21,7 @@ public class ServerInterfaceRulesTests
 		Player player;
 		lock (server.World)
 		{
-			player = server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"), null);
+			player = server.World.NewPlayer("n" + Guid.NewGuid().ToString("N"));
 		}
 		ServerInterfaceClass serverPhp = new ServerInterfaceClass(null, (inText, inCategory) => inOutput?.Add(inText));
 		serverPhp.SetPlayerInfo(player.Uid, "p1", "Android");
