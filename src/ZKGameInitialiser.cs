@@ -162,12 +162,24 @@ public static class ZKGameInitialiser
 
 	/// <summary>
 	/// What the prefabs of the zen pond screen and the decoration shop hold: the pond's preview label
-	/// sits in its own panel; the shop has six category tabs with labels in one toggle group, and the
-	/// decoration row prefab, whose owned count sits in its own panel.
+	/// sits in its own panel, its decoration edit panel is inactive, and its decoration prefab, whose
+	/// effects carry their particle systems, lies under an inactive holder before it is ever enabled;
+	/// the shop has six category tabs with labels in one toggle group, and the decoration row prefab,
+	/// whose owned count sits in its own panel.
 	/// </summary>
 	private static void MakeZenPondScreens()
 	{
-		WrapInPanel(GameController.Obj.GetScreen<ScreenZenPondClass>(), "_previewText", "PreviewPanel");
+		ScreenZenPondClass zenPondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
+		WrapInPanel(zenPondScreen, "_previewText", "PreviewPanel");
+		zenPondScreen.transform.Find("_decorationButtonPanel").gameObject.SetActive(false);
+		ZenPondClass pond = zenPondScreen.GetComponentInChildren<ZenPondClass>(true);
+		Transform decorationPrefab = pond.GetComponentInChildren<ZenPondDecorationManagerClass>(true).transform.Find("_decorationPrefab");
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.transform.SetParent(pond.transform, false);
+		prefabs.SetActive(false);
+		decorationPrefab.SetParent(prefabs.transform, false);
+		decorationPrefab.Find("_rippleParticlePrefab").gameObject.AddComponent<ParticleSystem>();
+		decorationPrefab.Find("_smokeParticlePrefab").gameObject.AddComponent<ParticleSystem>();
 
 		ListItemCategoryToggleGroup group = GameController.Obj.GetScreen<ScreenShopDecorationClass>().GetComponentInChildren<ListItemCategoryToggleGroup>(true);
 		FieldInfo togglesField = typeof(ListItemCategoryToggleGroup).GetField("_toggles", BindingFlags.Instance | BindingFlags.NonPublic);

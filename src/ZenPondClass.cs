@@ -47,8 +47,7 @@ public class ZenPondClass : MonoBehaviour
 
 	/// <summary>
 	/// Run once by the pond screen before it first shows. It also gives the decoration manager what
-	/// the pond's prefab gives it: eight layers, lowest first, and a decoration prefab whose effects
-	/// carry their particle systems.
+	/// the pond's prefab gives it: eight layers, lowest first.
 	/// </summary>
 	public void Initialise()
 	{
@@ -64,27 +63,6 @@ public class ZenPondClass : MonoBehaviour
 			layers.Add(layer);
 		}
 		typeof(ZenPondDecorationManagerClass).GetField("_layerList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_decorationManager, layers);
-
-		Transform prefab = _decorationManager.transform.Find("_decorationPrefab");
-		if (prefab != null)
-		{
-			// A prefab holds no placement; a blank one keeps its OnDisable from failing as it is put away.
-			typeof(ZenPondDecorationClass).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab.GetComponent<ZenPondDecorationClass>(), new ZenPondDecorationDataClass());
-			AddParticleSystem(prefab.Find("_rippleParticlePrefab"));
-			AddParticleSystem(prefab.Find("_smokeParticlePrefab"));
-			GameObject prefabs = new GameObject("Prefabs");
-			prefabs.transform.SetParent(transform, false);
-			prefabs.SetActive(false);
-			prefab.SetParent(prefabs.transform, false);
-		}
-	}
-
-	private static void AddParticleSystem(Transform inEffect)
-	{
-		if (inEffect != null && inEffect.GetComponent<ParticleSystem>() == null)
-		{
-			inEffect.gameObject.AddComponent<ParticleSystem>();
-		}
 	}
 
 	/// <summary>

@@ -1,7 +1,9 @@
-// Stands in for the Unity engine: asset bundles in the placeholder format (first line the bundle's name, each further line one asset).
+// Stands in for the Unity engine: asset bundles in the placeholder format (first line the bundle's name, each further line one
+// asset: its name, then the type names of the components it carries, separated by spaces).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -11,6 +13,7 @@ namespace UnityEngine
 		private static readonly List<AssetBundle> _loadedBundles = new List<AssetBundle>();
 
 		private readonly List<string> _assetNames = new List<string>();
+		private readonly Dictionary<string, string[]> _componentNames = new Dictionary<string, string[]>();
 		private readonly Dictionary<string, Object> _loadedAssets = new Dictionary<string, Object>();
 
 		private AssetBundle()
@@ -39,10 +42,11 @@ namespace UnityEngine
 			bundle.name = bundleName;
 			for (int i = 1; i < lines.Length; i++)
 			{
-				string assetName = lines[i].Trim();
-				if (assetName.Length > 0)
+				string[] names = lines[i].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				if (names.Length > 0)
 				{
-					bundle._assetNames.Add(assetName);
+					bundle._assetNames.Add(names[0]);
+					bundle._componentNames[names[0]] = names[1..];
 				}
 			}
 			_loadedBundles.Add(bundle);
@@ -123,8 +127,31 @@ namespace UnityEngine
 			{
 				asset = Placeholders.MakeAsset(inType, Path.GetFileNameWithoutExtension(inAssetName));
 				_loadedAssets[key] = asset;
+				GameObject prefab = asset is Component ? ((Component)asset).gameObject : asset as GameObject;
+				foreach (string typeName in (object)prefab == null ? new string[0] : _componentNames[inAssetName])
+				{
+					AddNamedComponent(prefab, typeName);
+				}
 			}
 			return asset;
+		}
+
+		/// <summary>A prefab in a bundle carries its components: the named type is found in any loaded assembly.</summary>
+		private static void AddNamedComponent(GameObject inPrefab, string inTypeName)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(inTypeName);
+				if (type != null)
+				{
+					if (inPrefab.GetComponent(type) == null)
+					{
+						inPrefab.AddComponentInternal(type, null, true);
+					}
+					return;
+				}
+			}
+			Debug.LogError("The AssetBundle names a component of unknown type " + inTypeName + ".");
 		}
 
 		internal static void ResetStandIn()

@@ -12,6 +12,7 @@ public class ZenPondTests
 {
 	private const int ROCK_TID = 1;
 	private const int LILY_TID = 2;
+	private const int LANTERN_TID = 3;
 
 	[Fact]
 	public void DecorationShopListsRowsByCategoryAndATapPreviewsTheDecorationInTheOwnPond()
@@ -157,6 +158,33 @@ public class ZenPondTests
 		PondTestHelper.Tap(confirmButton);
 		Drag(Vector2.zero, Vector2.zero);
 		Assert.Same(back, ZenPondClass.Obj.SelectedDecorationData);
+	}
+
+	[Fact]
+	public void TheOwnPondFirstOpensWithTheShopAndCameraButtonsShowing()
+	{
+		PondTestHelper.StartGame();
+		ScreenZenPondClass pondScreen = OpenOwnPond(null);
+
+		Assert.True(PondTestHelper.FindInChildren<Button>(pondScreen, "_decorationShopButton").gameObject.activeSelf);
+		Assert.True(PondTestHelper.FindInChildren<Button>(pondScreen, "_cameraButton").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ADecorationWithItsOwnPrefabPreviewsAndItsPurchaseEndsUnpaid()
+	{
+		PondTestHelper.StartGame();
+		ScreenZenPondClass pondScreen = OpenOwnPond(LANTERN_TID);
+
+		Assert.Equal(LANTERN_TID, ZenPondClass.Obj.SelectedDecorationData.tid);
+		Assert.Equal("Lantern", ZenPondClass.Obj.SelectedDecoration.name);
+		RipplingButtonClass buyButton = PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_buyButton");
+		Assert.True(buyButton.gameObject.activeSelf);
+
+		PondTestHelper.Tap(buyButton);
+		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("The purchase could not be completed") != null, 10f));
+		Assert.False(GameClass.Obj.GameData.DecorationsOwned.ContainsKey(LANTERN_TID));
+		Assert.Empty(GameClass.Obj.GameData.ZenPondDecorationPlacements);
 	}
 
 	[Fact]
