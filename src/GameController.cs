@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -55,6 +56,14 @@ public class GameController : MonoBehaviour
 
 		DeviceDetailsClass.Make((int)DeviceDetailsClass.MASTER_WIDTH, (int)DeviceDetailsClass.MASTER_HEIGHT);
 		OfflineLoc.Initialise();
+
+		// What the first scene holds beside this object: its event system's drag threshold
+		// adjuster, and the scaler on each canvas.
+		EventSystem.current.gameObject.AddComponent<DragThresholdAdjusterClass>();
+		foreach (Canvas canvas in new Canvas[] { _screenCanvas, _popupCanvas, _alertCanvas })
+		{
+			canvas.gameObject.AddComponent<MaxScreenHeightCanvasScaler>();
+		}
 
 		CreateLoadingScreen();
 

@@ -13,9 +13,19 @@ public class ListCollectionBaseClass : MonoBehaviour
 	protected List<ListItemBaseClass> _listItems = new List<ListItemBaseClass>();
 	private bool _hasInit;
 
+	/// <summary>
+	/// Also makes what the list prefab holds beside the content: the scroll bar, whose handle image
+	/// fades in while the list is dragged.
+	/// </summary>
 	public virtual void Initialise()
 	{
 		_hasInit = true;
+		GameObject scrollBar = new GameObject("Scrollbar");
+		scrollBar.SetActive(false);
+		scrollBar.transform.SetParent(transform.parent, false);
+		scrollBar.AddComponent<ScrollBarFadingClass>();
+		scrollBar.GetComponentInChildren<EasyMonoBehaviour>(true).gameObject.AddComponent<Image>();
+		scrollBar.SetActive(true);
 	}
 
 	/// <summary>

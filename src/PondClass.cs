@@ -38,9 +38,11 @@ public class PondClass : MonoBehaviour
 #pragma warning disable 0649
 	[SerializeField] private GameObject _environment;
 	[SerializeField] private ClickTapClass _clickTap;
+	[SerializeField] private ParticleSystem _bubbleParticles;
 #pragma warning restore 0649
 
 	private readonly PondCameraClass _pondCamera = new PondCameraClass();
+	private readonly BubblesManagerClass _bubbles = new BubblesManagerClass();
 	private FishControlClass _fish;
 	private PartnerFishClass _partnerFish;
 	private EggClass _egg;
@@ -70,6 +72,9 @@ public class PondClass : MonoBehaviour
 	{
 		Obj = this;
 		_clickTap.transform.SetParent(_environment.transform, false);
+		// The bubbles drift around the fish in pond units, so they move with the environment.
+		_bubbleParticles.transform.SetParent(_environment.transform, false);
+		_bubbles.Initialise(_bubbleParticles);
 	}
 
 	private void OnDestroy()
@@ -194,6 +199,8 @@ public class PondClass : MonoBehaviour
 		{
 			return;
 		}
+		float fishX = _fish.x;
+		float fishY = _fish.y;
 
 		if (_matingWheel != null)
 		{
@@ -226,6 +233,7 @@ public class PondClass : MonoBehaviour
 			}
 			_pondCamera.Center.Set(_fish.x, _fish.y);
 		}
+		_bubbles.FrameUpdate(_fish.x, _fish.y, _fish.x - fishX, _fish.y - fishY);
 
 		if (_egg != null)
 		{

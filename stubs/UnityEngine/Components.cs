@@ -130,8 +130,9 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Nothing is emitted or simulated: the particles are those set with SetParticles, the modules
-	/// plain settings. With nothing emitted, a system is alive while it holds particles.
+	/// Nothing is simulated: the particles are those set with SetParticles, the modules plain
+	/// settings; read before any are set, the system has emitted maxParticles at its position, as a
+	/// playing one has by then. A system is alive while it holds particles.
 	/// </summary>
 	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public sealed class ParticleSystem : Component
@@ -140,6 +141,7 @@ namespace UnityEngine
 		private int _maxParticles = 1000;
 		private MinMaxCurve _startSize = new MinMaxCurve(1f);
 		private float _shapeRadius = 1f;
+		private bool _emitted;
 
 		public struct Particle
 		{
@@ -217,6 +219,11 @@ namespace UnityEngine
 		/// <summary>Copies the live particles into the array and answers how many there are.</summary>
 		public int GetParticles(Particle[] particles)
 		{
+			while (!_emitted && _particles.Count < _maxParticles)
+			{
+				_particles.Add(new Particle { position = transform.position, startSize = _startSize.constantMax });
+			}
+			_emitted = true;
 			int count = Math.Min(particles.Length, _particles.Count);
 			_particles.CopyTo(0, particles, 0, count);
 			return count;
@@ -224,6 +231,7 @@ namespace UnityEngine
 
 		public void SetParticles(Particle[] particles, int size)
 		{
+			_emitted = true;
 			_particles.Clear();
 			for (int i = 0; i < size && i < particles.Length && i < _maxParticles; i++)
 			{
