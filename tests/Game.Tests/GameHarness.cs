@@ -274,6 +274,8 @@ public static class GameHarness
 		ClearEvent(typeof(PondSessionClass), "OnPreyEaten");
 		ClearEvent(typeof(TreasureManagerClass), "OnTreasureClaimed");
 		ClearEvent(typeof(PopupLevelUnlockClass), "OnGemCrafted");
+		ClearEvent(typeof(InAppPurchaseStore), "ReceiptValidationEvent");
+		ClearEvent(typeof(InAppPurchaseStore), "PurchaseSuccessEvent");
 		Prime31.EtceteraAndroid.cancelAllNotifications();
 	}
 

@@ -146,8 +146,7 @@ public class ShopSocialTests
 	{
 		GameHarness.StartGame();
 		string cacheName = CallableInterstitial.IN_HOUSE_INTERSTITIAL_PREFIX + "promo_pearls.png";
-		byte[] downloaded = NORRATRACache.ReadFromNORRATRACache(cacheName);
-		Assert.NotNull(downloaded);
+		Assert.True(GameHarness.RunUntil(() => NORRATRACache.ReadFromNORRATRACache(cacheName) != null, 5f));
 
 		// A wider image in the cache shows that the second load takes the cached file.
 		byte[] wider = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "cdn", "interstitials", "promo_pearls.png"));

@@ -84,7 +84,7 @@ public class ZenPondTests
 		Assert.Equal(100f, rock.x, 1);
 
 		GameController.Obj.screenNavigator.Pop();
-		List<ZenPondDecorationDataClass> saved = ServerLayout();
+		List<ZenPondDecorationDataClass> saved = ServerLayout(1);
 		Assert.Single(saved);
 		Assert.Equal(ROCK_TID, saved[0].tid);
 		Assert.Equal(100f, saved[0].x, 1);
@@ -94,7 +94,7 @@ public class ZenPondTests
 		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_removeDecorationButton"));
 		Assert.Empty(gameData.ZenPondDecorationPlacements);
 		GameController.Obj.screenNavigator.Pop();
-		Assert.Empty(ServerLayout());
+		Assert.Empty(ServerLayout(0));
 	}
 
 	[Fact]
@@ -255,14 +255,22 @@ public class ZenPondTests
 		return new Vector2(inPondPosition.x * pixelsPerUnit + Screen.width * 0.5f, inPondPosition.y * pixelsPerUnit + Screen.height * 0.5f);
 	}
 
-	private static List<ZenPondDecorationDataClass> ServerLayout()
+	/// <summary>
+	/// The server's layout once it holds inCount decorations, or as it is when that did not happen.
+	/// </summary>
+	private static List<ZenPondDecorationDataClass> ServerLayout(int inCount)
 	{
-		GameHarness.RunFor(2f);
-		lock (GameHarness.Server.World)
+		List<ZenPondDecorationDataClass> layout = null;
+		GameHarness.RunUntil(() =>
 		{
-			Player player = PondTestHelper.ServerPlayer;
-			return ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(player.ZenPondVersion, player.ZenPondData);
-		}
+			lock (GameHarness.Server.World)
+			{
+				Player player = PondTestHelper.ServerPlayer;
+				layout = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(player.ZenPondVersion, player.ZenPondData);
+			}
+			return layout.Count == inCount;
+		}, 10f);
+		return layout;
 	}
 
 	private static int[] RowTids(ScreenShopDecorationClass inShop)
