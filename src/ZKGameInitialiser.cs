@@ -139,6 +139,12 @@ public static class ZKGameInitialiser
 
 		MakeDailyQuests();
 		MakeZenPondScreens();
+
+		// The level-unlock popup's prefab holds its equation rows inactive; each Show activates the rows its level uses.
+		foreach (CraftPanelClass row in GameController.Obj.GetPopup<PopupLevelUnlockClass>().GetComponentsInChildren<CraftPanelClass>(true))
+		{
+			row.gameObject.SetActive(false);
+		}
 	}
 
 	/// <summary>

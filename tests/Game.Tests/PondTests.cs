@@ -158,6 +158,7 @@ public class PondTests
 		PopupLevelUnlockClass popup = GameController.Obj.GetPopup<PopupLevelUnlockClass>();
 		popup.Show();
 		GameHarness.RunFor(1f);
+		Assert.Equal(2, popup.GetComponentsInChildren<CraftPanelClass>().Length);
 		CraftPanelClass row0 = CraftRow(popup, 0);
 		CraftPanelClass portalRow = CraftRow(popup, 1);
 		Assert.Equal("3/3", row0.Count01.text);
