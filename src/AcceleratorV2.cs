@@ -33,6 +33,8 @@ public class AcceleratorV2 : EasyMonoBehaviour
         _acceleratorY.Setup(inTarget.y, transform.localPosition.y, 0.0f, inAcceleration);
 
         _onReachedDestination = inOnReachedDestination;
+        // A new target needs moving to, even when the last one was reached.
+        _reachedDestination = false;
     }
 
     public void AccelerateInUI(Vector2 inStart, Vector2 inTarget, float inAcceleration, OnReachedDestination inOnReachedDestination)
@@ -53,6 +55,7 @@ public class AcceleratorV2 : EasyMonoBehaviour
         _acceleratorY.Setup(inTarget.y, inStart.y, 0.0f, inAcceleration);
 
         _onReachedDestination = inOnReachedDestination;
+        _reachedDestination = false;
     }
 
 

@@ -111,6 +111,9 @@ public class ChallengeDisplayPanel : MonoBehaviour
 
 		if (dataParsedOk)
 		{
+			// Set again below only once a header is recognised for a quest to show.
+			dataParsedOk = false;
+
 			// Client and server are in sync if client hasn't changed the count (e.g. by hatching a fish) since the server
 			// time at the message creation time, which we know the message creation time because we are processing a comms tick reply.
 			// Otherwise, the client is ahead of the server and so locally-incremented progress is also factored into the display.
@@ -140,8 +143,7 @@ public class ChallengeDisplayPanel : MonoBehaviour
 			var completed = updatedCount >= _requiredCount;
 
 
-			// A claimed but incomplete quest is skipped, so the panel is hidden and an error is
-			// reported.
+			// A claimed but incomplete quest is skipped, so the panel is hidden.
 			if (!displayAsClaimed || completed)
 			{
 				string headerText = null;
@@ -287,8 +289,8 @@ public class ChallengeDisplayPanel : MonoBehaviour
 					}
 
 					UpdateClaimStatus(claimStatus);
-					// Success is set again here because reaching this point requires a recognised
-					// header as well as a successful parse.
+					// Success is set here because reaching this point requires a recognised header
+					// as well as a successful parse.
 					dataParsedOk = true;
 				}
 			}

@@ -278,9 +278,12 @@ public class DeviceDetailsClass
 		_internalWidth = (int)(height * AspectRatio);
 		_internalHeight = (int)height;
 
-		// Recomputed with the same integer division as the constructor, but without the clamp to
-		// 1.
+		// Recomputed with the same integer division and clamp to 1 as the constructor.
 		_scaleFactor = _height / _internalHeight;
+		if (_scaleFactor < 1.0f)
+		{
+			_scaleFactor = 1.0f;
+		}
     }
 
 	public bool IsTouch()

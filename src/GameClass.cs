@@ -2801,10 +2801,10 @@ public class GameClass
     }
 
     /// <summary>
-    /// Expects "x|genetics", and only the second piece is used. Empty genetics is a non-silent
-    /// error that resets the game. The new fish goes to the slots and its collection status is
-    /// stored on the pond's egg. The egg hatches only when the pond is active and the egg is in
-    /// HATCH_TO_FISH mode.
+    /// Expects "x|genetics", and only the second piece is used. Empty or unreadable genetics is a
+    /// non-silent error that resets the game. The new fish goes to the slots and its collection
+    /// status is stored on the pond's egg. The egg hatches only when the pond is active and the egg
+    /// is in HATCH_TO_FISH mode.
     /// </summary>
     private void ProcessEggHatchAction(string eggHatchAction, PondClass PondScreen)
     {
@@ -2825,6 +2825,7 @@ public class GameClass
                 if (newFishSvrGenetics == null)
                 {
                     HandleError("The server sent us data that resulted in null Genetics! Data=" + eggHatchAction, false);
+                    return;
                 }
 
                 int slotsAddResult = AddNewFishToSlots(newFishSvrGenetics);

@@ -268,6 +268,8 @@ public class GameDataClass {
             decorations = string.Empty;
         }
         string[] arrayDecos = decorations.Split('|');
+        // A reload replaces the counts of the last load.
+        _decorationsOwned.Clear();
         foreach(var item in arrayDecos) {
             if(item.Length > 0) {
                 string[] bits = item.Split('*');
@@ -284,6 +286,7 @@ public class GameDataClass {
             zenPondData = string.Empty;
         }
         _zenPondDecorationPlacements = ZenPondDecorationDataClass.MakeZenPondDecorationsFromServerData(zenPondVersion, zenPondData);
+        _decorationsPlaced.Clear();
         foreach(var deco in _zenPondDecorationPlacements) {
             int tid = deco.tid;
             int numTIDs = 0;

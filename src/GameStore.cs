@@ -47,12 +47,10 @@ public abstract class ListControlPremiumShopBaseClass : ListCollectionBaseClass
 	{
 		if (_dataList != null)
 		{
-			// Subscribes only when nothing else is subscribed, so a second ShowList does not add a
-			// duplicate handler.
-			if (InAppPurchaseStore.ReceiptValidationEvent == null)
-			{
-				InAppPurchaseStore.ReceiptValidationEvent += CheckAllProducts;
-			}
+			// Unsubscribes first, so a second ShowList does not add a duplicate handler, while the
+			// other shop lists keep theirs.
+			InAppPurchaseStore.ReceiptValidationEvent -= CheckAllProducts;
+			InAppPurchaseStore.ReceiptValidationEvent += CheckAllProducts;
 		}
 		else if (IAP.Obj.StoreOpen)
 		{
@@ -164,7 +162,8 @@ public abstract class ListControlPremiumShopBaseClass : ListCollectionBaseClass
 			}
 		}
 		// Subscribes only after every row is set up, so receipt checks never run against a
-		// half-built list.
+		// half-built list; unsubscribing first keeps a rebuilt list subscribed once.
+		InAppPurchaseStore.ReceiptValidationEvent -= CheckAllProducts;
 		InAppPurchaseStore.ReceiptValidationEvent += CheckAllProducts;
 	}
 
@@ -181,6 +180,7 @@ public abstract class ListControlPremiumShopBaseClass : ListCollectionBaseClass
 		if (IAP.Obj.StoreOpen && (Count != RetrieveProductInfoFromJSON().Count) && _isDataInitialised)
 		{
 			//rebuild full list
+			RunTimeReset();
 			CompleteStoreSetup();
 		}
 		//check if any products gone outdated

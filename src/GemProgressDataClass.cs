@@ -538,7 +538,8 @@ public class GemProgressDataClass
 	
 	/// <summary>
 	/// Only the first incomplete row with a matching prey item is credited. When both items in that
-	/// row match, only the second is counted. outAccumulated is -1 when nothing was credited.
+	/// row match, both are counted and the outputs describe the second. outAccumulated is -1 when
+	/// nothing was credited.
 	/// </summary>
 	public void OnPreyEaten(int inPreyID, out bool outFirst, out int outRowIndex, out int outAccumulated)
 	{

@@ -75,9 +75,8 @@ public class ListItemAchievementsClass : ListItemBaseClass
 			//Cache the sprite for efficiency
 			if (unlocked)
 			{
-				// The cache is never cleared, so a reused row keeps the first icon it loaded even
-				// after its data changes.
-				if (_achievementSprite == null)
+				// The cached icon is loaded again when a reused row shows another achievement.
+				if (_achievementSprite == null || _achievementSprite.name != achievementData.Icon)
 					_achievementSprite = AssetBundleManager.LoadSprite("zkassets", achievementData.Icon, false);
 				
 				_achievementImage.sprite = _achievementSprite;

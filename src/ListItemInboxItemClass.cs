@@ -150,10 +150,10 @@ public class ListItemInboxItemClass : ListItemFishBaseClass
 
         if (inInboxItem.Type == InboxItemClass.ItemType.fish)
         {
-            // Skin indices above the first collector's index get the collector wording. With
-            // firstCollectorsSkinIndex 40, skin 41 reads as a special collector's koi, while skin
-            // 40 shows the genetics' default name.
-            if (inInboxItem.Genetics.SkinPatternIndex > _firstCollectorsSkinIndex)
+            // Skin indices from the first collector's index on get the collector wording. With
+            // firstCollectorsSkinIndex 40, skin 40 reads as a special collector's koi, while skin
+            // 39 shows the genetics' default name.
+            if (inInboxItem.Genetics.SkinPatternIndex >= _firstCollectorsSkinIndex)
             {
                 _descriptionText.text = lib.locale.Loc.T("Special collector's koi!", "IDS_INBOX_ITEM_SPECIAL_COLLECTORS_KOI") + " ";
             }
@@ -213,6 +213,7 @@ public class ListItemInboxItemClass : ListItemFishBaseClass
                 inImage.sprite = Sprite.Create(fbProfileImage, new Rect(0f, 0f, fbProfileImage.width, fbProfileImage.height), new Vector2(0.5f, 0.5f));
             }
         }
+        www.Dispose();
     }
 
     private void SetupNonFishInboxItem(InboxItemClass inInboxItem)

@@ -35,6 +35,7 @@ public class ListItemNewsItemClass : ListItemBaseClass
     private float _initHeight;
     private ImageLoadedState _urlImageState;
     private string _imageURL;
+    private Coroutine _newsCoroutine;
 
     /// <summary>
     /// Four capture groups: 1 is the heading text inside a span, 2 is the image URL in an img tag,
@@ -85,11 +86,17 @@ public class ListItemNewsItemClass : ListItemBaseClass
                 // the same heading only retries an image whose state is None.
                 if (_newsHeadingLabel.text != newsMatch.Groups[1].Value)
                 {
-                    StartCoroutine(SetNewsAndImage(newsMatch));
+                    // A load still running for the last heading is stopped, so it cannot set its
+                    // banner and height on this one.
+                    if (_newsCoroutine != null)
+                    {
+                        StopCoroutine(_newsCoroutine);
+                    }
+                    _newsCoroutine = StartCoroutine(SetNewsAndImage(newsMatch));
                 }
                 else if (_urlImageState == ImageLoadedState.None && _imageURL != null)
                 {
-                    StartCoroutine(LoadImageUrl(_imageURL));
+                    _newsCoroutine = StartCoroutine(LoadImageUrl(_imageURL));
                 }
             }
         }
@@ -152,6 +159,8 @@ public class ListItemNewsItemClass : ListItemBaseClass
         if (www.isError)
         {
             Debug.Log(www.error);
+            // As with a missing texture, the next RunTimeReset with the same heading tries again.
+            _urlImageState = ImageLoadedState.None;
         }
         else
         {
@@ -189,5 +198,6 @@ public class ListItemNewsItemClass : ListItemBaseClass
                 _urlImageState = ImageLoadedState.None;
             }
         }
+        www.Dispose();
     }
 }

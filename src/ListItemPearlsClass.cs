@@ -85,31 +85,16 @@ public class ListItemPearlsClass : ListItemPremiumBaseClass
             _isRewardVideoItem = true;
 
             // Every ad lifecycle event refreshes the button. Only the opening event forces the
-            // waiting state, since that video is already in use.
-            AdsManager.Obj.OnVideoLoaded += (x, y) =>
-            {
-                // wake up video button
-                RefreshRewardVideoButton(false);
-            };
-
-            AdsManager.Obj.OnVideoOpening += (x, y) =>
-            {
-                // video is ready to roll, inform button not to wake up
-                RefreshRewardVideoButton(true);
-            };
-
-            AdsManager.Obj.OnVideoClosed += (x, y) =>
-            {
-                // video not watched properly, allow button to attempt to wake up
-                RefreshRewardVideoButton(false);
-            };
-
-            AdsManager.Obj.OnVideoRewarded += (x, y) =>
-            {
-                // video watched properly, refresh the button state
-
-                RefreshRewardVideoButton(false);
-            };
+            // waiting state, since that video is already in use. Removing before adding keeps each
+            // handler subscribed once if setup runs again; OnDestroy removes them.
+            AdsManager.Obj.OnVideoLoaded -= VideoLoadedHandler;
+            AdsManager.Obj.OnVideoLoaded += VideoLoadedHandler;
+            AdsManager.Obj.OnVideoOpening -= VideoOpeningHandler;
+            AdsManager.Obj.OnVideoOpening += VideoOpeningHandler;
+            AdsManager.Obj.OnVideoClosed -= VideoClosedHandler;
+            AdsManager.Obj.OnVideoClosed += VideoClosedHandler;
+            AdsManager.Obj.OnVideoRewarded -= VideoRewardedHandler;
+            AdsManager.Obj.OnVideoRewarded += VideoRewardedHandler;
 
             RipplingButton.RippleEndEvent = OnRewardVideoListItemTriggered;
 
@@ -120,8 +105,6 @@ public class ListItemPearlsClass : ListItemPremiumBaseClass
             _textName.text = lib.locale.Loc.T("Earn Pearls", "IDS_INFO_PANEL_EARN_PEARLS");
             _textDescription.text = "(" + lib.locale.Loc.T("Watch videos", "IDS_INFO_PANEL_EARN_PEARLS_DESCRIPTION") + ")";
 
-            // Removing before adding keeps this named handler subscribed only once if setup runs
-            // again.
             AdsManager.Obj.OnVideoFailedToLoad -= RewardVideoFailedToLoadHandler;
             AdsManager.Obj.OnVideoFailedToLoad += RewardVideoFailedToLoadHandler;
         }
@@ -224,9 +207,47 @@ public class ListItemPearlsClass : ListItemPremiumBaseClass
         RefreshRewardVideoButton(shouldWaitForNextVideoLoaded);
     }
 
+    private void VideoLoadedHandler(object inSender, System.EventArgs inArgs)
+    {
+        // wake up video button
+        RefreshRewardVideoButton(false);
+    }
+
+    private void VideoOpeningHandler(object inSender, System.EventArgs inArgs)
+    {
+        // video is ready to roll, inform button not to wake up
+        RefreshRewardVideoButton(true);
+    }
+
+    private void VideoClosedHandler(object inSender, System.EventArgs inArgs)
+    {
+        // video not watched properly, allow button to attempt to wake up
+        RefreshRewardVideoButton(false);
+    }
+
+    private void VideoRewardedHandler(object inSender, System.EventArgs inArgs)
+    {
+        // video watched properly, refresh the button state
+
+        RefreshRewardVideoButton(false);
+    }
+
     private void RewardVideoFailedToLoadHandler(AdRequestError inError)
     {
         RefreshRewardVideoButton(false);
+    }
+
+    private void OnDestroy()
+    {
+        // A destroyed row no longer hears the ads manager.
+        if (_isRewardVideoItem && AdsManager.Obj != null)
+        {
+            AdsManager.Obj.OnVideoLoaded -= VideoLoadedHandler;
+            AdsManager.Obj.OnVideoOpening -= VideoOpeningHandler;
+            AdsManager.Obj.OnVideoClosed -= VideoClosedHandler;
+            AdsManager.Obj.OnVideoRewarded -= VideoRewardedHandler;
+            AdsManager.Obj.OnVideoFailedToLoad -= RewardVideoFailedToLoadHandler;
+        }
     }
 
     public override void FadeIn()

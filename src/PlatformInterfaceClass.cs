@@ -73,13 +73,27 @@ public static class PlatformInterfaceClass
 
     static private string GetAndroidId()
     {
-        AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
-        string androidId = secure.GetStatic<string>("ANDROID_ID");
-        AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver");
-        // Reads the Android secure setting whose name is given by the ANDROID_ID field.
-        return secure.CallStatic<string>("getString", contentResolver, androidId);
+        try
+        {
+            using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure"))
+            {
+                string androidId = secure.GetStatic<string>("ANDROID_ID");
+                using (AndroidJavaObject contentResolver = activity.Call<AndroidJavaObject>("getContentResolver"))
+                {
+                    // Reads the Android secure setting whose name is given by the ANDROID_ID field.
+                    return secure.CallStatic<string>("getString", contentResolver, androidId);
+                }
+            }
+        }
+        catch (System.Exception e)
+        {
+            // As with the mac address, the error is kept and the caller moves on to the next id
+            // source.
+            _error += "Error retrieving android id: " + e + "\n";
+            return null;
+        }
     }
 
     static private string GetMacAddress()

@@ -94,7 +94,7 @@ public class ScreenFriendsClass : ScreenRankingBaseClass
 		else if (inMode == Mode.Remove)
 		{
 			GameClass.Obj.ServerFriendsDataReadyEvent -= PopulateListWithFriendsDataEventHandler;
-			GameClass.Obj.ServerFriendsDataReadyEvent -= ConnectedToFacebookHandler;
+			FacebookClass.Obj.FacebookConnectedHandler -= ConnectedToFacebookHandler;
 			GameFriendsClass.FriendAddedCallback = null;
 			GameClass.Obj.GameData.EVENT_FRIEND_DATA_REMOVED -= RemoveFriend;
 		}

@@ -106,8 +106,8 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 		{
 			var node = ZenPondDecorationManagerClass.CheckForAdditionalArray(decoration);
 			var tagArray = node["tag"].AsArray;
-			// Loops over every tag, so for essence and premium tabs a decoration is added once per
-			// tag it has.
+			// Loops over the tags until the decoration is added, so it is listed once whatever its
+			// number of tags.
 			for (int t = tagArray.Count - 1; t >= 0; t--)
 			{
 				bool isInTag = false;
@@ -134,6 +134,7 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 					// Only IAP decorations whose id matches the promotion are flagged.
 					bool isPromotionDecoration = node.ContainsKey("UsdEstimate") && node.ContainsKey("id") && node["id"].Value == _promotionId;
 					listItemDatas.Add(new ListItemDataDecorationClass(node, isPromotionDecoration));
+					break;
 				}
 			}
 		}

@@ -161,7 +161,7 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 			{
 				// Edits are sent to the server only when leaving the player's own pond; a friend's
 				// context is dropped instead.
-				if (_currentParams.Uid == null)
+				if (_currentParams.Uid == null || _currentParams.Uid == gameData.PlayerProfile.Uid)
 				{
 					ZenPondTouchHandlerClass.TrySaveDecorationEditsToServer();
 				}
@@ -382,6 +382,8 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 				// Success is handled asynchronously by DecorationPurchaseSuccessHandler, which
 				// unsubscribes itself.
 				InAppPurchaseStore.BuyConsumable(decorationJson["id"].Value, "iapDeco");
+				// Removing first keeps a buy tapped again after a cancelled one subscribed once.
+				InAppPurchaseStore.PurchaseSuccessEvent -= DecorationPurchaseSuccessHandler;
 				InAppPurchaseStore.PurchaseSuccessEvent += DecorationPurchaseSuccessHandler;
 				break;
 			case ZPDecoType.ESSENCE:

@@ -79,11 +79,12 @@ public class ServerMessageQueueClass
 
     public void RemoveFirstQueuedMessage()
     {
-        // The head advances even when the queue is empty, so ids are not reused.
-        _headSequenceId++;          //!< Increment Head ID
-
+        // The head advances only with a message removed, so it never passes the next tail id.
         if (_messageQueue.Count > 0)
+        {
+            _headSequenceId++;          //!< Increment Head ID
             _messageQueue.RemoveAt(0);
+        }
     }
 
     public void ResetMessageQueue()

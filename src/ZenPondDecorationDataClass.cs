@@ -110,10 +110,10 @@ public class ZenPondDecorationDataClass
   /// </summary>
   public ZenPondDecorationDataClass(ZenPondDecorationDataClass inData)
   {
-    // z is not copied, so the copy starts with order index 0.
     this.tid = inData.tid;
     this.x = inData.x;
     this.y = inData.y;
+    this.z = inData.z;
     this.scale = inData.scale;
     this.rotationInDegrees = inData.rotationInDegrees;
   }

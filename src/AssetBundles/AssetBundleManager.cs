@@ -121,7 +121,10 @@ namespace AssetBundles
                 if (inBytes != null)
                 {
                     loadedBundle = AssetBundle.LoadFromMemory(inBytes);
-
+                }
+                // Bytes that are no bundle, or a bundle already loaded, load as null.
+                if (loadedBundle != null)
+                {
                     // The registry key is the bundle's own name up to the first dot, e.g.
                     // "items.android" becomes "items", not the requested filename.
                     var objectName = loadedBundle.name;

@@ -27,7 +27,7 @@ namespace lib
                , { "CHF", new CurrencyClass("Fr.", false) }
                , { "NIO", new CurrencyClass("C$", true) }
                , { "JPY", new CurrencyClass("¥", true)}
-               , { "ISK", new CurrencyClass("kr;", false) }
+               , { "ISK", new CurrencyClass("kr", false) }
                , { "TWD", new CurrencyClass("NT$", true) }
                , { "NZD", new CurrencyClass("NZ$", true) }
                , { "CZK", new CurrencyClass("Kč", true) }

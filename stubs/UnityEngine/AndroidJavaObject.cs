@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		internal const string ACTIVITY = "com.unity3d.player.UnityPlayerActivity";
 		internal const string CONTENT_RESOLVER = "android.content.ContentResolver";
@@ -55,6 +55,13 @@ namespace UnityEngine
 			else
 				throw Unanswered(inMethodName);
 			return (ReturnType)ret;
+		}
+
+		/// <summary>
+		/// The device stand-in holds no Java reference to release.
+		/// </summary>
+		public void Dispose()
+		{
 		}
 
 		internal Exception Unanswered(string inMemberName)

@@ -64,6 +64,11 @@ public class GameStartTests
 		Assert.NotNull(AssetBundleManager.LoadSprite(GameClass.ASSETS_ASSETBUNDLE_NAME, "pearls-smallHandful"));
 		Assert.NotNull(AssetBundleManager.LoadSprite(ChallengeDisplayPanel.QUEST_ASSETBUNDLE_NAME, "ChallengeIcon_P1"));
 		Assert.Null(AssetBundleManager.LoadSprite(GameClass.ASSETS_ASSETBUNDLE_NAME, "no-such-sprite"));
+
+		// A server bundle asked for again, while it is loaded, answers with no bundle.
+		bool answered = false;
+		AssetBundleManager.LoadServerAssetBundle(ChallengeDisplayPanel.QUEST_ASSETBUNDLE_NAME, 1, (inName, inBundle, inOutcome, inError) => answered = inBundle == null);
+		Assert.True(GameHarness.RunUntil(() => answered, 5f), "The second request was not answered.");
 	}
 
 	[Fact]

@@ -20,6 +20,12 @@ public class SceneWiringTests
 		{
 			Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
 		}
+
+		// A window shorter than the internal height still scales by at least 1.
+		DeviceDetailsClass.Obj.Resize(1280, 720);
+		float shortWindowScale = DeviceDetailsClass.Obj.ScaleFactor;
+		DeviceDetailsClass.Obj.Resize(Screen.width, Screen.height);
+		Assert.Equal(1f, shortWindowScale);
 	}
 
 	[Fact]

@@ -58,6 +58,12 @@ public class ServerInterfaceRulesTests
 		Run(serverPhp, () => false, 1f);
 		Assert.Equal(0, droppedReplies);
 		Assert.Equal("ok", reply.getSingleValue("result"));
+
+		// A removal from the empty queue leaves the next message numbered with the head id.
+		ServerMessageQueueClass queue = (ServerMessageQueueClass)typeof(ServerInterfaceClass).GetField("_messageQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(serverPhp);
+		Assert.True(queue.IsEmpty);
+		queue.RemoveFirstQueuedMessage();
+		Assert.Equal(queue.SequenceId, serverPhp.GetServerFriendsData().ScriptVars.checkSeq);
 	}
 
 	[Fact]

@@ -58,6 +58,21 @@ public class ShopSocialTests
 			Assert.Equal("$" + essence[i][0]["UsdEstimate"].Value, data.Price);
 			Assert.Equal(essence[i][0]["quantity"].AsInt, data.PurchaseQty);
 		}
+
+		// An offer that has ended drops its row at the next receipt check; the rebuilt list is
+		// subscribed once, and again after the pearls shop opened over it has closed.
+		ListControlGetEssencesClass list = shop.GetComponentInChildren<ListControlGetEssencesClass>();
+		Func<int> handlers = () => InAppPurchaseStore.ReceiptValidationEvent == null ? 0 : Array.FindAll(InAppPurchaseStore.ReceiptValidationEvent.GetInvocationList(), x => ReferenceEquals(x.Target, list)).Length;
+		InAppPurchaseStore.ReceiptValidationEvent();
+		essence[1][0]["validity_either"] = JSON.Parse("{\"end\": 1}");
+		InAppPurchaseStore.ReceiptValidationEvent();
+		GameHarness.RunFor(1f);
+		Assert.Single(Rows<ListItemEssenceClass>(shop));
+		Assert.Equal(1, handlers());
+		OpenScreen<ScreenShopGetPearlsClass>();
+		GameController.Obj.screenNavigator.Pop();
+		GameHarness.RunFor(1f);
+		Assert.Equal(1, handlers());
 	}
 
 	[Fact]
@@ -139,6 +154,16 @@ public class ShopSocialTests
 		GameClass.Obj.CommunicationsTickHandler();
 		Assert.True(GameHarness.RunUntil(() => ServerPlayer().Pearls == pearlsBefore + reward, 10f));
 		Assert.Equal(1, ServerPlayer().AdViewsToday);
+
+		// Set up again, as a rebuilt list sets it up, the row hears each ad event once; destroyed,
+		// it hears none.
+		ListItemPearlsClass row = videoRow();
+		Func<int> rowHandlers = () => Array.FindAll(AdsManager.Obj.OnVideoLoaded.GetInvocationList(), x => ReferenceEquals(x.Target, row)).Length;
+		row.Data = new ListItemDataPremiumClass(GameClass.Obj.GetItemDataPearls()[0][0].AsObject);
+		Assert.Equal(1, rowHandlers());
+		UnityEngine.Object.Destroy(row.gameObject);
+		GameHarness.RunFor(0.1f);
+		Assert.Equal(0, rowHandlers());
 	}
 
 	[Fact]
@@ -293,6 +318,11 @@ public class ShopSocialTests
 			Assert.Equal(i == 1 ? 1 : 0, data.Progress);
 			Assert.Equal(i == 1, rows[i].transform.Find("_redDotImage").gameObject.activeSelf);
 		}
+
+		// The unlocked row, reused for another unlocked achievement, shows that one's icon.
+		ListItemDataAchievementClass other = (ListItemDataAchievementClass)rows[0].Data;
+		rows[1].Data = new ListItemDataAchievementClass(other.Name, other.Description, other.Icon, other.Rewards, 1, false);
+		Assert.Equal(other.Icon, rows[1].transform.Find("_achievementImage").GetComponent<Image>().sprite.name);
 	}
 
 	[Fact]

@@ -76,6 +76,17 @@ public class UtilsTests
 		Assert.Same(mover, arrived);
 		Assert.Equal(100f, mover.transform.localPosition.x);
 		Assert.Equal(-50f, mover.transform.localPosition.y);
+
+		// Sent on again from where it arrived, with no reset in between.
+		arrived = null;
+		mover.Accelerate(new Vector2(100f, -50f), new Vector2(0f, 0f), 200f, (AcceleratorV2 inMover) => arrived = inMover);
+		for (int i = 0; i < 100 && arrived == null; i++)
+		{
+			EngineLoop.RunFrame(0.05f);
+			mover.FrameUpdate();
+		}
+		Assert.Same(mover, arrived);
+		Assert.Equal(0f, mover.transform.localPosition.x);
 	}
 
 	// Runs frames at about real speed until the loader reports, as the request completes on another thread.

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GameServer;
 using SimpleJSON;
 using UnityEngine;
@@ -18,6 +20,8 @@ public class ZenPondTests
 	public void DecorationShopListsRowsByCategoryAndATapPreviewsTheDecorationInTheOwnPond()
 	{
 		PondTestHelper.StartGame();
+		// The lily, a plant, is a curio too, and is still listed once in the essence tab.
+		GameClass.Obj.ZenPondDecorationData[LILY_TID]["tag"].Add("curio");
 		GameController.Obj.screenNavigator.Push(typeof(ScreenShopDecorationClass));
 		GameHarness.RunFor(1f);
 		ScreenShopDecorationClass shop = GameController.Obj.GetScreen<ScreenShopDecorationClass>();
@@ -63,6 +67,14 @@ public class ZenPondTests
 			Assert.Equal(essence - price, PondTestHelper.ServerPlayer.Essence);
 			Assert.Equal(1, PondTestHelper.ServerPlayer.DecorationsOwned[LILY_TID]);
 		}
+
+		// A refresh loads the server's counts over those of the loaded game, not beside them.
+		GameController.Obj.screenNavigator.Pop();
+		Assert.Single(ServerLayout(1));
+		GameClass.Obj.RequestGameRefresh();
+		Assert.True(GameHarness.RunUntil(() => GameHarness.StartGameCount == 2, 20f), "The refresh did not load.");
+		Assert.Equal(1, gameData.DecorationsOwned[LILY_TID]);
+		Assert.Equal(1, gameData.DecorationsPlaced[LILY_TID]);
 	}
 
 	[Fact]
@@ -89,7 +101,10 @@ public class ZenPondTests
 		Assert.Equal(ROCK_TID, saved[0].tid);
 		Assert.Equal(100f, saved[0].x, 1);
 
-		OpenOwnPond(null);
+		// Opened again with the player's own uid, which is the player's own pond too.
+		pondScreen.SetContext(gameData.PlayerProfile.Uid, null, null, null);
+		GameController.Obj.screenNavigator.PushScreen(pondScreen);
+		GameHarness.RunFor(1f);
 		Drag(new Vector2(100f, 0f), new Vector2(100f, 0f));
 		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_removeDecorationButton"));
 		Assert.Empty(gameData.ZenPondDecorationPlacements);
@@ -185,6 +200,12 @@ public class ZenPondTests
 		Assert.True(GameHarness.RunUntil(() => GameHarness.FindAlert("The purchase could not be completed") != null, 10f));
 		Assert.False(GameClass.Obj.GameData.DecorationsOwned.ContainsKey(LANTERN_TID));
 		Assert.Empty(GameClass.Obj.GameData.ZenPondDecorationPlacements);
+
+		// Buy tapped again after the failed purchase waits for the purchase's success once.
+		GameHarness.ClickAlertButton("OK");
+		PondTestHelper.Tap(buyButton);
+		Delegate successHandlers = (Delegate)typeof(InAppPurchaseStore).GetField("PurchaseSuccessEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		Assert.Single(successHandlers.GetInvocationList());
 	}
 
 	[Fact]
