@@ -161,7 +161,7 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 			{
 				// Edits are sent to the server only when leaving the player's own pond; a friend's
 				// context is dropped instead.
-				if (_currentParams.Uid == null || _currentParams.Uid == gameData.PlayerProfile.Uid)
+				if (_inUserPond)
 				{
 					ZenPondTouchHandlerClass.TrySaveDecorationEditsToServer();
 				}

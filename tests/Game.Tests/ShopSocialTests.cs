@@ -35,6 +35,14 @@ public class ShopSocialTests
 		return rows;
 	}
 
+	/// <summary>
+	/// How many of the event's handlers are inTarget's.
+	/// </summary>
+	private static int HandlerCount(Delegate inEvent, object inTarget)
+	{
+		return inEvent == null ? 0 : Array.FindAll(inEvent.GetInvocationList(), x => ReferenceEquals(x.Target, inTarget)).Length;
+	}
+
 	private static T OpenScreen<T>() where T : ScreenPanelBaseClass
 	{
 		GameController.Obj.screenNavigator.Push(typeof(T));
@@ -62,7 +70,7 @@ public class ShopSocialTests
 		// An offer that has ended drops its row at the next receipt check; the rebuilt list is
 		// subscribed once, and again after the pearls shop opened over it has closed.
 		ListControlGetEssencesClass list = shop.GetComponentInChildren<ListControlGetEssencesClass>();
-		Func<int> handlers = () => InAppPurchaseStore.ReceiptValidationEvent == null ? 0 : Array.FindAll(InAppPurchaseStore.ReceiptValidationEvent.GetInvocationList(), x => ReferenceEquals(x.Target, list)).Length;
+		Func<int> handlers = () => HandlerCount(InAppPurchaseStore.ReceiptValidationEvent, list);
 		InAppPurchaseStore.ReceiptValidationEvent();
 		essence[1][0]["validity_either"] = JSON.Parse("{\"end\": 1}");
 		InAppPurchaseStore.ReceiptValidationEvent();
@@ -158,7 +166,7 @@ public class ShopSocialTests
 		// Set up again, as a rebuilt list sets it up, the row hears each ad event once; destroyed,
 		// it hears none.
 		ListItemPearlsClass row = videoRow();
-		Func<int> rowHandlers = () => Array.FindAll(AdsManager.Obj.OnVideoLoaded.GetInvocationList(), x => ReferenceEquals(x.Target, row)).Length;
+		Func<int> rowHandlers = () => HandlerCount(AdsManager.Obj.OnVideoLoaded, row);
 		row.Data = new ListItemDataPremiumClass(GameClass.Obj.GetItemDataPearls()[0][0].AsObject);
 		Assert.Equal(1, rowHandlers());
 		UnityEngine.Object.Destroy(row.gameObject);

@@ -102,9 +102,7 @@ public class ZenPondTests
 		Assert.Equal(100f, saved[0].x, 1);
 
 		// Opened again with the player's own uid, which is the player's own pond too.
-		pondScreen.SetContext(gameData.PlayerProfile.Uid, null, null, null);
-		GameController.Obj.screenNavigator.PushScreen(pondScreen);
-		GameHarness.RunFor(1f);
+		OpenOwnPond(null, gameData.PlayerProfile.Uid);
 		Drag(new Vector2(100f, 0f), new Vector2(100f, 0f));
 		PondTestHelper.Tap(PondTestHelper.FindInChildren<RipplingButtonClass>(pondScreen, "_removeDecorationButton"));
 		Assert.Empty(gameData.ZenPondDecorationPlacements);
@@ -229,12 +227,13 @@ public class ZenPondTests
 	}
 
 	/// <summary>
-	/// The player's own pond, as a shop row opens it: with a decoration to place, or none.
+	/// The player's own pond, as a shop row opens it: with a decoration to place, or none; by no uid,
+	/// or by the player's own.
 	/// </summary>
-	private static ScreenZenPondClass OpenOwnPond(int? inTid)
+	private static ScreenZenPondClass OpenOwnPond(int? inTid, string inUid = null)
 	{
 		ScreenZenPondClass pondScreen = GameController.Obj.GetScreen<ScreenZenPondClass>();
-		pondScreen.SetContext(null, inTid, null, null);
+		pondScreen.SetContext(inUid, inTid, null, null);
 		GameController.Obj.screenNavigator.PushScreen(pondScreen);
 		GameHarness.RunFor(1f);
 		return pondScreen;
