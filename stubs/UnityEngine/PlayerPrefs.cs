@@ -104,9 +104,9 @@ namespace UnityEngine
 		/// </summary>
 		private static Dictionary<string, object> ReadFile(string inPath)
 		{
-			Dictionary<string, object> ret = new Dictionary<string, object>();
+			Dictionary<string, object> values = new Dictionary<string, object>();
 			if (!File.Exists(inPath))
-				return ret;
+				return values;
 
 			using (JsonDocument document = JsonDocument.Parse(File.ReadAllBytes(inPath)))
 			{
@@ -115,13 +115,13 @@ namespace UnityEngine
 					foreach (JsonProperty typed in entry.Value.EnumerateObject())
 					{
 						if (typed.Name == "int")
-							ret[entry.Name] = typed.Value.GetInt32();
+							values[entry.Name] = typed.Value.GetInt32();
 						else if (typed.Name == "string")
-							ret[entry.Name] = typed.Value.GetString();
+							values[entry.Name] = typed.Value.GetString();
 					}
 				}
 			}
-			return ret;
+			return values;
 		}
 
 		private static void WriteFile(string inPath)

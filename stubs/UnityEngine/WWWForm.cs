@@ -30,9 +30,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				Dictionary<string, string> ret = new Dictionary<string, string>();
-				ret["Content-Type"] = "application/x-www-form-urlencoded";
-				return ret;
+				Dictionary<string, string> formHeaders = new Dictionary<string, string>();
+				formHeaders["Content-Type"] = "application/x-www-form-urlencoded";
+				return formHeaders;
 			}
 		}
 	}

@@ -38,11 +38,11 @@ namespace UnityEngine.Networking
 		/// </summary>
 		public static UnityWebRequest Post(string inUrl, WWWForm inForm)
 		{
-			UnityWebRequest ret = new UnityWebRequest(inUrl, "POST", new DownloadHandlerBuffer());
-			ret._body = inForm.data;
+			UnityWebRequest request = new UnityWebRequest(inUrl, "POST", new DownloadHandlerBuffer());
+			request._body = inForm.data;
 			foreach (KeyValuePair<string, string> header in inForm.headers)
-				ret._requestHeaders[header.Key] = header.Value;
-			return ret;
+				request._requestHeaders[header.Key] = header.Value;
+			return request;
 		}
 
 		public static UnityWebRequest GetTexture(string inUrl)
@@ -112,9 +112,9 @@ namespace UnityEngine.Networking
 		/// </summary>
 		public string GetResponseHeader(string inName)
 		{
-			string ret;
-			if (_responseHeaders != null && _responseHeaders.TryGetValue(inName, out ret))
-				return ret;
+			string value;
+			if (_responseHeaders != null && _responseHeaders.TryGetValue(inName, out value))
+				return value;
 			return null;
 		}
 

@@ -28,38 +28,38 @@ namespace UnityEngine.Networking
 		/// </summary>
 		internal static WebTransfer Start(string inUrl, string inMethod, byte[] inBody, Dictionary<string, string> inHeaders, Action<WebTransfer> inOnDone)
 		{
-			WebTransfer ret = new WebTransfer();
+			WebTransfer transfer = new WebTransfer();
 
 			Task.Run(async () =>
 			{
 				try
 				{
 					if (IsLocalFile(inUrl))
-						await ret.ReadFile(inUrl);
+						await transfer.ReadFile(inUrl);
 					else
-						await ret.Send(inUrl, inMethod, inBody, inHeaders);
+						await transfer.Send(inUrl, inMethod, inBody, inHeaders);
 				}
 				catch (OperationCanceledException)
 				{
-					ret.Error = "Request aborted";
+					transfer.Error = "Request aborted";
 				}
 				catch (HttpRequestException e)
 				{
 					if (e.HttpRequestError == HttpRequestError.NameResolutionError)
-						ret.Error = "Cannot resolve destination host";
+						transfer.Error = "Cannot resolve destination host";
 					else if (e.HttpRequestError == HttpRequestError.ConnectionError)
-						ret.Error = "Cannot connect to destination host";
+						transfer.Error = "Cannot connect to destination host";
 					else
-						ret.Error = e.Message;
+						transfer.Error = e.Message;
 				}
 				catch (Exception e)
 				{
-					ret.Error = e.Message;
+					transfer.Error = e.Message;
 				}
 
-				EngineLoop.Post(() => inOnDone(ret));
+				EngineLoop.Post(() => inOnDone(transfer));
 			});
-			return ret;
+			return transfer;
 		}
 
 		internal void Abort()
