@@ -156,7 +156,7 @@ namespace UnityEngine.SceneManagement
 			_scenes.Remove(inScene);
 			if (ReferenceEquals(_activeScene, inScene))
 			{
-				_activeScene = _scenes.Find(inScene2 => inScene2.IsLoaded);
+				_activeScene = _scenes.Find(inOtherScene => inOtherScene.IsLoaded);
 			}
 			return true;
 		}
