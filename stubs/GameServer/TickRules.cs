@@ -349,10 +349,10 @@ namespace GameServer
 		/// A hatch that cannot happen is answered with empty genetics, which the client reports, and
 		/// false.
 		/// </summary>
-		private bool Hatch(Player inPlayer, int inEgid, bool inNow, int inTime)
+		private bool Hatch(Player inPlayer, int inEgid, bool inHatchNow, int inTime)
 		{
 			JsonObject egg = inPlayer.Eggs.Find(x => (int)x["egid"] == inEgid);
-			bool ready = egg != null && (inNow || (int)egg["created"] + ServerData.Int(_data.PondData["eggIncubationSeconds"]) <= inTime);
+			bool ready = egg != null && (inHatchNow || (int)egg["created"] + ServerData.Int(_data.PondData["eggIncubationSeconds"]) <= inTime);
 			JsonObject child = null;
 			if (ready)
 			{
