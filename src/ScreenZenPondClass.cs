@@ -253,7 +253,7 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 	/// </summary>
 	private void UpdateDecorationEditingPanel()
 	{
-		_currentParams.Tid = (int)_myPond.SelectedDecorationData.tid;
+		_currentParams.Tid = _myPond.SelectedDecorationData.tid;
 		_selectedDecorationOwned = GameClass.Obj.GameData.HasMoreDecorationOfType((int)_currentParams.Tid);
 
 		if(!_selectedDecorationOwned)
@@ -349,7 +349,7 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 
 	private void PlaceAnotherTriggeredHandler()
 	{
-		if (ZenPondDecorationManagerClass.GetDecoType((int)_myPond.SelectedDecorationData.tid) == ZPDecoType.NON_PURCHASABLE)
+		if (ZenPondDecorationManagerClass.GetDecoType(_myPond.SelectedDecorationData.tid) == ZPDecoType.NON_PURCHASABLE)
 		{
 			AlertManager.ShowAlertOk(Loc.T("This is a non-purchasable decoration.\nYou cannot buy more.", "IDS_CANNOT_BUY_MORE"),
 				Loc.T("Non-purchasable decoration", "IDS_NON_PURCHASABLE_DECORATION"), AlertClass.Type.ALERT_STOP);
@@ -367,7 +367,6 @@ public class ScreenZenPondClass : ScreenPanelBaseClass
 
 	public void ConfirmButtonTriggeredHandler()
 	{
-		GameDataClass _gameData = GameClass.Obj.GameData;
 		ZenPondDecorationManagerClass.SavePlacedDecorationToGameData(_myPond.SelectedDecorationData);
 		_myPond.StopEditing();
 	}
