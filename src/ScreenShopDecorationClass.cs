@@ -100,9 +100,8 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 	{
 		DecoCategory category = (DecoCategory)inCurrentIndex;
 		List<ListItemDataBaseClass> listItemDatas = new List<ListItemDataBaseClass>();
-		Dictionary<int, JSONNode> data = GameClass.Obj.ZenPondDecorationData;
 
-		foreach (JSONNode decoration in data.Values)
+		foreach (JSONNode decoration in GameClass.Obj.ZenPondDecorationData.Values)
 		{
 			var node = ZenPondDecorationManagerClass.CheckForAdditionalArray(decoration);
 			var tagArray = node["tag"].AsArray;
