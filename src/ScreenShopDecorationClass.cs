@@ -65,14 +65,14 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 		};
 	}
 
-	public override void StartTransition(ScreenNavigator.Direction inDirection, Mode inMode, ref ScreenNavigator.OnTransitionUpdate _updateCallback, ref ScreenNavigator.OnTransitionComplete _completeCallback)
+	public override void StartTransition(ScreenNavigator.Direction inDirection, Mode inMode, ref ScreenNavigator.OnTransitionUpdate outUpdateCallback, ref ScreenNavigator.OnTransitionComplete outCompleteCallback)
 	{
-		_updateCallback = null;
-		_completeCallback = null;
+		outUpdateCallback = null;
+		outCompleteCallback = null;
 
 		if (inDirection == ScreenNavigator.Direction.FORWARD)
 		{
-			_completeCallback = RefreshCategoryToggleGroup;
+			outCompleteCallback = RefreshCategoryToggleGroup;
 		}
 		else
 		{
