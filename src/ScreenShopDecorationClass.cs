@@ -65,14 +65,14 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 		};
 	}
 
-	public override void StartTransition(ScreenNavigator.Direction inDirection, Mode inMode, ref ScreenNavigator.OnTransitionUpdate _updateCallback, ref ScreenNavigator.OnTransitionComplete _completeCallback)
+	public override void StartTransition(ScreenNavigator.Direction inDirection, Mode inMode, ref ScreenNavigator.OnTransitionUpdate outUpdateCallback, ref ScreenNavigator.OnTransitionComplete outCompleteCallback)
 	{
-		_updateCallback = null;
-		_completeCallback = null;
+		outUpdateCallback = null;
+		outCompleteCallback = null;
 
 		if (inDirection == ScreenNavigator.Direction.FORWARD)
 		{
-			_completeCallback = RefreshCategoryToggleGroup;
+			outCompleteCallback = RefreshCategoryToggleGroup;
 		}
 		else
 		{
@@ -100,9 +100,8 @@ public class ScreenShopDecorationClass : ScreenPanelBaseClass
 	{
 		DecoCategory category = (DecoCategory)inCurrentIndex;
 		List<ListItemDataBaseClass> listItemDatas = new List<ListItemDataBaseClass>();
-		Dictionary<int, JSONNode> data = GameClass.Obj.ZenPondDecorationData;
 
-		foreach (JSONNode decoration in data.Values)
+		foreach (JSONNode decoration in GameClass.Obj.ZenPondDecorationData.Values)
 		{
 			var node = ZenPondDecorationManagerClass.CheckForAdditionalArray(decoration);
 			var tagArray = node["tag"].AsArray;
