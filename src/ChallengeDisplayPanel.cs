@@ -102,12 +102,12 @@ public class ChallengeDisplayPanel : MonoBehaviour
 		PopupDragonRealmResults.OnEssenceIncremented -= OnProgressIncremented;
 		OnTaskCompletedOnClient -= OnProgressIncremented;
 
-		string unknownString;
+		string challengeType;
 		int currentCountFromDataString;
 		string rewardString;
 		bool claimedAlreadyFromDataString;
 
-		dataParsedOk = ParseChallengeData(inChallengeString, out unknownString, out _subtype, out currentCountFromDataString, out _requiredCount, out claimedAlreadyFromDataString, out rewardString);
+		dataParsedOk = ParseChallengeData(inChallengeString, out challengeType, out _subtype, out currentCountFromDataString, out _requiredCount, out claimedAlreadyFromDataString, out rewardString);
 
 		if (dataParsedOk)
 		{
@@ -147,31 +147,31 @@ public class ChallengeDisplayPanel : MonoBehaviour
 			if (!displayAsClaimed || completed)
 			{
 				string headerText = null;
-				var iconNamePrefix = "ChallengeIcon_" + unknownString;
+				var iconNamePrefix = "ChallengeIcon_" + challengeType;
 				string displayQuantityString = _requiredCount.ToString();
 
 				// Unknown types, and gem subtypes with no colour, leave headerText null, which
 				// also counts as a parse failure.
-				if (unknownString == "H")
+				if (challengeType == "H")
 				{
 					var fishName = FishNamesClass.PatternName(_subtype);
-					headerText = Loc.T("Hatch " + _requiredCount + " " + fishName, "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString, fishName });
+					headerText = Loc.T("Hatch " + _requiredCount + " " + fishName, "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString, fishName });
 
 					if (!completed)
 					{
 						PondClass.OnEggHatched += OnPotentialTaskProgress;
 					}
 				}
-				else if (unknownString == "P")
+				else if (challengeType == "P")
 				{
-					headerText = Loc.T("Eat " + _requiredCount + " of this prey", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString });
+					headerText = Loc.T("Eat " + _requiredCount + " of this prey", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString });
 
 					if (!completed)
 					{
 						PondSessionClass.OnPreyEaten += OnPotentialTaskProgress;
 					}
 				}
-				else if (unknownString == "C")
+				else if (challengeType == "C")
 				{
 					string gemColor = null;
 
@@ -202,7 +202,7 @@ public class ChallengeDisplayPanel : MonoBehaviour
 
 					if (gemColor != null)
 					{
-						headerText = Loc.T("Craft " + _requiredCount + " " + gemColor + " Gems", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString, gemColor });
+						headerText = Loc.T("Craft " + _requiredCount + " " + gemColor + " Gems", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString, gemColor });
 					}
 
 					if (!completed)
@@ -210,49 +210,49 @@ public class ChallengeDisplayPanel : MonoBehaviour
 						PopupLevelUnlockClass.OnGemCrafted += OnPotentialTaskProgress;
 					}
 				}
-				else if (unknownString == "T")
+				else if (challengeType == "T")
 				{
-					headerText = Loc.T("Find any " + _requiredCount + " treasures in a flower", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString });
+					headerText = Loc.T("Find any " + _requiredCount + " treasures in a flower", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString });
 
 					if (!completed) 
 					{
 						TreasureManagerClass.OnTreasureClaimed += OnProgressIncremented;
 					}
 				}
-				else if (unknownString == "A")
+				else if (challengeType == "A")
 				{
 					// "A", "G" and "R" never subscribe to progress events, so their count changes
 					// only with server data.
-					headerText = Loc.T("Ascend " + _requiredCount + " Koi", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString });
+					headerText = Loc.T("Ascend " + _requiredCount + " Koi", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString });
 				}
-				else if (unknownString == "E")
+				else if (challengeType == "E")
 				{
-					headerText = Loc.T("Collect " + _requiredCount + " Essence", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString });
+					headerText = Loc.T("Collect " + _requiredCount + " Essence", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString });
 
 					if (!completed)
 					{
 						PopupDragonRealmResults.OnEssenceIncremented += OnProgressIncremented;
 					}
 				}
-				else if (unknownString == "G")
+				else if (challengeType == "G")
 				{
-					headerText = Loc.T("Give a Koi to a friend", "IDS_CHALLENGE_HEADER_" + unknownString); // No 'Send something to a friend' action
+					headerText = Loc.T("Give a Koi to a friend", "IDS_CHALLENGE_HEADER_" + challengeType); // No 'Send something to a friend' action
 				}
-				else if (unknownString == "R")
+				else if (challengeType == "R")
 				{
-					headerText = Loc.T("Accept a Koi from a friend", "IDS_CHALLENGE_HEADER_" + unknownString);
+					headerText = Loc.T("Accept a Koi from a friend", "IDS_CHALLENGE_HEADER_" + challengeType);
 				}
-				else if (unknownString == "M")
+				else if (challengeType == "M")
 				{
-					headerText = Loc.T("Gather " + _requiredCount + " more Essence to unlock My Pond", "IDS_CHALLENGE_HEADER_" + unknownString, new string[] { displayQuantityString });
+					headerText = Loc.T("Gather " + _requiredCount + " more Essence to unlock My Pond", "IDS_CHALLENGE_HEADER_" + challengeType, new string[] { displayQuantityString });
 					if (!completed)
 					{
 						PopupDragonRealmResults.OnEssenceIncremented += OnProgressIncremented;
 					}
 				}
-				else if (unknownString == "F")
+				else if (challengeType == "F")
 				{
-					headerText = Loc.T("Complete all 3 Daily Quests", "IDS_CHALLENGE_HEADER_" + unknownString);
+					headerText = Loc.T("Complete all 3 Daily Quests", "IDS_CHALLENGE_HEADER_" + challengeType);
                     if (!completed)
                     {
 						// The static event fires when any panel completes, so the "F" quest counts

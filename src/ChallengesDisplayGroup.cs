@@ -68,17 +68,17 @@ public class ChallengesDisplayGroup : MonoBehaviour
 
 					for (var index = 0; index < 4; index++)
 					{
-						string actionUnknown;
+						string challengeType;
 						int subtype, currentCount, requiredCount;
 						bool alreadyClaimed;
 						string reward;
 
-						var challengeParsedOkay = ChallengeDisplayPanel.ParseChallengeData(challengesArray[index], out actionUnknown, out subtype, out currentCount, out requiredCount, out alreadyClaimed, out reward);
+						var challengeParsedOkay = ChallengeDisplayPanel.ParseChallengeData(challengesArray[index], out challengeType, out subtype, out currentCount, out requiredCount, out alreadyClaimed, out reward);
 
 						if (challengeParsedOkay)
 						{
 							var completed = currentCount >= requiredCount;
-							FirebaseAnalyticsClass.LogCustomEvent("DailyQuest", actionUnknown + subtype, completed ? "1" : "0");
+							FirebaseAnalyticsClass.LogCustomEvent("DailyQuest", challengeType + subtype, completed ? "1" : "0");
 
 							if (completed)
 							{
