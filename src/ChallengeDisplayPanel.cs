@@ -175,27 +175,27 @@ public class ChallengeDisplayPanel : MonoBehaviour
 				{
 					string gemColor = null;
 
-					if (_subtype == 16)
+					if (_subtype == GemDataClass.COLOUR_WHITE)
 					{
 						gemColor = Loc.T("White", "IDS_COLOR_WHITE");
 					}
-					else if (_subtype == 32)
+					else if (_subtype == GemDataClass.COLOUR_RED)
 					{
 						gemColor = Loc.T("Red", "IDS_COLOR_RED");
 					}
-					else if (_subtype == 48)
+					else if (_subtype == GemDataClass.COLOUR_BLUE)
 					{
 						gemColor = Loc.T("Blue", "IDS_COLOR_BLUE");
 					}
-					else if (_subtype == 64)
+					else if (_subtype == GemDataClass.COLOUR_YELLOW)
 					{
 						gemColor = Loc.T("Yellow", "IDS_COLOR_YELLOW");
 					}
-					else if (_subtype == 80)
+					else if (_subtype == GemDataClass.COLOUR_PURPLE)
 					{
 						gemColor = Loc.T("Purple", "IDS_COLOR_PURPLE");
 					}
-					else if (_subtype == 96)
+					else if (_subtype == GemDataClass.COLOUR_ORANGE)
 					{
 						gemColor = Loc.T("Orange", "IDS_COLOR_ORANGE");
 					}
