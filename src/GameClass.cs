@@ -1026,24 +1026,23 @@ public class GameClass
     /// <summary>
     /// Runs when the server's clientVersions table arrives. If PlatformInterfaceClass.DeviceId
     /// differs from the profile's PlatformId, the profile takes PlatformInterfaceClass.Uid as its
-    /// Uid and DeviceId as its PlatformId, and both values are sent to the server. The local
-    /// variable names are the reverse of their sources.
+    /// Uid and DeviceId as its PlatformId, and both values are sent to the server.
     /// </summary>
     private void UpdatePlayerUid()
     {
         UserProfileClass playerProfile = _gameData.PlayerProfile;
-        string deviceId = PlatformInterfaceClass.Uid;
-        string playerPlatformUid = PlatformInterfaceClass.DeviceId;
+        string playerUid = PlatformInterfaceClass.Uid;
+        string deviceId = PlatformInterfaceClass.DeviceId;
 
-        if (playerProfile != null && playerPlatformUid != playerProfile.PlatformId)
+        if (playerProfile != null && deviceId != playerProfile.PlatformId)
         {
             string previousUid = (playerProfile.Uid != null) ? playerProfile.Uid : string.Empty;
 
-            Common.OutputAppendText("Changing playerUid from " + previousUid + " to " + deviceId, (uint)Common.DebugCategories.LOGIN);
-            playerProfile.Uid = deviceId;
-            playerProfile.PlatformId = playerPlatformUid;
+            Common.OutputAppendText("Changing playerUid from " + previousUid + " to " + playerUid, (uint)Common.DebugCategories.LOGIN);
+            playerProfile.Uid = playerUid;
+            playerProfile.PlatformId = deviceId;
             string platform = DeviceDetailsClass.Obj.Platform;
-            SetPlayerInfo(deviceId, playerPlatformUid, platform);
+            SetPlayerInfo(playerUid, deviceId, platform);
         }
     }
 
