@@ -955,7 +955,7 @@ public class GameClass
     /// </summary>
     private void InfoPanelToAskForPlayerFeedback()
     {
-        InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelPlayerFeedbackClass), 3);
+        InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelPlayerFeedbackClass), InfoPanelControllerClass.DEFAULT_DISPLAY_SECONDS);
     }
 
     /// <summary>
@@ -2539,8 +2539,8 @@ public class GameClass
                             DisplayFishCollectionEvent(slotsAddResult,
                                 newFishSvrGenetics.SkinPatternIndex, newFishSvrGenetics.ColourSpotIndex, newFishSvrGenetics.ColourBaseIndex);
 
-                            if (slotsAddResult == 3 ||
-                                slotsAddResult == 4)
+                            if (slotsAddResult == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+                                slotsAddResult == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
                             {
                                 PopupRewardsClass popupRewards = GameController.Obj.GetPopup<PopupRewardsClass>();
                                 if (popupRewards != null)
@@ -2610,8 +2610,8 @@ public class GameClass
                             DisplayFishCollectionEvent(slotsAddResult,
                                 newFishSvrGenetics.SkinPatternIndex, newFishSvrGenetics.ColourSpotIndex, newFishSvrGenetics.ColourBaseIndex);
 
-                            if (slotsAddResult == 3 ||
-                                slotsAddResult == 4)
+                            if (slotsAddResult == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+                                slotsAddResult == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
                             {
                                 PopupRewardsClass popupRewards = GameController.Obj.GetPopup<PopupRewardsClass>();
                                 if (popupRewards != null)
@@ -2698,10 +2698,10 @@ public class GameClass
     /// </summary>
     public void DisplayFishCollectionEvent(int inCollectionEventType, int inPatternIndex, int inColourSpot, int inColourBase)
     {
-        if (inCollectionEventType == 3 ||
-            inCollectionEventType == 4)
+        if (inCollectionEventType == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+            inCollectionEventType == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
         {
-            bool rare = inCollectionEventType == 4;
+            bool rare = inCollectionEventType == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE;
 
             _gameData.GiveRewards("pattern" + (rare ? "Rare" : "Common") + Common.ZeroPad(inPatternIndex, 2));
 
@@ -2710,7 +2710,7 @@ public class GameClass
                 Obj.GameData.CollectionsRecentlyCompleted.Add((inPatternIndex * 2) + (rare ? 1 : 0));
             }
         }
-        else if (InfoPanelControllerClass.Obj && inCollectionEventType != 0)
+        else if (InfoPanelControllerClass.Obj && inCollectionEventType != GameDataClass.COLLECTION_NONE)
         {
             InfoPanelCollectionAlertClass infoPanel = PrefabInstantiator.Obj.MakeInfoPanel().AddComponent<InfoPanelCollectionAlertClass>();
             infoPanel.Initialise(inCollectionEventType, inPatternIndex, inColourSpot, inColourBase);
@@ -2869,7 +2869,7 @@ public class GameClass
             // triggers the reminder, and there is at most one reminder per call.
             if (item.SenderUid != string.Empty && item.SenderUid != "NORRATRA")
             {
-                InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelNewGiftClass), 3);
+                InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelNewGiftClass), InfoPanelControllerClass.DEFAULT_DISPLAY_SECONDS);
                 break;
             }
         }
