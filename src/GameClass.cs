@@ -625,11 +625,10 @@ public class GameClass
         {
             // New daily rewards take priority. When there are some, no interstitial is tried on
             // this start.
-            bool newDailyRewards = _gameData.HasNewDailyRewards;
-            if (newDailyRewards)
+            if (_gameData.HasNewDailyRewards)
             {
-                PopupDailyRewardsClass popupDailyRewardsClass = GameController.Obj.GetPopup<PopupDailyRewardsClass>();
-                popupDailyRewardsClass.ShowImmediate();
+                PopupDailyRewardsClass popupDailyRewards = GameController.Obj.GetPopup<PopupDailyRewardsClass>();
+                popupDailyRewards.ShowImmediate();
             }
             else
             {
@@ -705,7 +704,7 @@ public class GameClass
                 {
                     if (rootJsonObject["minClientVersion"].ContainsKey("Android"))
                     {
-                        minVersion = (string)rootJsonObject["minClientVersion"]["Android"];
+                        minVersion = rootJsonObject["minClientVersion"]["Android"];
                         if (!string.IsNullOrEmpty(minVersion) && CheckMinimumClientVersion(minVersion))
                         {
                             ShowClientNeedsToBeUpdated();
@@ -1376,10 +1375,10 @@ public class GameClass
         // and a silent error is logged.
         _unityRealTimeAtStartup = Time.realtimeSinceStartup;
 
-        string value = inData.getSingleValue("t", true);
-        if (value != null)
+        string serverTime = inData.getSingleValue("t", true);
+        if (serverTime != null)
         {
-            _serverTimeAtGameStart = int.Parse(value);
+            _serverTimeAtGameStart = int.Parse(serverTime);
         }
         else
         {
@@ -1506,14 +1505,12 @@ public class GameClass
     /// </summary>
     public JSONNode GetItemDataPearls()
     {
-        JSONArray obj = ItemData["pearls"].AsArray;
-        return obj;
+        return ItemData["pearls"].AsArray;
     }
 
     public JSONNode GetItemDataEssences()
     {
-        JSONNode obj = ItemData["essence"];
-        return obj;
+        return ItemData["essence"];
     }
 
     private void ItemDataLoadCompleteHandler(string inFilename, byte[] inBytes, WWWCacheLoader.FileLoadOutcome inOutcome, string inMsg)
