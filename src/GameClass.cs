@@ -625,11 +625,10 @@ public class GameClass
         {
             // New daily rewards take priority. When there are some, no interstitial is tried on
             // this start.
-            bool newDailyRewards = _gameData.HasNewDailyRewards;
-            if (newDailyRewards)
+            if (_gameData.HasNewDailyRewards)
             {
-                PopupDailyRewardsClass popupDailyRewardsClass = GameController.Obj.GetPopup<PopupDailyRewardsClass>();
-                popupDailyRewardsClass.ShowImmediate();
+                PopupDailyRewardsClass popupDailyRewards = GameController.Obj.GetPopup<PopupDailyRewardsClass>();
+                popupDailyRewards.ShowImmediate();
             }
             else
             {
@@ -705,7 +704,7 @@ public class GameClass
                 {
                     if (rootJsonObject["minClientVersion"].ContainsKey("Android"))
                     {
-                        minVersion = (string)rootJsonObject["minClientVersion"]["Android"];
+                        minVersion = rootJsonObject["minClientVersion"]["Android"];
                         if (!string.IsNullOrEmpty(minVersion) && CheckMinimumClientVersion(minVersion))
                         {
                             ShowClientNeedsToBeUpdated();
@@ -955,7 +954,7 @@ public class GameClass
     /// </summary>
     private void InfoPanelToAskForPlayerFeedback()
     {
-        InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelPlayerFeedbackClass), 3);
+        InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelPlayerFeedbackClass), InfoPanelControllerClass.DEFAULT_DISPLAY_SECONDS);
     }
 
     /// <summary>
@@ -1026,24 +1025,23 @@ public class GameClass
     /// <summary>
     /// Runs when the server's clientVersions table arrives. If PlatformInterfaceClass.DeviceId
     /// differs from the profile's PlatformId, the profile takes PlatformInterfaceClass.Uid as its
-    /// Uid and DeviceId as its PlatformId, and both values are sent to the server. The local
-    /// variable names are the reverse of their sources.
+    /// Uid and DeviceId as its PlatformId, and both values are sent to the server.
     /// </summary>
     private void UpdatePlayerUid()
     {
         UserProfileClass playerProfile = _gameData.PlayerProfile;
-        string deviceId = PlatformInterfaceClass.Uid;
-        string playerPlatformUid = PlatformInterfaceClass.DeviceId;
+        string playerUid = PlatformInterfaceClass.Uid;
+        string deviceId = PlatformInterfaceClass.DeviceId;
 
-        if (playerProfile != null && playerPlatformUid != playerProfile.PlatformId)
+        if (playerProfile != null && deviceId != playerProfile.PlatformId)
         {
             string previousUid = (playerProfile.Uid != null) ? playerProfile.Uid : string.Empty;
 
-            Common.OutputAppendText("Changing playerUid from " + previousUid + " to " + deviceId, (uint)Common.DebugCategories.LOGIN);
-            playerProfile.Uid = deviceId;
-            playerProfile.PlatformId = playerPlatformUid;
+            Common.OutputAppendText("Changing playerUid from " + previousUid + " to " + playerUid, (uint)Common.DebugCategories.LOGIN);
+            playerProfile.Uid = playerUid;
+            playerProfile.PlatformId = deviceId;
             string platform = DeviceDetailsClass.Obj.Platform;
-            SetPlayerInfo(deviceId, playerPlatformUid, platform);
+            SetPlayerInfo(playerUid, deviceId, platform);
         }
     }
 
@@ -1377,10 +1375,10 @@ public class GameClass
         // and a silent error is logged.
         _unityRealTimeAtStartup = Time.realtimeSinceStartup;
 
-        string value = inData.getSingleValue("t", true);
-        if (value != null)
+        string serverTime = inData.getSingleValue("t", true);
+        if (serverTime != null)
         {
-            _serverTimeAtGameStart = int.Parse(value);
+            _serverTimeAtGameStart = int.Parse(serverTime);
         }
         else
         {
@@ -1507,14 +1505,12 @@ public class GameClass
     /// </summary>
     public JSONNode GetItemDataPearls()
     {
-        JSONArray obj = ItemData["pearls"].AsArray;
-        return obj;
+        return ItemData["pearls"].AsArray;
     }
 
     public JSONNode GetItemDataEssences()
     {
-        JSONNode obj = ItemData["essence"];
-        return obj;
+        return ItemData["essence"];
     }
 
     private void ItemDataLoadCompleteHandler(string inFilename, byte[] inBytes, WWWCacheLoader.FileLoadOutcome inOutcome, string inMsg)
@@ -2540,8 +2536,8 @@ public class GameClass
                             DisplayFishCollectionEvent(slotsAddResult,
                                 newFishSvrGenetics.SkinPatternIndex, newFishSvrGenetics.ColourSpotIndex, newFishSvrGenetics.ColourBaseIndex);
 
-                            if (slotsAddResult == 3 ||
-                                slotsAddResult == 4)
+                            if (slotsAddResult == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+                                slotsAddResult == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
                             {
                                 PopupRewardsClass popupRewards = GameController.Obj.GetPopup<PopupRewardsClass>();
                                 if (popupRewards != null)
@@ -2611,8 +2607,8 @@ public class GameClass
                             DisplayFishCollectionEvent(slotsAddResult,
                                 newFishSvrGenetics.SkinPatternIndex, newFishSvrGenetics.ColourSpotIndex, newFishSvrGenetics.ColourBaseIndex);
 
-                            if (slotsAddResult == 3 ||
-                                slotsAddResult == 4)
+                            if (slotsAddResult == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+                                slotsAddResult == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
                             {
                                 PopupRewardsClass popupRewards = GameController.Obj.GetPopup<PopupRewardsClass>();
                                 if (popupRewards != null)
@@ -2699,10 +2695,10 @@ public class GameClass
     /// </summary>
     public void DisplayFishCollectionEvent(int inCollectionEventType, int inPatternIndex, int inColourSpot, int inColourBase)
     {
-        if (inCollectionEventType == 3 ||
-            inCollectionEventType == 4)
+        if (inCollectionEventType == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE ||
+            inCollectionEventType == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
         {
-            bool rare = inCollectionEventType == 4;
+            bool rare = inCollectionEventType == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE;
 
             _gameData.GiveRewards("pattern" + (rare ? "Rare" : "Common") + Common.ZeroPad(inPatternIndex, 2));
 
@@ -2711,7 +2707,7 @@ public class GameClass
                 Obj.GameData.CollectionsRecentlyCompleted.Add((inPatternIndex * 2) + (rare ? 1 : 0));
             }
         }
-        else if (InfoPanelControllerClass.Obj && inCollectionEventType != 0)
+        else if (InfoPanelControllerClass.Obj && inCollectionEventType != GameDataClass.COLLECTION_NONE)
         {
             InfoPanelCollectionAlertClass infoPanel = PrefabInstantiator.Obj.MakeInfoPanel().AddComponent<InfoPanelCollectionAlertClass>();
             infoPanel.Initialise(inCollectionEventType, inPatternIndex, inColourSpot, inColourBase);
@@ -2870,7 +2866,7 @@ public class GameClass
             // triggers the reminder, and there is at most one reminder per call.
             if (item.SenderUid != string.Empty && item.SenderUid != "NORRATRA")
             {
-                InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelNewGiftClass), 3);
+                InfoPanelControllerClass.InitialiseUniqueInfoPanel(typeof(InfoPanelNewGiftClass), InfoPanelControllerClass.DEFAULT_DISPLAY_SECONDS);
                 break;
             }
         }
