@@ -86,9 +86,9 @@ public class GameDataClass {
     }
 
     public void Load(URLVariables inData) {
-        _fishCollection = new uint[200];
-        _dragonCollection = new uint[200];
-        for (int i = 200; --i >= 0;) {
+        _fishCollection = new uint[MAX_PATTERNS];
+        _dragonCollection = new uint[MAX_PATTERNS];
+        for (int i = (int)MAX_PATTERNS; --i >= 0;) {
             _fishCollection[i] = 0;
             _dragonCollection[i] = 0;
         }
@@ -468,7 +468,7 @@ public class GameDataClass {
     public uint[] DragonCollection { get { return _dragonCollection; } }
     public bool HasKoiPatternBeenAscendedToDragonBefore(int SkinPatternIndex, int ColourBaseIndex, int ColourSpotIndex) {
         uint collectionMask = DragonCollection[SkinPatternIndex];
-        int bitIndex = ColourBaseIndex * 8 + ColourSpotIndex;
+        int bitIndex = ColourBaseIndex * GeneticsClass.NUMBER_SPOT_COLOR + ColourSpotIndex;
         bool isDone = (collectionMask & (1 << bitIndex)) != 0;
         return isDone;
     }
