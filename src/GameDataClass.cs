@@ -122,8 +122,8 @@ public class GameDataClass {
             foreach (JSONNode item in jsonData.Children) {
                 string[] itemData = item.Value.Split('~');
                 int id = int.Parse(itemData[0]);
-                uint val = uint.Parse(itemData[1], NumberStyles.HexNumber);
-                _fishCollection[id] = val;
+                uint collectionMask = uint.Parse(itemData[1], NumberStyles.HexNumber);
+                _fishCollection[id] = collectionMask;
             }
         }
         string strDragonCollection;
@@ -132,8 +132,8 @@ public class GameDataClass {
             foreach (JSONNode item in jsonData.Children) {
                 string[] itemData = item.Value.Split('~');
                 int id = int.Parse(itemData[0]);
-                uint val = uint.Parse(itemData[1], NumberStyles.HexNumber);
-                _dragonCollection[id] = val;
+                uint collectionMask = uint.Parse(itemData[1], NumberStyles.HexNumber);
+                _dragonCollection[id] = collectionMask;
             }
         }
         _eggList = new List<EggDataClass>();
@@ -141,8 +141,8 @@ public class GameDataClass {
         if (inData.tryGetSingleValue("eggs", out strEggList)) {
             JSONNode jsonData = JSON.Parse(strEggList);
             foreach (JSONClass item in jsonData.Children) {
-                EggDataClass val = new EggDataClass(item["egid"].AsInt, item["triggerFishData"].Value, item["partnerData"].Value, item["created"].AsInt);
-                _eggList.Add(val);
+                EggDataClass egg = new EggDataClass(item["egid"].AsInt, item["triggerFishData"].Value, item["partnerData"].Value, item["created"].AsInt);
+                _eggList.Add(egg);
             }
         }
         _fishList = null;
@@ -469,8 +469,7 @@ public class GameDataClass {
     public bool HasKoiPatternBeenAscendedToDragonBefore(int SkinPatternIndex, int ColourBaseIndex, int ColourSpotIndex) {
         uint collectionMask = DragonCollection[SkinPatternIndex];
         int bitIndex = ColourBaseIndex * GeneticsClass.NUMBER_SPOT_COLOR + ColourSpotIndex;
-        bool isDone = (collectionMask & (1 << bitIndex)) != 0;
-        return isDone;
+        return (collectionMask & (1 << bitIndex)) != 0;
     }
 
     public int BoostAgility { get { return _boostAgility; } set { _boostAgility = value; } }
@@ -993,8 +992,7 @@ public class GameDataClass {
     public int SecondsSinceLastAskPlayerRateUsTime {
         get {
             int now = Common.ConvertToUnixTimestampInt(System.DateTime.UtcNow);
-            int secondsSince = now - _lastAskPlayerRateUsTime;
-            return secondsSince;
+            return now - _lastAskPlayerRateUsTime;
         }
     }
 
