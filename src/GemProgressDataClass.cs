@@ -49,7 +49,7 @@ public class GemProgressDataClass
 			if (GameClass.Obj.GemsData[inLevel.ToString()] != null)
 			{
 				// GET ALL ROWS
-				_gemLevelData = GameClass.Obj.GemsData[inLevel.ToString()].AsArray as JSONArray;
+				_gemLevelData = GameClass.Obj.GemsData[inLevel.ToString()].AsArray;
 				_portalLevel = inLevel;
 				_portalCrafted = false;
 				_portalOpened = false;
@@ -114,13 +114,13 @@ public class GemProgressDataClass
 		int rowIndex;
 		bool first;
 		
-		string[] allItems = _gemProgressDataToLoad.Split('^');
+		string[] allItems = _gemProgressDataToLoad.Split(SEPARATOR_2);
 		string[] levelData = allItems[0].Split(SEPARATOR_1);
 		
 		_portalLevel = int.Parse(levelData[0]);
 		_portalOpened = (levelData[1] == "2") ? true : false;
 		_portalCrafted = (levelData[1] == "1") ? true : ((_portalOpened == true) ? true : false);
-		_gemLevelData = GameClass.Obj.GemsData[_portalLevel.ToString()].AsArray as JSONArray;
+		_gemLevelData = GameClass.Obj.GemsData[_portalLevel.ToString()].AsArray;
 		
 		_preyIdList = new List<int>();
 		_progressData = new GemLevelDataClass(_portalLevel);
@@ -804,9 +804,7 @@ public class GemProgressDataClass
 			int gemForPortal = GemDataClass.GemSymbolFromID(_gemLevelData[inRow]["result"]["id"].AsInt);
 			int haveForPortal = CountGemsHaveForPortal(gemForPortal);
 			int requiredForPortal = CountGemsRequiredForPortal(gemForPortal);
-			bool retVal =  (haveForPortal >= requiredForPortal);
-			
-			return retVal;
+			return (haveForPortal >= requiredForPortal);
 		}
 	}
 	
@@ -912,9 +910,7 @@ public class GemProgressDataClass
 			multiplier = 1;
 		}
 		
-		int result = gemRequired * multiplier;
-		
-		return result;
+		return gemRequired * multiplier;
 	}
 	
 	/// <summary>
@@ -958,9 +954,7 @@ public class GemProgressDataClass
 			multiplier = CountGemsHaveForPortal(gemForNextRequired);
 		}
 		 
-		int result = gemHave + (gemRequired * multiplier);
-		
-		return result;
+		return gemHave + (gemRequired * multiplier);
 	}
 	
 	/// <summary>
@@ -977,7 +971,7 @@ public class GemProgressDataClass
 		int rowIndex = -1;
 		int symbol = 0;
 		int countReq = 0;
-		int countHo = 0;
+		int countHeld = 0;
 		
 		for (int i = 0; i < _gemLevelData.Count; i++)
 		{
@@ -992,7 +986,7 @@ public class GemProgressDataClass
 				rowIndex = i;
 				symbol = GemDataClass.GemSymbolFromID(gemRow["result"]["id"].AsInt);
 				countReq = gemRow["first"]["count"].AsInt;
-				countHo = row.first.count;
+				countHeld = row.first.count;
 				break;
 			}
 			
@@ -1004,7 +998,7 @@ public class GemProgressDataClass
 				rowIndex = i;
 				symbol = GemDataClass.GemSymbolFromID(gemRow["result"]["id"].AsInt);
 				countReq = gemRow["second"]["count"].AsInt;
-				countHo = row.second.count;
+				countHeld = row.second.count;
 				break;
 			}
 		}
@@ -1015,7 +1009,7 @@ public class GemProgressDataClass
 			int requiredPortal = CountGemsRequiredForPortal(symbol);
 			int more = requiredPortal - havePortal;
 			
-			int remaining = (more * countReq) - countHo;
+			int remaining = (more * countReq) - countHeld;
 			return remaining;
 		}
 		
@@ -1027,7 +1021,7 @@ public class GemProgressDataClass
 		int rowIndex = -1;
 		int symbol = 0;
 		int countReq = 0;
-		int countHo = 0;
+		int countHeld = 0;
 		
 		for (int i = 0; i < _gemLevelData.Count; i++)
 		{
@@ -1042,7 +1036,7 @@ public class GemProgressDataClass
 				rowIndex = i;
 				symbol = GemDataClass.GemSymbolFromID(gemRow["result"]["id"].AsInt);
 				countReq = gemRow["first"]["count"].AsInt;
-				countHo = row.first.count;
+				countHeld = row.first.count;
 				break;
 			}
 			
@@ -1054,7 +1048,7 @@ public class GemProgressDataClass
 				rowIndex = i;
 				symbol = GemDataClass.GemSymbolFromID(gemRow["result"]["id"].AsInt);
 				countReq = gemRow["second"]["count"].AsInt;
-				countHo = row.second.count;
+				countHeld = row.second.count;
 				break;
 			}
 		}
@@ -1062,7 +1056,7 @@ public class GemProgressDataClass
 		if (rowIndex >= 0)
 		{
 			int havePortal = CountGemsHaveForPortal(symbol);
-			int have = ((havePortal * countReq) + countHo);
+			int have = ((havePortal * countReq) + countHeld);
 			return have;
 		}
 		
