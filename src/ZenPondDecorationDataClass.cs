@@ -175,9 +175,7 @@ public class ZenPondDecorationDataClass
       decorationData.WriteBytes(byteArray, i * DATA_SIZE_IN_BYTES);
     }
 
-    string returnString = Base64.encodeByteArray(byteArray, true);
-
-    return returnString;
+    return Base64.encodeByteArray(byteArray, true);
   }
 
   private void ReadBytes(byte[] inByteArray, int offset)
