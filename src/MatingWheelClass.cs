@@ -142,59 +142,59 @@ public class MatingWheelClass
 		{
 			_eggArrivedTick = inCurrentUpdateTick;
 		}
-		float num = (float)(inCurrentUpdateTick - _startTick) / 1000f;
-		float num2 = (!_eggArrivedFlag) ? 0f : ((float)(inCurrentUpdateTick - _eggArrivedTick) / 1000f);
+		float matingSeconds = (inCurrentUpdateTick - _startTick) / 1000f;
+		float eggArrivedSeconds = (!_eggArrivedFlag) ? 0f : ((inCurrentUpdateTick - _eggArrivedTick) / 1000f);
 		_currentRotation += _speed * inElapsedSeconds;
 		_v.Set(0f, _radius).rotate(_currentRotation);
-		float x = _p1.x;
-		float y = _p1.y;
+		float previousX = _p1.x;
+		float previousY = _p1.y;
 		_p1.Set(_center.x + _v.x, _center.y + _v.y);
 		_p2.Set(_center.x - _v.x, _center.y - _v.y);
-		float num3 = _p1.x - x;
-		float num4 = _p1.y - y;
-		float num5 = Mathf.Sqrt(num3 * num3 + num4 * num4) / inElapsedSeconds;
+		float deltaX = _p1.x - previousX;
+		float deltaY = _p1.y - previousY;
+		float swimSpeed = Mathf.Sqrt(deltaX * deltaX + deltaY * deltaY) / inElapsedSeconds;
 		// Overrides the measured speed: the fish swim at 80% of their own speed stat.
-		num5 = _fish1.Genetics.SpeedStat * 0.8f;
+		swimSpeed = _fish1.Genetics.SpeedStat * 0.8f;
 		if (!_postMating)
 		{
-			_fish1.RemoteFrameUpdate(inElapsedSeconds, inCurrentUpdateTick, _p1, true, num5);
-			_partnerFish.RemoteFrameUpdate(inElapsedSeconds, inCurrentUpdateTick, _p2, true, num5);
+			_fish1.RemoteFrameUpdate(inElapsedSeconds, inCurrentUpdateTick, _p1, true, swimSpeed);
+			_partnerFish.RemoteFrameUpdate(inElapsedSeconds, inCurrentUpdateTick, _p2, true, swimSpeed);
 		}
 		else
 		{
 			_fish1.FrameUpdate(inElapsedSeconds, inCurrentUpdateTick);
 			_partnerFish.RemoteFrameUpdate(inElapsedSeconds, inCurrentUpdateTick, null, false, -1f);
 		}
-		float num6;
-		if (num < _stopMatingTime)
+		float zoomProgress;
+		if (matingSeconds < _stopMatingTime)
 		{
-			if (num > _zoomInStart && num < _zoomInStop)
+			if (matingSeconds > _zoomInStart && matingSeconds < _zoomInStop)
 			{
-				num6 = (num - _zoomInStart) / (_zoomInStop - _zoomInStart);
-				float zoom = 1f + 0.5f * num6;
+				zoomProgress = (matingSeconds - _zoomInStart) / (_zoomInStop - _zoomInStart);
+				float zoom = 1f + 0.5f * zoomProgress;
 				PondClass.Obj.PondCamera.Zoom = zoom;
 			}
 			// Starts the animation on the single frame crossing 5 s.
-			if (num > _startYieldEggAnimation && _lastDuration <= _startYieldEggAnimation && !StartYieldEggAnimation())
+			if (matingSeconds > _startYieldEggAnimation && _lastDuration <= _startYieldEggAnimation && !StartYieldEggAnimation())
 			{
 				GameClass.HandleError("StartYieldEggAnimation wouldn't play()", !(_fish1 is PartnerFishClass));
 			}
 			// Waits 0.1 s after the egg arrives and launches at most one egg.
-			if (num > _zoomInStop && _eggArrivedFlag && num2 > 0.1 && _numberOfEggsSpawned == 0)
+			if (matingSeconds > _zoomInStop && _eggArrivedFlag && eggArrivedSeconds > 0.1 && _numberOfEggsSpawned == 0)
 			{
 				if (_fish1 is PartnerFishClass)
 				{
-					EggDataClass inEggData = new EggDataClass(-1, _fish1.Genetics, _partnerFish.Genetics, GameClass.Obj.ServerTimeNow);
+					EggDataClass eggData = new EggDataClass(-1, _fish1.Genetics, _partnerFish.Genetics, GameClass.Obj.ServerTimeNow);
 					_egg = PrefabInstantiator.Obj.MakeEggForScene().GetComponent<EggClass>();
 					_egg.scaleXY = 0.58f;
-					_egg.Initialise(inEggData, EggClass.EggMode.GAME_INTRO_SEQUENCE);
+					_egg.Initialise(eggData, EggClass.EggMode.GAME_INTRO_SEQUENCE);
 				}
 				_egg.LaunchNewEgg(_pond, _fish1, _partnerFish);
 				_numberOfEggsSpawned++;
 				// Shifts the zoom-out to start now and keep its length; e.g. a launch at 8 s gives
 				// 8 s to 13 s and stops mating at 13 s.
-				_zoomOutStop = num + _zoomOutStop - _zoomOutStart;
-				_zoomOutStart = num;
+				_zoomOutStop = matingSeconds + _zoomOutStop - _zoomOutStart;
+				_zoomOutStart = matingSeconds;
 				_stopMatingTime = _zoomOutStop;
 			}
 		}
@@ -214,7 +214,7 @@ public class MatingWheelClass
 				_pond.StopMating();
 			}
 		}
-		else if (num > _stopMatingTime + _postMatingDelay && !_matingStopped)
+		else if (matingSeconds > _stopMatingTime + _postMatingDelay && !_matingStopped)
 		{
 			_matingStopped = true;
 			// If no egg ever came, pond mating stops only after the player dismisses the alert.
@@ -229,17 +229,17 @@ public class MatingWheelClass
 			}
 		}
 		// Zoom eases from 1.5 back to 1 across the zoom-out window.
-		if ((double)PondClass.Obj.PondCamera.Zoom != 1.0 && num > _zoomOutStart && num < _zoomOutStop)
+		if (PondClass.Obj.PondCamera.Zoom != 1.0 && matingSeconds > _zoomOutStart && matingSeconds < _zoomOutStop)
 		{
-			num6 = (num - _zoomOutStart) / (_zoomOutStop - _zoomOutStart);
-			float zoom2 = 1.5f - 0.5f * num6;
-			PondClass.Obj.PondCamera.Zoom = zoom2;
+			zoomProgress = (matingSeconds - _zoomOutStart) / (_zoomOutStop - _zoomOutStart);
+			float zoom = 1.5f - 0.5f * zoomProgress;
+			PondClass.Obj.PondCamera.Zoom = zoom;
 		}
-		else if (num >= _zoomOutStop)
+		else if (matingSeconds >= _zoomOutStop)
 		{
 			PondClass.Obj.PondCamera.Zoom = 1f;
 		}
-		_lastDuration = num;
+		_lastDuration = matingSeconds;
 	}
 
 	private void EggNeverArrivedHandler()
