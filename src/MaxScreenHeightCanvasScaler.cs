@@ -37,22 +37,20 @@ public class MaxScreenHeightCanvasScaler : MonoBehaviour
 	private void ResizeAccordingToResolution()
 	{
 		// Defaults 17/9 is about 1.89; a 1080x2400 screen (2.22) switches to world space.
-		float num = _maxSupportedHeightAspect / _maxSupportedWidthAspect;
-		float num2 = (float)myCamera.pixelHeight / (float)myCamera.pixelWidth;
-		bool flag = num2 >= num;
-		if (flag)
+		float maxSupportedAspect = _maxSupportedHeightAspect / _maxSupportedWidthAspect;
+		float screenAspect = (float)myCamera.pixelHeight / myCamera.pixelWidth;
+		if (screenAspect >= maxSupportedAspect)
 		{
 			myCanvas.renderMode = RenderMode.WorldSpace;
-			Vector3 vector = myCamera.ScreenToWorldPoint(new Vector2(myCamera.pixelWidth, myCamera.pixelHeight));
-			Vector3 vector2 = myCamera.ScreenToWorldPoint(Vector2.zero);
+			Vector3 screenTopRight = myCamera.ScreenToWorldPoint(new Vector2(myCamera.pixelWidth, myCamera.pixelHeight));
+			Vector3 screenBottomLeft = myCamera.ScreenToWorldPoint(Vector2.zero);
 			myCanvasRectTransform.localScale = Vector3.one * _wantedElementScale;
 			myCanvasRectTransform.position = new Vector3(myCamera.transform.position.x, myCamera.transform.position.y, myCanvasRectTransform.position.z);
-			float num3 = vector.x - vector2.x;
+			float canvasWidth = screenTopRight.x - screenBottomLeft.x;
 			// Width spans the camera view and height follows the supported aspect, divided by the
 			// scale so the final world size stays the same.
-			myCanvasRectTransform.sizeDelta = new Vector2(num3, num * num3) / _wantedElementScale;
-			Transform[] transformsToInverseScaleAsCompensation = TransformsToInverseScaleAsCompensation;
-			foreach (Transform transform in transformsToInverseScaleAsCompensation)
+			myCanvasRectTransform.sizeDelta = new Vector2(canvasWidth, maxSupportedAspect * canvasWidth) / _wantedElementScale;
+			foreach (Transform transform in TransformsToInverseScaleAsCompensation)
 			{
 				// Undoes the canvas scale on these children so they keep their size.
 				transform.localScale = Vector3.one / _wantedElementScale;
