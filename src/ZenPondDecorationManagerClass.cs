@@ -62,8 +62,8 @@ public class ZenPondDecorationManagerClass : MonoBehaviour {
 
 		ZenPondDecorationClass spawned = null;
 		// Unknown tids fall through and return null without spawning anything.
-		if(decoTidToJson.ContainsKey((int)inDecoData.tid)) {
-			var decoJson = decoTidToJson[(int)inDecoData.tid];
+		if(decoTidToJson.ContainsKey(inDecoData.tid)) {
+			var decoJson = decoTidToJson[inDecoData.tid];
 			decoJson = CheckForAdditionalArray(decoJson);
 			if(decoJson == null) {
 				return null;
@@ -95,14 +95,14 @@ public class ZenPondDecorationManagerClass : MonoBehaviour {
 			// Unrecognised or missing layer names stay on the floor layer.
 			int layerIndex = FLOOR_LAYER;
 			switch(layerStr) {
-				case "pattern": layerIndex = 0; break;
-				case "rock": layerIndex = 1; break;
-				case "floor": layerIndex = 2; break;
-				case "middle": layerIndex = 3; break;
-				case "top": layerIndex = 4; break;
-				case "surface": layerIndex = 5; break;
-				case "aboveSurface": layerIndex = 6; break;
-				case "air": layerIndex = 7; break;
+				case "pattern": layerIndex = PATTERN_LAYER; break;
+				case "rock": layerIndex = ROCK_LAYER; break;
+				case "floor": layerIndex = FLOOR_LAYER; break;
+				case "middle": layerIndex = MIDDLE_LAYER; break;
+				case "top": layerIndex = TOP_LAYER; break;
+				case "surface": layerIndex = SURFACE_LAYER; break;
+				case "aboveSurface": layerIndex = ABOVE_SURFACE_LAYER; break;
+				case "air": layerIndex = AIR_LAYER; break;
 			}
 			var sprites = GetSprites(prefabName);
 
@@ -280,7 +280,7 @@ public class ZenPondDecorationManagerClass : MonoBehaviour {
 			inDecoration.gameObject.SetActive(false);
 			// The pool is found again from the tid, so it must resolve to the same pool the
 			// decoration came from.
-			GetDecorationPool((int)inDecoration.Data.tid).Release(inDecoration);
+			GetDecorationPool(inDecoration.Data.tid).Release(inDecoration);
 			// Everything from the removed slot upward shifted down by one, so their Z values are
 			// rewritten to match their new index.
 			for(int i = _placedDecorationList.Count - 1; i >= removedIndex; i--) {
