@@ -49,7 +49,7 @@ public class EggClass : EasyMonoBehaviour
 		_mode = inMode;
 		_phase = Phase.IDLE;
 		_hatchedGenetics = null;
-		EggCollectionEventType = 0;
+		EggCollectionEventType = GameDataClass.COLLECTION_NONE;
 	}
 
 	public EggMode Mode
@@ -154,11 +154,11 @@ public class EggClass : EasyMonoBehaviour
 		}
 		if (_hatchedGenetics != null)
 		{
-			if (EggCollectionEventType != 0)
+			if (EggCollectionEventType != GameDataClass.COLLECTION_NONE)
 			{
 				game.DisplayFishCollectionEvent(EggCollectionEventType, _hatchedGenetics.SkinPatternIndex, _hatchedGenetics.ColourSpotIndex, _hatchedGenetics.ColourBaseIndex);
 				// A completed collection also opens its rewards, as for a bought fish.
-				if (EggCollectionEventType == 3 || EggCollectionEventType == 4)
+				if (EggCollectionEventType == GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE || EggCollectionEventType == GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE)
 				{
 					PopupRewardsClass popupRewards = GameController.Obj.GetPopup<PopupRewardsClass>();
 					popupRewards.CreateAndSetFishCollectionCompleteContext(_hatchedGenetics);
