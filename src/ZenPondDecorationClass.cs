@@ -27,7 +27,7 @@ public class ZenPondDecorationClass : EasyMonoBehaviour
 
   private ZenPondDecorationDataClass _data;
   private float _spriteRadius;
-  private int _layerIndex = 2;
+  private int _layerIndex = ZenPondDecorationManagerClass.FLOOR_LAYER;
   private Coroutine _scaleCoroutine = null;
 
   // Bounce by like, 5%
@@ -64,7 +64,7 @@ public class ZenPondDecorationClass : EasyMonoBehaviour
     y            = inData.y;
     // Stored z is an integer order index; each step moves the object 0.001 toward the camera, so
     // higher indices draw in front.
-    z            = inData.z * -0.001f;
+    z            = inData.z * -Z_SPACING;
     scaleXY      = inData.scale;
     rotationDegrees = inData.rotationInDegrees;
     // inSpriteArray must hold at least three entries whenever the second and third renderers
@@ -279,7 +279,7 @@ public class ZenPondDecorationClass : EasyMonoBehaviour
 
     // Layer indices 2 and below are foundations; they get smoke and the short drop curve, while
     // higher layers get a ripple and the bounce.
-    if (_layerIndex <= 2)  // If its a foundation
+    if (_layerIndex <= ZenPondDecorationManagerClass.FLOOR_LAYER)  // If its a foundation
     {
       particle = _smokeParticleList.Get();
       var particleShape = particle.shape;
@@ -328,7 +328,7 @@ public class ZenPondDecorationClass : EasyMonoBehaviour
     float time = 0f;
     float duration = 0.4f;
     AnimationCurve animCurve = _bounceForm;
-    if (_layerIndex <= 2)
+    if (_layerIndex <= ZenPondDecorationManagerClass.FLOOR_LAYER)
     {
       animCurve = _dropForm;
       duration = 0.2f;
