@@ -10,7 +10,7 @@ public class TweenComponent : MonoBehaviour
 	
 	public static void AddTween( EasyMonoBehaviour inTarget, Tween inTween )
 	{
-		TweenComponent comp = inTarget.GetComponent< TweenComponent >() as TweenComponent;
+		TweenComponent comp = inTarget.GetComponent< TweenComponent >();
 	
 		if ( comp == null )
 		{
