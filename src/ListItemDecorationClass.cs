@@ -89,30 +89,30 @@ public class ListItemDecorationClass : ListItemBaseClass
 	private void DecorationSelectedHandler()
 	{
 		ListItemDataDecorationClass listItemDataDecorationClass = (ListItemDataDecorationClass)Data;
-		int num = listItemDataDecorationClass.JsonData["index"].AsInt;
+		int decorationIndex = listItemDataDecorationClass.JsonData["index"].AsInt;
 		// An unchecked claimable item asks the server instead of opening the pond; the reply
 		// reaches every subscribed row through OnReceivedClaimResult.
 		if (GetLockStatus() == ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK)
 		{
-			GameClass.Obj.CheckZenKoiOneData(num, CheckZenKoiOneDataCompleteCallback);
+			GameClass.Obj.CheckZenKoiOneData(decorationIndex, CheckZenKoiOneDataCompleteCallback);
 			return;
 		}
-		bool flag = true;
+		bool canOpenPond = true;
 		if (ZenPondDecorationManagerClass.GetDecoType(listItemDataDecorationClass.JsonData) == ZPDecoType.NON_PURCHASABLE)
 		{
-			int value = 0;
-			int value2 = 0;
-			GameClass.Obj.GameData.DecorationsPlaced.TryGetValue(num, out value);
-			GameClass.Obj.GameData.DecorationsOwned.TryGetValue(num, out value2);
+			int placedCount = 0;
+			int ownedCount = 0;
+			GameClass.Obj.GameData.DecorationsPlaced.TryGetValue(decorationIndex, out placedCount);
+			GameClass.Obj.GameData.DecorationsOwned.TryGetValue(decorationIndex, out ownedCount);
 			// Missing keys read as 0, so a decoration neither owned nor placed also counts as
 			// having none spare.
-			if (value2 <= value)
+			if (ownedCount <= placedCount)
 			{
 				AlertManager.ShowAlertOk(Loc.T("This is a non-purchasable decoration.\nYou cannot buy more.", "IDS_CANNOT_BUY_MORE"), Loc.T("Non-purchasable decoration", "IDS_NON_PURCHASABLE_DECORATION"), AlertClass.Type.ALERT_STOP);
-				flag = false;
+				canOpenPond = false;
 			}
 		}
-		if (flag)
+		if (canOpenPond)
 		{
 			ScreenZenPondClass screen = GameController.Obj.GetScreen<ScreenZenPondClass>();
 			// Removing first keeps the pond screen from appearing twice in the stack.
@@ -120,12 +120,12 @@ public class ListItemDecorationClass : ListItemBaseClass
 			{
 				GameController.Obj.screenNavigator.Remove(screen);
 			}
-			screen.SetContext(null, num, null, null);
+			screen.SetContext(null, decorationIndex, null, null);
 			GameController.Obj.screenNavigator.PushScreen(screen);
-			ScreenShopClass screen2 = GameController.Obj.screenNavigator.GetScreen<ScreenShopClass>();
+			ScreenShopClass shopScreen = GameController.Obj.screenNavigator.GetScreen<ScreenShopClass>();
 			// Opened from outside the shop, the stack is rebuilt so Back leads to the main menu
 			// instead of the previous screen.
-			if (!GameController.Obj.screenNavigator.IsInStack(screen2))
+			if (!GameController.Obj.screenNavigator.IsInStack(shopScreen))
 			{
 				GameController.Obj.screenNavigator.RewriteStack(typeof(ScreenMainMenuClass), typeof(ScreenZenPondClass));
 			}
@@ -150,46 +150,45 @@ public class ListItemDecorationClass : ListItemBaseClass
 	{
 		// Stays true unless the claim succeeded or this decoration appears claimable in another
 		// item's result.
-		bool flag = true;
+		bool isRejected = true;
 		ListItemDataDecorationClass listItemDataDecorationClass = (ListItemDataDecorationClass)Data;
 		JSONNode jsonData = listItemDataDecorationClass.JsonData;
-		int num = jsonData["index"].AsInt;
+		int decorationIndex = jsonData["index"].AsInt;
 		if (inResult.Status == GameClass.CheckZenKoiOneDataResult.ResultStatus.OK)
 		{
 			// Only the row the player tapped shows the award alert or unlock popup; other rows
 			// only learn whether they are claimable.
-			if (num == inResult.TidPlayerTriedToClaim.Value)
+			if (decorationIndex == inResult.TidPlayerTriedToClaim.Value)
 			{
-				if (inResult.ClaimableTids.Contains(num))
+				if (inResult.ClaimableTids.Contains(decorationIndex))
 				{
 					// Rebuilding unsubscribes this row before the popup opens, so later results no
 					// longer reach it.
 					RunTimeReset();
 					PopupUnlockMyPond screen = GameController.Obj.GetScreen<PopupUnlockMyPond>();
-					bool flag2 = screen.TrySetupForUnlockDecoration(num);
-					if (flag2)
+					if (screen.TrySetupForUnlockDecoration(decorationIndex))
 					{
 						screen.Show();
 					}
-					flag = false;
+					isRejected = false;
 				}
 				else
 				{
 					AlertManager.ShowAlertOk(Loc.T("It seems like you have not achieved the required award in the original Zen Koi.", "IDS_NO_AWARD_FOUND_BODY"), Loc.T("No award found", "IDS_NO_AWARD_FOUND_HEADER"), AlertClass.Type.ALERT_INFO);
 				}
 			}
-			else if (inResult.ClaimableTids.Contains(num))
+			else if (inResult.ClaimableTids.Contains(decorationIndex))
 			{
 				// Claimable but not tapped: left pending so a tap can still claim it.
-				flag = false;
+				isRejected = false;
 			}
 		}
-		if (flag)
+		if (isRejected)
 		{
 			SetToNonInteractable();
-			if (!_rejectedClaimTids.Contains(num))
+			if (!_rejectedClaimTids.Contains(decorationIndex))
 			{
-				_rejectedClaimTids.Add(num);
+				_rejectedClaimTids.Add(decorationIndex);
 			}
 		}
 	}
@@ -198,28 +197,28 @@ public class ListItemDecorationClass : ListItemBaseClass
 	{
 		ListItemDataDecorationClass listItemDataDecorationClass = (ListItemDataDecorationClass)Data;
 		JSONNode jsonData = listItemDataDecorationClass.JsonData;
-		int num = jsonData["index"].AsInt;
+		int decorationIndex = jsonData["index"].AsInt;
 		ListItemDecoLockStatus result = ListItemDecoLockStatus.UNLOCKED;
-		int num2 = -1;
+		int patternUnlockId = -1;
 		if (jsonData.ContainsKey("patternUnlockID"))
 		{
-			num2 = jsonData["patternUnlockID"].AsInt;
+			patternUnlockId = jsonData["patternUnlockID"].AsInt;
 			// DragonCollection is indexed by pattern id; a count of 0 means the pattern is not
 			// collected.
-			if (GameClass.Obj.GameData.DragonCollection[num2] == 0)
+			if (GameClass.Obj.GameData.DragonCollection[patternUnlockId] == 0)
 			{
 				result = ListItemDecoLockStatus.LOCKED_BY_DRAGON_PATTERN;
 			}
 		}
 		if (ZenPondDecorationManagerClass.GetDecoType(jsonData) == ZPDecoType.NON_PURCHASABLE && jsonData.ContainsKey("claimableDescIDS"))
 		{
-			int value = 0;
-			GameClass.Obj.GameData.DecorationsOwned.TryGetValue(num, out value);
-			if (value <= 0)
+			int ownedCount = 0;
+			GameClass.Obj.GameData.DecorationsOwned.TryGetValue(decorationIndex, out ownedCount);
+			if (ownedCount <= 0)
 			{
 				// Once rejected in this session the row stays greyed and no longer queries the
 				// server.
-				result = ((!_rejectedClaimTids.Contains(num)) ? ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK : ListItemDecoLockStatus.CLAIM_REJECTED);
+				result = ((!_rejectedClaimTids.Contains(decorationIndex)) ? ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK : ListItemDecoLockStatus.CLAIM_REJECTED);
 			}
 		}
 		return result;
@@ -234,21 +233,21 @@ public class ListItemDecorationClass : ListItemBaseClass
 			ListItemDataDecorationClass listItemDataDecorationClass = (ListItemDataDecorationClass)Data;
 			_glow = listItemDataDecorationClass.Glow;
 			JSONNode jsonData = listItemDataDecorationClass.JsonData;
-			string value = jsonData["prefab"].Value;
+			string prefabName = jsonData["prefab"].Value;
 			_decorationNameText.text = Loc.T(jsonData["name"].Value, jsonData["ids"].Value);
-			Sprite[] sprites = ZenPondDecorationManagerClass.GetSprites(value);
+			Sprite[] sprites = ZenPondDecorationManagerClass.GetSprites(prefabName);
 			// Rows have exactly three image slots; GetSprites must return at least three entries,
 			// null hiding a slot.
 			for (int i = 0; i < 3; i++)
 			{
-				bool flag = sprites[i] != null;
-				_decorationImages[i].gameObject.SetActive(flag);
-				if (flag)
+				bool hasSprite = sprites[i] != null;
+				_decorationImages[i].gameObject.SetActive(hasSprite);
+				if (hasSprite)
 				{
 					_decorationImages[i].sprite = sprites[i];
 				}
 			}
-			int num = jsonData["index"].AsInt;
+			int decorationIndex = jsonData["index"].AsInt;
 			ListItemDecoLockStatus lockStatus = GetLockStatus();
 			switch (lockStatus)
 			{
@@ -257,17 +256,17 @@ public class ListItemDecorationClass : ListItemBaseClass
 				_lockImage.gameObject.SetActive(true);
 				_placedOrLockedText.color = Color.white;
 				GameDataClass gameData = GameClass.Obj.GameData;
-				int value2 = 0;
-				int value3 = 0;
-				gameData.DecorationsPlaced.TryGetValue(num, out value2);
-				gameData.DecorationsOwned.TryGetValue(num, out value3);
+				int placedCount = 0;
+				int ownedCount = 0;
+				gameData.DecorationsPlaced.TryGetValue(decorationIndex, out placedCount);
+				gameData.DecorationsOwned.TryGetValue(decorationIndex, out ownedCount);
 				// Spare count: owned minus placed, e.g. 3 owned and 1 placed shows 2.
-				int num2 = value3 - value2;
+				int spareCount = ownedCount - placedCount;
 				_ownedCountText.transform.parent.gameObject.SetActive(true);
-				_ownedCountText.text = num2.ToString();
+				_ownedCountText.text = spareCount.ToString();
 				// A price shows only when no spare copy remains; otherwise the row places an owned
 				// one.
-				if (num2 == 0)
+				if (spareCount == 0)
 				{
 					_costText.gameObject.SetActive(true);
 					switch (ZenPondDecorationManagerClass.GetDecoType(jsonData))
@@ -280,7 +279,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 					case ZPDecoType.ESSENCE:
 						_costType.gameObject.SetActive(true);
 						_costText.gameObject.SetActive(true);
-						_costText.text = ZenPondDecorationManagerClass.GetEssencePrice(num);
+						_costText.text = ZenPondDecorationManagerClass.GetEssencePrice(decorationIndex);
 						_costType.sprite = AssetBundles.AssetBundleManager.LoadSprite("zkassets", "EssenceLarge");
 						break;
 					case ZPDecoType.NON_PURCHASABLE:
@@ -294,7 +293,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 					_costText.gameObject.SetActive(false);
 					_costType.gameObject.SetActive(false);
 				}
-				_placedOrLockedText.text = Loc.T(value2 + " placed in pond", "IDS_LISTITEM_DECORATION_PLACED_IN_POND", value2.ToString());
+				_placedOrLockedText.text = Loc.T(placedCount + " placed in pond", "IDS_LISTITEM_DECORATION_PLACED_IN_POND", placedCount.ToString());
 				break;
 			case ListItemDecoLockStatus.LOCKED_BY_DRAGON_PATTERN:
 			{
@@ -304,9 +303,9 @@ public class ListItemDecorationClass : ListItemBaseClass
 				_costText.gameObject.SetActive(false);
 				_ownedCountText.transform.parent.gameObject.SetActive(false);
 				_placedOrLockedText.color = REQUIRED_TEXT_COLOR;
-				int num4 = jsonData["patternUnlockID"].AsInt;
-				string text = FishNamesClass.PatternName(num4);
-				_placedOrLockedText.text = Loc.T("Dragon Required: " + text, "IDS_LISTITEM_DECORATION_DRAGON_REQUIRED", text);
+				int patternUnlockId = jsonData["patternUnlockID"].AsInt;
+				string patternName = FishNamesClass.PatternName(patternUnlockId);
+				_placedOrLockedText.text = Loc.T("Dragon Required: " + patternName, "IDS_LISTITEM_DECORATION_DRAGON_REQUIRED", patternName);
 				break;
 			}
 			case ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK:
@@ -332,7 +331,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 				{
 					inEnglish = "???";
 					// The "???" fallback keeps the row usable while the data error is reported.
-					GameClass.HandleError("Missing key claimableDesc for decoration " + num, true);
+					GameClass.HandleError("Missing key claimableDesc for decoration " + decorationIndex, true);
 				}
 				_placedOrLockedText.text = Loc.T(inEnglish, jsonData["claimableDescIDS"]);
 				break;
@@ -358,16 +357,16 @@ public class ListItemDecorationClass : ListItemBaseClass
 		ListItemDecoLockStatus lockStatus = GetLockStatus();
 		// Pending rows stay tappable at full alpha so the claim check can start; locked and
 		// rejected rows fade to half.
-		bool flag = lockStatus == ListItemDecoLockStatus.UNLOCKED || lockStatus == ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK;
-		float num = (!flag) ? 0.5f : 1f;
+		bool isInteractable = lockStatus == ListItemDecoLockStatus.UNLOCKED || lockStatus == ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK;
+		float targetAlpha = (!isInteractable) ? 0.5f : 1f;
 		// Interactability changes only with the alpha, so a row already at the target value keeps
 		// its current setting.
-		if (alpha != num)
+		if (alpha != targetAlpha)
 		{
-			FadeTo(num);
+			FadeTo(targetAlpha);
 			if (_decoCanvasGroup != null)
 			{
-				_decoCanvasGroup.interactable = flag;
+				_decoCanvasGroup.interactable = isInteractable;
 			}
 		}
 		GlowImageUpdate(_glow);
