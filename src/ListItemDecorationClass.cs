@@ -358,7 +358,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 		// Pending rows stay tappable at full alpha so the claim check can start; locked and
 		// rejected rows fade to half.
 		bool isInteractable = lockStatus == ListItemDecoLockStatus.UNLOCKED || lockStatus == ListItemDecoLockStatus.PENDING_CLAIMABLE_CHECK;
-		float targetAlpha = (!isInteractable) ? 0.5f : 1f;
+		float targetAlpha = (!isInteractable) ? NON_INTERACTABLE_ALPHA_VALUE : INTERACTABLE_ALPHA_VALUE;
 		// Interactability changes only with the alpha, so a row already at the target value keeps
 		// its current setting.
 		if (alpha != targetAlpha)
@@ -375,7 +375,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 	private void SetToNonInteractable()
 	{
 		// Sets alpha directly rather than fading, so a rejection shows at once.
-		alpha = 0.5f;
+		alpha = NON_INTERACTABLE_ALPHA_VALUE;
 		if (_decoCanvasGroup != null)
 		{
 			_decoCanvasGroup.interactable = false;
