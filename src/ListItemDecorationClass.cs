@@ -1,6 +1,5 @@
 using lib.locale;
 using SimpleJSON;
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -229,7 +228,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 		if (Data != null)
 		{
 			// Removed before any re-add below so a recycled row never holds two subscriptions.
-			OnReceivedClaimResult = (ClaimResultReceivedHandler)Delegate.Remove(OnReceivedClaimResult, new ClaimResultReceivedHandler(ClaimReceivedHandler));
+			OnReceivedClaimResult -= ClaimReceivedHandler;
 			ListItemDataDecorationClass listItemDataDecorationClass = (ListItemDataDecorationClass)Data;
 			_glow = listItemDataDecorationClass.Glow;
 			JSONNode jsonData = listItemDataDecorationClass.JsonData;
@@ -315,7 +314,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 				{
 					// Only pending rows listen for claim results; rejected ones have nothing left
 					// to learn.
-					OnReceivedClaimResult = (ClaimResultReceivedHandler)Delegate.Combine(OnReceivedClaimResult, new ClaimResultReceivedHandler(ClaimReceivedHandler));
+					OnReceivedClaimResult += ClaimReceivedHandler;
 				}
 				_lockImage.gameObject.SetActive(false);
 				_costType.gameObject.SetActive(false);
@@ -386,7 +385,7 @@ public class ListItemDecorationClass : ListItemBaseClass
 	{
 		// Disabled rows drop out of the static handler so a late reply cannot update a hidden or
 		// pooled row.
-		OnReceivedClaimResult = (ClaimResultReceivedHandler)Delegate.Remove(OnReceivedClaimResult, new ClaimResultReceivedHandler(ClaimReceivedHandler));
+		OnReceivedClaimResult -= ClaimReceivedHandler;
 		base.OnDisable();
 	}
 }
