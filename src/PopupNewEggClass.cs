@@ -273,11 +273,11 @@ public class PopupNewEggClass : PopupBaseClass
         PondClass.Obj.Header.Show(false);
     }
 
-    public override void StartTransition(ScreenNavigator.Direction direction, ScreenPanelBaseClass.Mode inMode, ref ScreenNavigator.OnTransitionUpdate _updateCallback, ref ScreenNavigator.OnTransitionComplete _completeCallback)
+    public override void StartTransition(ScreenNavigator.Direction inDirection, ScreenPanelBaseClass.Mode inMode, ref ScreenNavigator.OnTransitionUpdate outUpdateCallback, ref ScreenNavigator.OnTransitionComplete outCompleteCallback)
     {
-        base.StartTransition(direction, inMode, ref _updateCallback, ref _completeCallback);
+        base.StartTransition(inDirection, inMode, ref outUpdateCallback, ref outCompleteCallback);
 
-        if (direction == ScreenNavigator.Direction.Out)
+        if (inDirection == ScreenNavigator.Direction.Out)
         {
             _offspringsDiagram.SetActive(false);
         }
