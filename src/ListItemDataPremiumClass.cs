@@ -98,8 +98,7 @@ public class ListItemDataPremiumClass : ListItemDataBaseClass
 			listOfStrings.Add(quantity);
 		}
 
-		string ret = Loc.T(rawDescription, inJsonData["ids"], listOfStrings.ToArray());
-		return ret;
+		return Loc.T(rawDescription, inJsonData["ids"], listOfStrings.ToArray());
 	}
 
 
