@@ -179,10 +179,10 @@ public class ListItemInboxItemClass : ListItemFishBaseClass
         const string spriteSheetName = "profileImgDefault";
 
         //DEFAULT PROFILE ICON 
-        Sprite image01 = AssetBundleManager.LoadSprite("zkassets", spriteSheetName);
+        Sprite defaultProfileImage = AssetBundleManager.LoadSprite("zkassets", spriteSheetName);
         // The default picture is set first, so it stays visible if the URL is null or empty or the
         // download fails.
-        inImage.sprite = image01;
+        inImage.sprite = defaultProfileImage;
 
         if (!string.IsNullOrEmpty(inImageUrl))
         {
