@@ -101,7 +101,7 @@ public class DeviceDetailsClass
 		_defaultInternalHeight = inDefaultInternalHeight;
 		_internalWidth = inDefaultInternalWidth;
 		_internalHeight = inDefaultInternalHeight;
-		_defaultAspectRatio = (float)_defaultInternalWidth / (float)_defaultInternalHeight;
+		_defaultAspectRatio = (float)_defaultInternalWidth / _defaultInternalHeight;
 		bool isEditor = Application.isEditor;
 		bool isDebug = Application.isEditor;
 		bool isMobile = Application.isMobilePlatform;
@@ -236,7 +236,7 @@ public class DeviceDetailsClass
 		}
 
 		// Derived here so UpdateInternalSize can use it to compute the internal width.
-		_aspectRatio = (float)_width / (float)_height;
+		_aspectRatio = (float)_width / _height;
 
 		UpdateInternalSize();
 	}
@@ -259,7 +259,7 @@ public class DeviceDetailsClass
 	{
         _width = inWidth;
         _height = inHeight;
-        _aspectRatio = (float)_width / (float)_height;
+        _aspectRatio = (float)_width / _height;
         UpdateInternalSize();
     }
 
@@ -346,7 +346,7 @@ public class DeviceDetailsClass
 			screenSize.x = _width;
 			screenSize.y = _height;
 			screenSize = Camera.main.ScreenToWorldPoint(screenSize);
-			Vector2 cameraPosition = (Vector2)Camera.main.transform.position;
+			Vector2 cameraPosition = Camera.main.transform.position;
 			screenSize.x -= cameraPosition.x;
 			screenSize.y -= cameraPosition.y;
 			return screenSize;
@@ -377,7 +377,7 @@ public class DeviceDetailsClass
 	{
 		// A square screen counts as portrait, because only a width strictly greater than the
 		// height counts as landscape.
-		get { return (uint)((Width > Height) ? ORIENTATION_LANDSCAPE : ORIENTATION_PORTRAIT); }
+		get { return (Width > Height) ? ORIENTATION_LANDSCAPE : ORIENTATION_PORTRAIT; }
 	}
 
 	public float DefaultAspectRatio
