@@ -196,7 +196,7 @@ public class DeviceDetailsClass
 			string deviceString = SystemInfo.deviceModel;
 
 			_device = DeviceStringToIOSDevice(deviceString, out model, out submodel);
-			_contentScaleFactor = CalculateContextScaleFactor(_device, model);
+			_contentScaleFactor = CalculateContentScaleFactor(_device, model);
 		}
 		else if ((_clientLocation == ON_ANDROID_RELEASE) || (_clientLocation == ON_ANDROID_REMOTE_DEBUG))
 		{
@@ -450,36 +450,36 @@ public class DeviceDetailsClass
 	{
 		uint devEnum = DEVICE_IOS_UNKNOWN;
 		// Unrecognised strings keep "0", so they parse to model 0 with device DEVICE_IOS_UNKNOWN.
-		string submodelString = "0";
+		string modelString = "0";
 
 		if (devStr.StartsWith("iPhone"))
 		{
 			devEnum = DEVICE_IPHONE;
-			submodelString = devStr.Substring("iPhone".Length);
+			modelString = devStr.Substring("iPhone".Length);
 		}
 		else if (devStr.StartsWith("iPod"))
 		{
 			devEnum = DEVICE_IPOD;
-			submodelString = devStr.Substring("iPod".Length);
+			modelString = devStr.Substring("iPod".Length);
 		}
 		else if (devStr.StartsWith("iPad"))
 		{
 			devEnum = DEVICE_IPAD;
-			submodelString = devStr.Substring("iPad".Length);
+			modelString = devStr.Substring("iPad".Length);
 		}
 		else if (devStr.StartsWith("Watch"))
 		{
 			devEnum = DEVICE_APPLE_WATCH;
-			submodelString = devStr.Substring("Watch".Length);
+			modelString = devStr.Substring("Watch".Length);
 		}
 		
 
 		// The part after the comma is optional; when it is missing, submodel is 0.
-		string[] models = submodelString.Split(',');
+		string[] modelParts = modelString.Split(',');
 
 		// int.Parse throws when the text after the prefix is not numeric.
-		model = int.Parse(models[0]);
-		submodel = models.Length > 1 ? int.Parse(models[1]) : 0;
+		model = int.Parse(modelParts[0]);
+		submodel = modelParts.Length > 1 ? int.Parse(modelParts[1]) : 0;
 
 		return devEnum;
 	}
@@ -487,7 +487,7 @@ public class DeviceDetailsClass
 	/// <summary>
 	/// Returns 2 unless the device and model match one of the cases below.
 	/// </summary>
-	static private int CalculateContextScaleFactor(uint device, int deviceModel)
+	static private int CalculateContentScaleFactor(uint device, int deviceModel)
 	{
 		int contentScaleFactor = 2;
 		// by default assume all retina devices use a content scale factor of 2
