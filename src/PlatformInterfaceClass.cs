@@ -60,7 +60,7 @@ public static class PlatformInterfaceClass
             {
                 // Sixteen GUID bytes give 24 Base64 characters; the last two are padding, so 22
                 // keeps all the data.
-                deviceId = Base64.encodeByteArray(System.Guid.NewGuid().ToByteArray(), true).ToString();
+                deviceId = Base64.encodeByteArray(System.Guid.NewGuid().ToByteArray(), true);
                 deviceId = deviceId.Substring(0, 22);
                 PlayerPrefs.SetString("lastResortIdKey", deviceId);
                 // Saved straight away, so the id survives a crash before the next save.
