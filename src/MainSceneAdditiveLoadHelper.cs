@@ -47,7 +47,7 @@ public class MainSceneAdditiveLoadHelper : MonoBehaviour
 		get
 		{
 			// Null instead of an empty array when the scene has no popup canvas.
-			return (!(Obj._nonFishPopupCanvas == null)) ? Obj._nonFishPopupCanvasChildrenVariants.ToArray() : null;
+			return (Obj._nonFishPopupCanvas != null) ? Obj._nonFishPopupCanvasChildrenVariants.ToArray() : null;
 		}
 	}
 
