@@ -331,14 +331,12 @@ namespace AssetBundles
 
         public static Sprite LoadSprite(string inAssetBundleName, string inAssetName, bool inAllowNull = false)
         {
-            var sprite = LoadAsset<Sprite>(inAssetBundleName, inAssetName, inAllowNull);
-            return sprite;
+            return LoadAsset<Sprite>(inAssetBundleName, inAssetName, inAllowNull);
         }
 
         public static Sprite LoadSprite(AssetBundle inLoadedAssetBundle, string inAssetName)
         {
-            var sprite = inLoadedAssetBundle.LoadAsset<Sprite>(inAssetName);
-            return sprite;
+            return inLoadedAssetBundle.LoadAsset<Sprite>(inAssetName);
         }
 
         public static void LoadSpriteVariantIntoImage(string inAssetBundleName, string inAssetName, UnityEngine.UI.Image inImage)
@@ -398,8 +396,7 @@ namespace AssetBundles
         public static IEnumerator BuildSpriteDictionaryFromBundle(string inBundleWithSprites = null)
         {
             _bundleWithSprites = inBundleWithSprites;
-            var assetBundleName = inBundleWithSprites;
-            var bundle = AssetBundleManager.GetLoadedAssetBundle(assetBundleName);
+            var bundle = AssetBundleManager.GetLoadedAssetBundle(inBundleWithSprites);
             var loadSpritesRequest = bundle.LoadAllAssetsAsync<Sprite>();
             while (!loadSpritesRequest.isDone)
             {
