@@ -216,9 +216,9 @@ public static class ZKGameInitialiser
 
 	private static void WrapInPanel(Component inOwner, string inFieldName, string inPanelName)
 	{
-		Component field = (Component)inOwner.GetType().GetField(inFieldName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inOwner);
+		Component wrapped = (Component)inOwner.GetType().GetField(inFieldName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inOwner);
 		GameObject panel = new GameObject(inPanelName);
-		panel.transform.SetParent(field.transform.parent, false);
-		field.transform.SetParent(panel.transform, false);
+		panel.transform.SetParent(wrapped.transform.parent, false);
+		wrapped.transform.SetParent(panel.transform, false);
 	}
 }
