@@ -11,8 +11,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using GoogleMobileAds.Api;
-using GoogleMobileAds.Api.Mediation.Vungle;
 using lib.locale;
 using lib.utils;
 using UnityEngine;

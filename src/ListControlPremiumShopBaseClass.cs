@@ -7,7 +7,6 @@ using lib.utils;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using AssetBundles;
 
 /// <summary>
